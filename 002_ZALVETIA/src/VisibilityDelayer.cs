@@ -1,0 +1,51 @@
+using ZALVETIA.Essentials;
+using ZALVETIA.Essentials.Coroutines;
+using System.Collections;
+using UnityEngine;
+
+public class VisibilityDelayer : SyncInitializationBehaviour
+{
+    public float delay = 1;
+
+    [SerializeField]
+    bool useRealtime = false;
+
+    /// <summary>
+    /// Ends after more than delay seconds since sync start. Realtime ignores Time.timeScale. With
+    /// game time, a zero delay still waits one frame.
+    /// </summary>
+    protected override IEnumerable Sync(CustomCoroutines.SyncMode mode)
+    {
+        float time = 0;
+        if (useRealtime)
+        {
+            time = Time.realtimeSinceStartup;
+        }
+        else
+        {
+            time = Time.time;
+        }
+        while (true)
+        {
+            float t;
+            if (useRealtime)
+            {
+                t = Time.realtimeSinceStartup;
+            }
+            else
+            {
+                t = Time.time;
+            }
+            if (t > time + delay)
+            {
+                break;
+            }
+            yield return null;
+        }
+    }
+
+    protected override void OnDisableEx()
+    {
+        base.OnDisableEx();
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using UnityEngine;
+
+[AttributeUsage (AttributeTargets.Property)]
+public class SerializeSceneMetaData : PropertyAttribute
+{
+	public string appendString;
+
+	/// <summary>
+	/// A null appendString turns appending off; any non-null string, even an empty one, turns it
+	/// on.
+	/// </summary>
+	public SerializeSceneMetaData(string appendChar = null) {
+		this.appendString = appendChar;
+	}
+
+	public bool AllowAppend => appendString != null;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace ZALVETIA.Undo
+{
+    public interface IChangeHistoryCommand
+    {
+        int GroupIndex { get; set; }
+
+        IChangeHistoryCommand Perform();
+    }
+}

@@ -1,0 +1,8 @@
+using GALDAVIA.TacticalMode;
+
+/// <summary>
+/// Sets a WaypointDecisionSlot binding from a button.
+/// </summary>
+public class SelectDecisionSlotButton : SetBindingDataButton<WaypointDecisionSlot>
+{
+}

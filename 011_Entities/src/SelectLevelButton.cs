@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Sets a level binding to a level.
+/// </summary>
+public class SelectLevelButton : SetBindingDataButton<Level>
+{
+}

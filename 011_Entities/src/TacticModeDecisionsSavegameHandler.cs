@@ -1,0 +1,47 @@
+using UnityEngine;
+using ZALVETIA.GameSDK.SaveLoad;
+using ZALVETIA.GameSDK.SceneConstruction;
+using ZALVETIA.Essentials;
+using ZALVETIA.Essentials.CheatGui;
+
+/// <summary>
+/// Stores the DecisionHandler singleton in the savegame and restores it from there.
+/// </summary>
+public class TacticModeDecisionsSavegameHandler : ASceneConstructionHandler
+{
+    #region properties
+
+    public override string ConstructionHandlerType => "DecisionsHandler";
+
+    /// <summary>
+    /// Passing false only checks for the singleton without creating it; nothing is saved when it is
+    /// absent or holds no decision.
+    /// </summary>
+    public override bool HasDataToSave => SingletonInitializationBehaviour<DecisionHandler>.DoesSingletonInstanceExist(false) && SingletonInitializationBehaviour<DecisionHandler>.instance.HasAnyDecisionSaved;
+
+    #endregion
+
+
+    #region public methods
+
+    protected override byte[] _Store()
+    {
+        UnitySerializer usIntance = new UnitySerializer();
+        UnitySerializer.Serialize(usIntance, SingletonInitializationBehaviour<DecisionHandler>.instance);
+        return usIntance.ByteArray;
+    }
+
+    protected override void _Restore(byte[] data)
+    {
+        var us = new UnitySerializer(data);
+        // Restore writes into the existing singleton rather than building a new DecisionHandler.
+        UnitySerializer.Deserialize(us, typeof(DecisionHandler), SingletonInitializationBehaviour<DecisionHandler>.instance, false);
+    }
+
+    protected override void _Clear(bool undoable)
+    {
+        SingletonInitializationBehaviour<DecisionHandler>.instance.ClearAll();
+    }
+
+    #endregion
+}
