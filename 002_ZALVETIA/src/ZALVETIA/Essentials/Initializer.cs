@@ -234,8 +234,8 @@ namespace ZALVETIA.Essentials
             // Set initializing flag
             initializingBehaviour.CoroutineAwakeEx = CoroutineEx.Start(
                 behaviour: initializingBehaviour as MonoBehaviour,
-                enumerator: initializingBehaviour.AwakeEx(),
-                coordinator: instance
+                coroutine: initializingBehaviour.AwakeEx(),
+                coroutineBehaviour: instance
               );
             // The finish callback clears the coroutine reference and sets the final state.
             initializingBehaviour.CoroutineAwakeEx.WhenFinished(delegate_FinishInitialize);

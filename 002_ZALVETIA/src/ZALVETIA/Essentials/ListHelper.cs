@@ -6,6 +6,17 @@ namespace ZALVETIA.Essentials
     public static class ListHelper
     {
         /// <summary>
+        /// Adds the item unless the list holds it already; true when it was added.
+        /// </summary>
+        public static bool AddDistinct<T>(this List<T> list, T item)
+        {
+            if (list.Contains(item))
+                return false;
+            list.Add(item);
+            return true;
+        }
+
+        /// <summary>
         /// Swaps only when the comparison is &gt; 0, so equal elements keep their order. Worst case
         /// is quadratic, so it suits short or nearly sorted lists.
         /// </summary>
