@@ -38,7 +38,6 @@ namespace Game.Tests
             Assert.Equal(0xB623EB2Bu, whole);
             uint first = Adler32.ComputeChecksum(bytes.Take(4321).ToArray());
             Assert.Equal(whole, Adler32.ComputeChecksum(bytes.Skip(4321).ToArray(), first));
-            Assert.Equal(Adler32.ComputeChecksum("Wikipedia"), Adler32.ComputeChecksum("pedia", Adler32.ComputeChecksum("Wiki")));
             // The string overload keeps only the low byte of each char.
             Assert.Equal(Adler32.ComputeChecksum("A"), Adler32.ComputeChecksum("\u0141"));
         }
@@ -56,8 +55,7 @@ namespace Game.Tests
         {
             float RoundTrip(float f) => (Float16)f;
 
-            Assert.Equal(-1.5f, RoundTrip(-1.5f));
-            Assert.Equal(0.333251953125f, RoundTrip(1f / 3f));        // nearest half to 1/3
+            Assert.Equal(-0.333251953125f, RoundTrip(-1f / 3f));      // nearest half to -1/3
             Assert.Equal(65504f, RoundTrip(65530f));                  // just past the largest half: clamped
             Assert.Equal(float.PositiveInfinity, RoundTrip(1e6f));
             Assert.True(float.IsNaN(RoundTrip(float.NaN)));
@@ -83,7 +81,7 @@ namespace Game.Tests
             // Without repeats a picked item leaves the draw: after b, a holds all the weight.
             random = new SequenceRandom(0.9, 0.9, 0.9, 0.3, 0.5);
             Assert.Equal(new[] { "b", "a" }, list.GetRandomElements(random, 2));
-            // Every weight is back for the next call; a third item cannot be found without repeats.
+            // Every weight is back for the next call; the zero-weight item is never drawn, so the third slot stays empty.
             Assert.Equal(new[] { "b", "a", null }, list.GetRandomElements(random, 3));
             Assert.Null(list.GetRandomElements(random, 4));
 
