@@ -162,7 +162,7 @@ namespace ZALVETIA.Essentials
             listenedServices.Add(dependency);
             dependency.Changed += OnListenedServiceChanged;
             if (dependency is InitializationBehaviour behaviour)
-                dependencyDepth = Math.Max(dependencyDepth, behaviour.dependencyDepth + 1);
+                dependencyDepth = System.Math.Max(dependencyDepth, behaviour.dependencyDepth + 1);
         }
 
         private void OnListenedServiceChanged(IDependencyObject service)
