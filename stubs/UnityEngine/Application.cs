@@ -32,7 +32,7 @@ namespace UnityEngine
         Full
     }
 
-    public static class Application
+    public static partial class Application
     {
         private static readonly Dictionary<LogType, StackTraceLogType> stackTraceLogTypes = new Dictionary<LogType, StackTraceLogType>();
 

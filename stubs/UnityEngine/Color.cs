@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Color: an RGBA colour of floats with the members the game's scripts call.
 namespace UnityEngine
 {
-    public struct Color
+    public partial struct Color
     {
         public float r;
         public float g;

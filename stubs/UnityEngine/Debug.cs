@@ -12,7 +12,7 @@ namespace UnityEngine
         Exception = 4
     }
 
-    public static class Debug
+    public static partial class Debug
     {
         public static bool isDebugBuild => true;
 

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class Object
+    public partial class Object
     {
         private static int nextInstanceId = 1;
         private readonly int instanceId = nextInstanceId++;

@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-    public struct Quaternion
+    public partial struct Quaternion
     {
         public float x;
         public float y;
@@ -19,9 +19,22 @@ namespace UnityEngine
             this.w = w;
         }
 
+        public static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
+
+        public static Quaternion Euler(float x, float y, float z) => Euler(new Vector3(x, y, z));
+
         /// <summary>Sets the rotation from Euler angles in degrees, as <see cref="Euler"/> does.</summary>
         public Vector3 eulerAngles
         {
+            get
+            {
+                // Inverse of Euler (Z, then X, then Y), each angle in [0, 360).
+                var sinX = Mathf.Clamp(2f * (w * x - y * z), -1f, 1f);
+                var ex = MathF.Asin(sinX);
+                var ey = Mathf.Atan2(2f * (w * y + x * z), 1f - 2f * (x * x + y * y));
+                var ez = Mathf.Atan2(2f * (w * z + x * y), 1f - 2f * (x * x + z * z));
+                return new Vector3(Normalize(ex * Mathf.Rad2Deg), Normalize(ey * Mathf.Rad2Deg), Normalize(ez * Mathf.Rad2Deg));
+            }
             set => this = Euler(value);
         }
 
@@ -36,6 +49,15 @@ namespace UnityEngine
             float half = degrees * Mathf.Deg2Rad * 0.5f;
             float s = MathF.Sin(half);
             return new Quaternion(ax * s, ay * s, az * s, MathF.Cos(half));
+        }
+
+        private static float Normalize(float degrees) => Mathf.Repeat(degrees, 360f) % 360f;
+
+        public static Quaternion AngleAxis(float angle, Vector3 axis)
+        {
+            var half = angle * Mathf.Deg2Rad * 0.5f;
+            var n = axis.normalized * MathF.Sin(half);
+            return new Quaternion(n.x, n.y, n.z, MathF.Cos(half));
         }
 
         public static Quaternion Inverse(Quaternion q)

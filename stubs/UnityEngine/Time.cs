@@ -2,7 +2,7 @@
 // (EngineHost), one fixed frame length a frame.
 namespace UnityEngine
 {
-    public static class Time
+    public static partial class Time
     {
         public static int frameCount { get; internal set; }
 

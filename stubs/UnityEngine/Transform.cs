@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Transform: the parent/child tree of game objects (position, rotation and
-// scale members come with the value types they use).
+// Stand-in for UnityEngine.Transform: the parent/child tree of game objects (positions in
+// Transform.Spatial.cs).
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -42,9 +42,12 @@ namespace UnityEngine
             if (p == parentTransform)
                 return;
             var wasActive = gameObject.activeInHierarchy;
+            var (worldPosition, worldRotation) = (position, rotation);
             parentTransform?.children.Remove(this);
             parentTransform = p;
             p?.children.Add(this);
+            if (worldPositionStays)
+                SetPositionAndRotation(worldPosition, worldRotation);
             var isActive = gameObject.activeInHierarchy;
             if (!wasActive && isActive)
                 gameObject.Activate();
@@ -91,6 +94,5 @@ namespace UnityEngine
                     yield return go;
         }
 
-        internal int Depth => parentTransform == null ? 0 : parentTransform.Depth + 1;
     }
 }

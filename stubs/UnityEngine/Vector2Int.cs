@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Vector2Int: the 2D integer vector with the members the game's scripts call.
 namespace UnityEngine
 {
-    public struct Vector2Int
+    public partial struct Vector2Int
     {
         public int x;
         public int y;

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Vector3Int: the 3D integer vector with the members the game's scripts call.
 namespace UnityEngine
 {
-    public struct Vector3Int
+    public partial struct Vector3Int
     {
         public int x;
         public int y;

@@ -3,7 +3,7 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-    public struct Vector4
+    public partial struct Vector4
     {
         public float x;
         public float y;
