@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using ZALVETIA.Essentials;
 using ZALVETIA.Essentials.CheatGui;
+using ZALVETIA.GameSDK.DataProfile;
 using UnityEngine;
 
 namespace ZALVETIA.GameSDK.Profiles
