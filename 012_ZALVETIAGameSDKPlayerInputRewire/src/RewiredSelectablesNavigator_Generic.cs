@@ -4,10 +4,10 @@ using System.Collections.Generic;
 using System.Linq;
 using ZALVETIA.Essentials;
 using ZALVETIA.Essentials.Math;
+using CheatGui = ZALVETIA.Essentials.CheatGui;
 using Rewired;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 
 namespace ZALVETIA.GameSDK.PlayerInput.Rewired
 {

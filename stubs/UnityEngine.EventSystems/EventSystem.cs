@@ -6,7 +6,7 @@ namespace UnityEngine.EventSystems
     {
     }
 
-    public class PointerEventData : BaseEventData
+    public partial class PointerEventData : BaseEventData
     {
     }
 

@@ -102,6 +102,15 @@ namespace ZALVETIA.Essentials
             rootData = value;
             UpdateBindingImmediate();
         }
+
+        /// <summary>
+        /// Sets the data; the binding takes it over later in the frame, on the change queue.
+        /// </summary>
+        public void Set(T value)
+        {
+            rootData = value;
+            Dependency.DependencySynchronizer.Add(UpdateBindingImmediate);
+        }
     }
 
     /// <summary>
