@@ -15,7 +15,7 @@ public static class ScreenDimension {
 		float dpi = 0.0f;
 		switch(PlatformHelper.GetPlatform()) {
 			case PlatformHelper.Platform.Ios:
-			case PlatformHelper.Platform.WindowsPhone:
+			case PlatformHelper.Platform.WP8:
 			case PlatformHelper.Platform.Android:
 				dpi = Screen.dpi;
 				break;

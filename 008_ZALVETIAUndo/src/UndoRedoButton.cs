@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using CS;
+using ZALVETIA.Essentials;
 
 namespace ZALVETIA.Undo
 {

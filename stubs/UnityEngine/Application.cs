@@ -42,7 +42,7 @@ namespace UnityEngine
 
         public static event Action quitting;
 
-        public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.LinuxPlayer;
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 
         public static bool isEditor => false;
 

@@ -10,7 +10,7 @@ using System.Threading;
 
 namespace UnityEngine
 {
-    public static class EngineHost
+    public static partial class EngineHost
     {
         private static readonly List<Component> components = new List<Component>();
         private static readonly List<(Object target, float time)> pendingDestroys = new List<(Object, float)>();
@@ -85,6 +85,7 @@ namespace UnityEngine
             ResumeCoroutines(Coroutine.WaitKind.Frame);
             synchronizationContext.Pump();
             SendToActive("LateUpdate", requireStarted: true);
+            SendOnGUI();
             ResumeCoroutines(Coroutine.WaitKind.EndOfFrame);
             RunPendingDestroys();
         }
@@ -126,6 +127,7 @@ namespace UnityEngine
             fixedTimeAccumulator = 0f;
             Application.QuitRequested = false;
             Application.OpenedURLs.Clear();
+            ResetSettings();
             IsQuitting = false;
             Start(persistentDataPath);
         }

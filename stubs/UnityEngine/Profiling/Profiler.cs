@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Profiling.Profiler: samples are counted, nothing is measured.
 namespace UnityEngine.Profiling
 {
-    public static class Profiler
+    public static partial class Profiler
     {
         public static int OpenSamples { get; private set; }
 

@@ -1,0 +1,20 @@
+// Stand-in for a fresh start of the player: EngineHost.Reset sets the screen, input, language,
+// frame-rate and GUI stand-ins back to their start values.
+namespace UnityEngine
+{
+    public static partial class EngineHost
+    {
+        private static void ResetSettings()
+        {
+            GUI.Reset();
+            Screen.width = 1920;
+            Screen.height = 1080;
+            Screen.dpi = 0f;
+            Screen.sleepTimeout = SleepTimeout.SystemSetting;
+            Input.touchCount = 0;
+            Application.platform = RuntimePlatform.LinuxPlayer;
+            Application.systemLanguage = SystemLanguage.English;
+            Application.targetFrameRate = -1;
+        }
+    }
+}

@@ -1,0 +1,25 @@
+// Stand-in for the editor-facing attributes of UnityEngine (TextArea, ExecuteAlways, AddComponentMenu): markers, no effect.
+using System;
+
+namespace UnityEngine
+{
+    public sealed class TextAreaAttribute : PropertyAttribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ExecuteAlways : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class AddComponentMenu : Attribute
+    {
+        public AddComponentMenu(string menuName)
+        {
+            componentMenu = menuName;
+        }
+
+        public string componentMenu { get; }
+    }
+}
