@@ -2,8 +2,12 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using TMPro;
 using ZALVETIA.Essentials;
 using ZALVETIA.Essentials.Coroutines.CustomCoroutines;
+using ZALVETIA.Essentials.Font;
+using ZALVETIA.Essentials.States;
+using CheatGui = ZALVETIA.Essentials.CheatGui.CheatGui;
 
 namespace Example
 {
@@ -31,6 +35,12 @@ namespace Example
             Debug.Log($"[Start] {ran} frames run");
             foreach (var behaviour in UnityEngine.Object.FindObjectsOfType<InitializationBehaviour>(true))
                 Debug.Log($"[Start] {behaviour.GetType().Name} on {behaviour.name}: {behaviour.State}");
+            var localizer = UnityEngine.Object.FindObjectOfType<ConfigurableLocalizer>();
+            if (localizer != null)
+                Debug.Log($"[Start] Language {localizer.CurrentLanguage} (selected {LanguageSelector.SelectedLanguage}): LC_MENU_TITLE = {Localizer.Text("LC_MENU_TITLE")}");
+            var states = UnityEngine.Object.FindObjectOfType<StateManager>();
+            if (states != null)
+                Debug.Log($"[Start] States: Menu:{states.GetState("Menu")} Popup:{states.GetState("Popup")}");
             return ran;
         }
 
@@ -43,7 +53,43 @@ namespace Example
             SceneBuilder.Add<SetStackTraceLogType>(essentials);
             SceneBuilder.Add<Config_Essentials>(essentials, ("applicationVersion", "1.0"));
 
+            var localization = SceneBuilder.Child(essentials, "Localization");
+            SceneBuilder.Add<ConfigurableLocalizer>(localization, ("localisations", LanguageConfigs()));
+            SceneBuilder.Add<LanguageSelector>(localization);
+
+            SceneBuilder.Add<ScreenBasedUIScaler>(essentials);
+            SceneBuilder.Add<FontAssetRegistry>(essentials, ("fontAssets", new System.Collections.Generic.List<TMP_FontAsset> { new TMP_FontAsset { name = "LiberationSans SDF" } }));
+            SceneBuilder.Add<StateManager>(SceneBuilder.Child(essentials, "States"), ("layerDefinitions", LayerDefinitions(
+                ("Menu", "Main", new[] { "Main", "Options", "Levels" }),
+                ("Popup", "", new[] { "Open" }))));
+
+            var debug = SceneBuilder.Child(essentials, "Debug");
+            SceneBuilder.Add<CheatGui>(debug);
+            SceneBuilder.Add<DisplayFPS>(debug);
+
             return scene;
+        }
+
+        /// <summary>
+        /// The languages the start offers: English and German, each with its table shipped in
+        /// 002_ZALVETIA/src/Assets/Localization (copied beside the program).
+        /// </summary>
+        public static ConfigurableLocalizer.LanguageConfig[] LanguageConfigs()
+        {
+            ConfigurableLocalizer.LanguageConfig Config(Localizer.LanguageId id, string culture, string name) =>
+                SceneBuilder.New<ConfigurableLocalizer.LanguageConfig>(("languageId", id), ("_languageShort", culture), ("_localizedLanguageName", name),
+                    ("_textFile", new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Localization", id + ".txt")))));
+            return new[] { Config(Localizer.LanguageId.English, "en-US", "English"), Config(Localizer.LanguageId.German, "de-DE", "Deutsch") };
+        }
+
+        /// <summary>
+        /// The StateManager's layers (name, start state, allowed states), as its inspector holds them.
+        /// </summary>
+        public static System.Collections.IList LayerDefinitions(params (string layer, string state, string[] allowed)[] layers)
+        {
+            var type = typeof(StateManager).Assembly.GetType("ZALVETIA.Essentials.States.LayerDefinition");
+            return SceneBuilder.ListOf(type, layers.Select(l => SceneBuilder.New(type, ("_layer", l.layer), ("_state", l.state),
+                ("_allowedStates", l.allowed.ToList()))).ToArray());
         }
     }
 }

@@ -12,10 +12,10 @@ using UnityEngine;
 public static class LogicalExpressionParser<T>
 {
   /// <summary>
-  /// The order also sets precedence in OperatorToStack: a lower index binds tighter, so '&amp;'
-  /// binds tighter than '|'.
+  /// The order also sets precedence in OperatorToStack: a lower index binds tighter, so '!' binds
+  /// tightest and '&amp;' binds tighter than '|'.
   /// </summary>
-  private static readonly char[] searchOps = new char[] { '&', '|', '!', '(', ')' };
+  private static readonly char[] searchOps = new char[] { '!', '&', '|', '(', ')' };
   /// <summary>
   /// Shared by every caller of this T and never cleared. The key is the string with whitespace
   /// removed, so a cached tree keeps the parse function it was built with.
