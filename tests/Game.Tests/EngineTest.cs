@@ -44,5 +44,18 @@ namespace Game.Tests
             go.SetActive(true);
             return component;
         }
+
+        /// <summary>
+        /// As Make, on an object that holds another component first (e.g. the Button it drives).
+        /// </summary>
+        protected static T MakeWith<T>(string name, Type other, params (string field, object value)[] fields) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            go.AddComponent(other);
+            var component = SceneBuilder.Add<T>(go, fields);
+            go.SetActive(true);
+            return component;
+        }
     }
 }

@@ -94,8 +94,9 @@ namespace ZALVETIA.Essentials
                 localizedWildcard = null;
             }
 
-            // Redraws at once so a language change shows up without a new value.
-            UpdateTextNow();
+            // Redraws at once so a language change shows up without a new value, once a text has
+            // been handed over (uiText is null before the first HandleTextUpdate).
+            if (uiText != null) UpdateTextNow();
         }
 
         /// <inheritdoc />

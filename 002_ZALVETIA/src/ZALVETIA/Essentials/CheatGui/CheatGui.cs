@@ -86,13 +86,18 @@ namespace ZALVETIA.Essentials.CheatGui
                 return;
 
             var cursor = new Cursor(10, 10, width);
-            foreach (var group in entries.Where(e => e.component != null).GroupBy(e => e.component))
+            foreach (var group in entries.Where(e => e.component != null && IsReady(e.component)).GroupBy(e => e.component))
             {
                 GUI.Label(cursor.Allocate(lineHeight), Title(group.Key));
                 foreach (var entry in group)
                     cursor = Draw(entry, cursor);
             }
         }
+
+        /// <summary>
+        /// A component of the staged start-up is shown once it is initialized.
+        /// </summary>
+        private static bool IsReady(MonoBehaviour component) => !(component is IInitializingBehaviour behaviour) || behaviour.IsInitialized();
 
         private static string Title(MonoBehaviour component)
         {
