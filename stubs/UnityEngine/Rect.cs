@@ -1,12 +1,12 @@
-// Stand-in for UnityEngine.Rect: position and size of a rectangle.
+// Stand-in for UnityEngine.Rect: position and size.
 namespace UnityEngine
 {
     public partial struct Rect
     {
-        public float x { get; set; }
-        public float y { get; set; }
-        public float width { get; set; }
-        public float height { get; set; }
+        public float x;
+        public float y;
+        public float width;
+        public float height;
 
         public Rect(float x, float y, float width, float height)
         {
@@ -15,5 +15,7 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
+
+        public override string ToString() => $"(x:{x:F2}, y:{y:F2}, width:{width:F2}, height:{height:F2})";
     }
 }
