@@ -6,8 +6,7 @@ using ZALVETIA.GameSDK.PlayerInput.Rewired;
 namespace Game.Tests
 {
     /// <summary>
-    /// A focus-stack checker that records whether it is active (RewiredSelectable and the navigator
-    /// are the game's checkers; they wait for the rest of 002).
+    /// A focus-stack checker that records whether it is active.
     /// </summary>
     public class FocusProbe : InputFocusStackChecker
     {

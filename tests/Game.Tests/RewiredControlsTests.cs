@@ -10,10 +10,10 @@ using static Example.SceneBuilder;
 namespace Game.Tests
 {
     /// <summary>
-    /// The jobs of 012 that wait for the rest of 002 (InteractabilityHandler, Visibility, the
-    /// debug window): left out of the build until those land.
+    /// The controls of 012 on a Rewired "Menu" map: button, confirmation pattern, slider, dropdown,
+    /// navigation and the controller maps.
     /// </summary>
-    public class RewiredPendingTests : EngineTest
+    public class RewiredControlsTests : EngineTest
     {
         private static readonly string[] Actions = { "Submit", "Cancel", "Up", "Down", "Left", "Right", "Horizontal", "Vertical" };
         private const RewiredSelectable.HandlingEnum Both = RewiredSelectable.HandlingEnum.ListenOnAction | RewiredSelectable.HandlingEnum.Navigateable;
@@ -119,14 +119,14 @@ namespace Game.Tests
             var clicks = 0;
             button.Button.onClick.AddListener(() => clicks++);
             Frames(3);
-            Assert.True(atZero.Visible);
+            Assert.True(atZero.IsVisible);
 
             Press(button.Action);
             Assert.Equal(1, button.ControllerPatternPerformedCount);
-            Assert.False(atZero.Visible);
+            Assert.False(atZero.IsVisible);
             Press(button.Action == "Submit" ? "Cancel" : "Submit");
             Assert.Equal(0, button.ControllerPatternPerformedCount);
-            Assert.True(atZero.Visible);
+            Assert.True(atZero.IsVisible);
 
             Press(button.Action);
             Assert.Equal(0, clicks);
