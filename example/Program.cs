@@ -7,6 +7,7 @@ using ZALVETIA.Essentials;
 using ZALVETIA.Essentials.Coroutines.CustomCoroutines;
 using ZALVETIA.Essentials.Font;
 using ZALVETIA.Essentials.States;
+using ZALVETIA.GameSDK.PlayerInput.Rewired;
 using CheatGui = ZALVETIA.Essentials.CheatGui.CheatGui;
 
 namespace Example
@@ -66,6 +67,21 @@ namespace Example
             var debug = SceneBuilder.Child(essentials, "Debug");
             SceneBuilder.Add<CheatGui>(debug);
             SceneBuilder.Add<DisplayFPS>(debug);
+
+            // Controller input for the menus: Rewired with one "Menu" map, and the screen's focus stack
+            // holding the navigator and its selection binding.
+            Rewired.ReInput.Initialize(1, new[] { "Submit", "Cancel", "Up", "Down", "Left", "Right", "Horizontal", "Vertical" }, "Menu");
+            var input = scene.Root("Input");
+            SceneBuilder.Add<PointerTypeManager>(input);
+            SceneBuilder.Add<RewiredControllerMapHandler>(input);
+            SceneBuilder.Add<UnityEngine.EventSystems.EventSystem>(input);
+            var camera = scene.Root("Main Camera");
+            SceneBuilder.Add<Camera>(camera);
+            camera.tag = "MainCamera";
+            var screen = SceneBuilder.Child(input, "Screen");
+            SceneBuilder.Add<InputFocusStack>(screen, ("focuserName", "Screen"));
+            SceneBuilder.Add<RewiredSelectableRootBinding>(SceneBuilder.Child(screen, "SelectedRewiredSelectable"));
+            SceneBuilder.Add<RewiredSelectablesNavigator_Generic>(SceneBuilder.Child(screen, "Navigator"));
 
             return scene;
         }
