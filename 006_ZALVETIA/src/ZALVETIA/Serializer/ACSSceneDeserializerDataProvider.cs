@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using ProtoBuf;
 using UnityEngine;
+using ZALVETIA.GameSDK.Profiles;
 
 
 namespace ZALVETIA.Serializer
@@ -47,7 +48,7 @@ namespace ZALVETIA.Serializer
 				Debug.Log ("[SceneDataStorage] Deserializing scene meta-data ...");
 			}
 			var metaStatus = ProtoBufModelsSerializer.DeserializeMetaData (bytes, out var metaData);
-			if (metaStatus != ProtoBufModelsSerializer.DeSerializationStatus.Successful) {
+			if (metaStatus != ProtoBufModelsSerializer.DeSerializationStatus.Success) {
 				Debug.LogError ("[SceneDataStorage] Deserializing scene meta-data failed!");
 				return null;
 			}
@@ -77,7 +78,7 @@ namespace ZALVETIA.Serializer
 			var scenarioStatus =
 				ProtoBufModelsSerializer.Deserialize<SceneData> (new CSSerializerSerializer (), bytes, out var sceneData, out var metaData, null,
 					typeof(SceneDataHeader));
-			if (scenarioStatus != ProtoBufModelsSerializer.DeSerializationStatus.Successful) {
+			if (scenarioStatus != ProtoBufModelsSerializer.DeSerializationStatus.Success) {
 				Debug.LogError ("[SceneDataStorage] Deserializing scene data failed!");
 				return (null, null);
 			}
