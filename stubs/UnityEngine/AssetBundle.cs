@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.AssetBundle (with AssetBundleCreateRequest and AssetBundleRequest): bundles of
-// assets by file path. The host puts the assets of a bundle file there with Add; loads are done at once,
+// assets by file path. The host puts the assets of a bundle file there with Add; loads are done by the next frame,
 // an unknown file gives a null bundle and an unknown asset a null asset.
 using System.Collections.Generic;
 
@@ -40,7 +40,9 @@ namespace UnityEngine
             assetBundle = bundle;
         }
 
-        public bool isDone => true;
+        private readonly int frame = Time.frameCount;
+
+        public bool isDone => Time.frameCount > frame;
 
         public AssetBundle assetBundle { get; }
     }
@@ -52,7 +54,9 @@ namespace UnityEngine
             this.asset = asset;
         }
 
-        public bool isDone => true;
+        private readonly int frame = Time.frameCount;
+
+        public bool isDone => Time.frameCount > frame;
 
         public Object asset { get; }
     }

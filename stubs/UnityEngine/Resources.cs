@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Resources: the assets of the project's Resources folders, by path without extension.
-// The host puts them there with Add; a load is done at once.
+// The host puts them there with Add; a load is done by the next frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -22,7 +22,9 @@ namespace UnityEngine
             this.asset = asset;
         }
 
-        public bool isDone => true;
+        private readonly int frame = Time.frameCount;
+
+        public bool isDone => Time.frameCount > frame;
 
         public Object asset { get; }
     }
