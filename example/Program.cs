@@ -4,6 +4,8 @@ using System.Linq;
 using UnityEngine;
 using ZALVETIA.Essentials;
 using ZALVETIA.Essentials.Coroutines.CustomCoroutines;
+using ZALVETIA.Serializer;
+using ZALVETIA.Snapshots;
 
 namespace Example
 {
@@ -42,6 +44,16 @@ namespace Example
             SceneBuilder.Add<Persistent>(essentials);
             SceneBuilder.Add<SetStackTraceLogType>(essentials);
             SceneBuilder.Add<Config_Essentials>(essentials, ("applicationVersion", "1.0"));
+
+            // Level loading: the loader asset reads scene data from Resources (StreamingAssets comes with the
+            // file system) and prefabs from their bundle; no level is loaded at the start.
+            var sceneLoader = ScriptableObject.CreateInstance<CSSceneLoader>();
+            SceneBuilder.SetField(sceneLoader, "runtimeSceneDataProvider", ScriptableObject.CreateInstance<CSSceneDeserializerDataProvider_Resources>());
+            SceneBuilder.SetField(sceneLoader, "runtimePrefabsProvider", ScriptableObject.CreateInstance<CSSceneDeserializerPrefabsProvider_AssetBundle>());
+            var level = scene.Root("Level");
+            SceneBuilder.Add<SceneDeserializer>(level, ("_sceneLoader", sceneLoader));
+            SceneBuilder.Add<CSSceneMetaDataCache>(level, ("cSSceneLoader", sceneLoader));
+            SceneBuilder.Add<DeserializedRigidbodiesSnapshotComponentChecker>(level);
 
             return scene;
         }
