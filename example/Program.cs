@@ -9,6 +9,8 @@ using ZALVETIA.Essentials.Font;
 using ZALVETIA.Essentials.States;
 using ZALVETIA.GameSDK.PlayerInput.Rewired;
 using CheatGui = ZALVETIA.Essentials.CheatGui.CheatGui;
+using ZALVETIA.Serializer;
+using ZALVETIA.Snapshots;
 
 namespace Example
 {
@@ -82,6 +84,16 @@ namespace Example
             SceneBuilder.Add<InputFocusStack>(screen, ("focuserName", "Screen"));
             SceneBuilder.Add<RewiredSelectableRootBinding>(SceneBuilder.Child(screen, "SelectedRewiredSelectable"));
             SceneBuilder.Add<RewiredSelectablesNavigator_Generic>(SceneBuilder.Child(screen, "Navigator"));
+
+            // Level loading: the loader asset reads scene data from Resources (StreamingAssets comes with the
+            // file system) and prefabs from their bundle; no level is loaded at the start.
+            var sceneLoader = ScriptableObject.CreateInstance<CSSceneLoader>();
+            SceneBuilder.SetField(sceneLoader, "runtimeSceneDataProvider", ScriptableObject.CreateInstance<CSSceneDeserializerDataProvider_Resources>());
+            SceneBuilder.SetField(sceneLoader, "runtimePrefabsProvider", ScriptableObject.CreateInstance<CSSceneDeserializerPrefabsProvider_AssetBundle>());
+            var level = scene.Root("Level");
+            SceneBuilder.Add<SceneDeserializer>(level, ("_sceneLoader", sceneLoader));
+            SceneBuilder.Add<CSSceneMetaDataCache>(level, ("cSSceneLoader", sceneLoader));
+            SceneBuilder.Add<DeserializedRigidbodiesSnapshotComponentChecker>(level);
 
             return scene;
         }

@@ -11,5 +11,7 @@ namespace UnityEngine
         public static bool operator ==(Vector2 a, Vector2 b) => a.Equals(b);
 
         public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
+
+        public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
     }
 }

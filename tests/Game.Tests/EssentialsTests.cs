@@ -241,7 +241,7 @@ namespace Game.Tests
             service.SetChanged();
             var newSprite = new Sprite();
             sprite.SetImmediate(newSprite);
-            texture.SetImmediate(new RenderTexture());
+            texture.SetImmediate(new RenderTexture(4, 4, 24));
             Frames(15);
             var shown = int.Parse(TextOf(score.transform).Substring("Score: ".Length));
             Assert.InRange(shown, 1, 9);
