@@ -8,7 +8,7 @@ namespace ZALVETIA.Essentials
     /// </summary>
     public abstract class SingletonInitializationBehaviour<T> : InitializationBehaviour where T : InitializationBehaviour
     {
-        protected static T instance;
+        public static T instance;
 
         public static bool DoesSingletonInstanceExist(bool logIfMissing = true)
         {

@@ -1,5 +1,4 @@
 using ZALVETIA.Essentials;
-using ZALVETIA.PlatformUtils;
 using ZALVETIA.UserHandling;
 
 namespace ZALVETIA.GamersNetwork

@@ -34,6 +34,25 @@ namespace ZALVETIA.FileSystem
     }
 
     /// <summary>
+    /// Records a tail as synced: its entry (as in ContainsChecksum) is appended unless already
+    /// there, and only the newest maximumCount entries are kept.
+    /// </summary>
+    public static void UpdateChecksum(string fileName, Tail tail)
+    {
+      var uint32sTimeStamp = BitConverter.GetBytes(tail.timestamp.ToBinary());
+      var timestampChecksum = Essentials.Math.Adler32.ComputeChecksum(uint32sTimeStamp, tail.contentChecksum);
+      var key = GetPlayerPrefsKey(fileName);
+      var contentTimeStampChecksumsString = PlayerPrefs.GetString(key, "");
+      var entryWithTerminator = timestampChecksum.ToString("d", CultureInfo.InvariantCulture) + terminator;
+      if (Contains(contentTimeStampChecksumsString, entryWithTerminator))
+        return;
+      var entries = (contentTimeStampChecksumsString + entryWithTerminator).Split(terminator, StringSplitOptions.RemoveEmptyEntries);
+      var start = Math.Max(0, entries.Length - maximumCount);
+      PlayerPrefs.SetString(key, string.Join(terminator, entries, start, entries.Length - start) + terminator);
+      PlayerPrefs.Save();
+    }
+
+    /// <summary>
     /// Matches whole entries only: a hit counts just at the start of the string or right after a
     /// '|'. Otherwise the search continues past that hit. Returns false on an empty string.
     /// </summary>
