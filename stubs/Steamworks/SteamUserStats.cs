@@ -1,5 +1,5 @@
 // Stand-in for Facepunch.Steamworks' SteamUserStats, achievements and leaderboards: with no Steam
-// client, no stats arrive, there are no achievements and no leaderboard is found.
+// client, no stats arrive (handlers are not kept), there are no achievements and no leaderboard is found.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -9,7 +9,7 @@ namespace Steamworks
 {
     public static class SteamUserStats
     {
-        public static event Action<SteamId, Result> OnUserStatsReceived;
+        public static event Action<SteamId, Result> OnUserStatsReceived { add { } remove { } }
 
         public static IEnumerable<Achievement> Achievements => Array.Empty<Achievement>();
 

@@ -250,9 +250,9 @@ namespace ZALVETIA.GamersNetwork
 				return;
 			}
 			
-			Debug.Log($"[GamersNetwork] LoadAchievements succeeded. Received remote data of {response.Data.Count} achievements.");
+			Debug.Log($"[GamersNetwork] LoadAchievements succeeded. Received remote data of {response.Data?.Count ?? 0} achievements.");
 
-			for (int i = 0; i < response.Data.Count; i++)
+			for (int i = 0; i < (response.Data?.Count ?? 0); i++)
 			{
 				try
 				{
