@@ -11,6 +11,9 @@ using ZALVETIA.GameSDK.PlayerInput.Rewired;
 using CheatGui = ZALVETIA.Essentials.CheatGui.CheatGui;
 using ZALVETIA.Serializer;
 using ZALVETIA.Snapshots;
+using ZALVETIA.FileSystem;
+using ZALVETIA.GamersNetwork;
+using ZALVETIA.UserHandling;
 
 namespace Example
 {
@@ -37,7 +40,7 @@ namespace Example
             var ran = EngineHost.Run(frames);
             Debug.Log($"[Start] {ran} frames run");
             foreach (var behaviour in UnityEngine.Object.FindObjectsOfType<InitializationBehaviour>(true))
-                Debug.Log($"[Start] {behaviour.GetType().Name} on {behaviour.name}: {behaviour.State}");
+                Debug.Log($"[Start] {behaviour.GetType().Name} on {behaviour.name}: {behaviour.State}" + (behaviour is ISingletonSystem system ? $", system {system.State}" : ""));
             var localizer = UnityEngine.Object.FindObjectOfType<ConfigurableLocalizer>();
             if (localizer != null)
                 Debug.Log($"[Start] Language {localizer.CurrentLanguage} (selected {LanguageSelector.SelectedLanguage}): LC_MENU_TITLE = {Localizer.Text("LC_MENU_TITLE")}");
@@ -95,6 +98,16 @@ namespace Example
             SceneBuilder.Add<CSSceneMetaDataCache>(level, ("cSSceneLoader", sceneLoader));
             SceneBuilder.Add<DeserializedRigidbodiesSnapshotComponentChecker>(level);
 
+            // Platform services: each takes its backend from an asset; this start runs without any
+            // platform SDK (local files, the Debug gamer network, no user implementation).
+            SceneBuilder.Add<UserContext>(scene.Root("UserContext"));
+            SceneBuilder.Add<ZALVETIA.FileSystem.FileSystem>(scene.Root("FileSystem"),
+                ("implementation", ScriptableObject.CreateInstance<MonoFileSystemHandler>()));
+            SceneBuilder.Add<ZALVETIA.GamersNetwork.GamersNetwork>(scene.Root("GamersNetwork"),
+                ("_implementation", ScriptableObject.CreateInstance<GamersNetworkImplementation_Debug>()),
+                ("_achievements", new[] { NewAchievement("FirstEnemyKilled"), NewAchievement("ChapterOneAccomplished") }),
+                ("_leaderboards", new[] { NewLeaderboard("LowestResourceOverall", Leaderboard.LeaderboardType.Lowest_Is_Better, 1) }));
+
             return scene;
         }
 
@@ -118,6 +131,34 @@ namespace Example
             var type = typeof(StateManager).Assembly.GetType("ZALVETIA.Essentials.States.LayerDefinition");
             return SceneBuilder.ListOf(type, layers.Select(l => SceneBuilder.New(type, ("_layer", l.layer), ("_state", l.state),
                 ("_allowedStates", l.allowed.ToList()))).ToArray());
+        }
+
+        /// <summary>
+        /// An achievement as the GamersNetwork asset lists it, with its id on the Debug network.
+        /// </summary>
+        public static Achievement NewAchievement(string id)
+        {
+            var achievement = new Achievement();
+            SceneBuilder.SetField(achievement, "_achievementId", id);
+            SceneBuilder.SetField(achievement, "remoteAchievementIds", RemoteIds(id));
+            return achievement;
+        }
+
+        public static Leaderboard NewLeaderboard(string id, Leaderboard.LeaderboardType type, int minReportScore)
+        {
+            var leaderboard = new Leaderboard();
+            SceneBuilder.SetField(leaderboard, "_leaderboardId", id);
+            SceneBuilder.SetField(leaderboard, "leaderboardType", type);
+            SceneBuilder.SetField(leaderboard, "minReportScore", minReportScore);
+            SceneBuilder.SetField(leaderboard, "remoteLeaderboardIds", RemoteIds(id));
+            return leaderboard;
+        }
+
+        private static SerializableStringDictionary RemoteIds(string id)
+        {
+            var ids = new SerializableStringDictionary();
+            ids.Add(GamersNetworkImplementation_Debug.DEBUG_IMPLEMENTATION_ID, id);
+            return ids;
         }
     }
 }

@@ -5,6 +5,13 @@ namespace UnityEngine
 {
     public sealed class TextAreaAttribute : PropertyAttribute
     {
+        public TextAreaAttribute()
+        {
+        }
+
+        public TextAreaAttribute(int minLines, int maxLines)
+        {
+        }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

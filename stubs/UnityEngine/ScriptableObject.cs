@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.ScriptableObject: an asset object of the game's own data, made with CreateInstance.
+// Stand-in for UnityEngine.ScriptableObject: a data asset (not on a GameObject) that scene objects
+// reference through serialized fields; CreateInstance makes one.
 using System;
 
 namespace UnityEngine

@@ -1,17 +1,42 @@
 // Stand-in for UnityEngine.Texture2D: a picture of its size whose pixels stay blank (black), as nothing
 // is rendered; ReadPixels leaves them so and EncodeToPNG writes it as a real PNG file (RGB, 8 bits).
+// It keeps its format, filter mode and the raw bytes loaded into it.
 using System.IO;
 using System.IO.Compression;
 using System.Text;
 
 namespace UnityEngine
 {
+    public enum FilterMode
+    {
+        Point,
+        Bilinear,
+        Trilinear
+    }
+
     public partial class Texture2D : Texture
     {
+        internal byte[] rawData;
+
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             this.width = width;
             this.height = height;
+            format = textureFormat;
+        }
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) : this(width, height, textureFormat, mipChain)
+        {
+        }
+
+        public TextureFormat format { get; }
+
+        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+
+        public void LoadRawTextureData(byte[] data) => rawData = (byte[])data.Clone();
+
+        public void Apply()
+        {
         }
 
         public void ReadPixels(Rect source, int destX, int destY)

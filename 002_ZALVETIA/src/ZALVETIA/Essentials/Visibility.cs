@@ -128,8 +128,8 @@ namespace ZALVETIA.Essentials
 		/// Changes IsVisible to <paramref name="isVisible"/>
 		/// </summary>
 		/// <param name="isVisible">Should the Element become visible?</param>
-		/// <param name="forceSet">Should a set be forced even though its the same state?</param>
-		protected void SetVisible(bool? isVisible, bool forceSet = false)
+		/// <param name="changedOnly">Should the set be skipped when it is the same state?</param>
+		protected void SetVisible(bool? isVisible, bool changedOnly = true)
 		{
 			// Unity's overloaded null check catches a destroyed component that is still
 			// referenced.
@@ -143,8 +143,8 @@ namespace ZALVETIA.Essentials
 				return;
 			}
 			
-			// forceSet reapplies an unchanged state, for example to replay its animation.
-			if (isVisible != IsVisible || forceSet)
+			// changedOnly false reapplies an unchanged state, for example to replay its animation.
+			if (isVisible != IsVisible || !changedOnly)
 			{
 				// Stopping first prevents an older emerge or vanish coroutine from overwriting the
 				// new state.
