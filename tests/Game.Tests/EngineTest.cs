@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Example;
 using UnityEngine;
 
@@ -17,6 +18,9 @@ namespace Game.Tests
         {
             Directory.CreateDirectory(DataPath);
             EngineHost.Reset(DataPath);
+            // Static listeners a former test's objects left waiting for a level (as the start's
+            // rigidbody checker does) are not there on a fresh start.
+            typeof(SceneDeserializer).GetField("SceneDeserialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         public virtual void Dispose()

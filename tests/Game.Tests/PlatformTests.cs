@@ -53,6 +53,27 @@ namespace Game.Tests
         }
     }
 
+    /// <summary>
+    /// A custom reportable: its first report fails retryably, its second for good, later ones succeed.
+    /// </summary>
+    public class FlakyReportable : IReportable
+    {
+        public int Reports;
+
+        public bool IsReporting => false;
+
+        public void Report(IGamersNetworkImplementation implementation, Response_Report response)
+        {
+            Reports++;
+            response.CanRetry = Reports == 1;
+            response.Result = Reports <= 2 ? CallResult.Failed : CallResult.Success;
+        }
+
+        public void Reset()
+        {
+        }
+    }
+
     public class PlatformTests : EngineTest
     {
         public override void Dispose()
@@ -255,6 +276,36 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheConflictDialogTextShowsASaveAndItsSelectButtonWaitsASecondBeforePicking()
+        {
+            Frames(1);
+            var dialog = Make<iCloudDialogEventHandler_ConfirmScene>("Dialog");
+            Frames(1);
+            var saved = new DateTime(2024, 1, 2, 3, 4, 5, DateTimeKind.Local);
+            var local = new ContentWithTail { content = new byte[] { 1, 2, 3 }, tail = new Tail { timestamp = saved } };
+            var cloud = new ContentWithTail { content = new byte[] { 4 }, tail = new Tail { timestamp = saved.AddHours(-1) } };
+            var response = new Response();
+            dialog.ShowDialog(local, cloud, response);
+
+            Make<iCloudDialogEventHandler_ConfirmSceneToContentBinding>("Local");
+            Make<iCloudDialogEventHandler_ConfirmSceneToContentNewerBinding>("LocalNewer");
+            var text = MakeWith<iCloud_ContentWithTailText>("LocalText", typeof(TMPro.TextMeshProUGUI), ("SourceName", "Local"), ("Source2Name", "LocalNewer"));
+            var useLocal = MakeButton<iCloudDialogEventHandler_SelectFileButton>();
+            Frames(2);
+            Assert.Equal("Use <Cloud/Local> File\n2024/01/02 3:04:05, NEWER\n(3 bytes)", text.GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.False(useLocal.interactable);
+
+            for (var clock = System.Diagnostics.Stopwatch.StartNew(); !useLocal.interactable && clock.ElapsedMilliseconds < 3000;)
+            {
+                Frames(1);
+                System.Threading.Thread.Sleep(10);
+            }
+            Assert.True(useLocal.interactable);
+            useLocal.onClick.Invoke();
+            Assert.Equal(CallResult.Failed, response.Result);
+        }
+
+        [Fact]
         public void AchievementsAreQueuedWhileInitializingAndRiseOnly()
         {
             Frames(1);
@@ -371,6 +422,94 @@ namespace Game.Tests
             SceneBuilder.Add<T>(go);
             go.SetActive(true);
             return button;
+        }
+
+        [Fact]
+        public void CustomReportablesIgnoreTheEnabledFlagsWaitForTheLogInAndRetryOnlyRetryableFailures()
+        {
+            Frames(1);
+            var user = ScriptableObject.CreateInstance<PendingUser>();
+            Make<UserContext>("UserContext", null, ("_implementation", user));
+            var network = MakeNetwork(ScriptableObject.CreateInstance<GamersNetworkImplementation_Debug>(), ("_achievementsEnabled", false), ("_leaderboardsEnabled", false));
+            network.Initialize();
+            Frames(1);
+            var reportable = new FlakyReportable();
+
+            GN.ReportCustomReportable(reportable);
+            Assert.Equal(0, reportable.Reports);
+
+            user.Pending.User = new User("7", "Player");
+            user.Pending.Result = CallResult.Success;
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (; reportable.Reports < 2 && clock.ElapsedMilliseconds < 3000; System.Threading.Thread.Sleep(1))
+                Frames(1);
+            // The second failure cannot be retried: some more retry intervals (10 ms) pass without a report.
+            for (clock.Restart(); clock.ElapsedMilliseconds < 100; System.Threading.Thread.Sleep(1))
+                Frames(1);
+            Assert.Equal(2, reportable.Reports);
+        }
+
+        [Fact]
+        public void TheGamersNetworkWidgetsShowTheSupportedFeaturesAndTheUsersNameAndPicture()
+        {
+            Frames(1);
+            var user = ScriptableObject.CreateInstance<PendingUser>();
+            Make<UserContext>("UserContext", null, ("_implementation", user));
+            var implementation = ScriptableObject.CreateInstance<RecordingNetwork>();
+            implementation.Features = GamersNetworkImplementationFeatures.NativeShowAchievements | GamersNetworkImplementationFeatures.Logout;
+            var network = MakeNetwork(implementation);
+            var userBinding = Make<GamersNetwork_UserBinding>("User");
+            const GamersNetworkImplementationFeatures leaderboardsOrLogout = GamersNetworkImplementationFeatures.NativeShowLeaderboards | GamersNetworkImplementationFeatures.Logout;
+            var shown = new[]
+            {
+                Widget<GamersNetwork_AchievementsEnabledVisibility>(),
+                Widget<GamersNetwork_LeaderboardsEnabledVisibility>(),
+                Widget<GamersNetwork_LeaderboardsEnabledVisibility>(("checkIfNativeLeaderboardsUI", false)),
+                Widget<GamersNetwork_SupportedFeatureVisibility>(("visibleOn", leaderboardsOrLogout)),
+                Widget<GamersNetwork_SupportedFeatureVisibility>(("visibleOn", leaderboardsOrLogout), ("allFlagsMustMatch", true)),
+                Widget<GamersNetwork_UserBinding_SupportedFeatureVisibility>(("visibleOn", User.UserFeatures.DisplayName)),
+                Widget<GamersNetwork_UserBinding_SupportedFeatureVisibility>(("visibleOn", User.UserFeatures.UserPic)),
+            };
+            var name = MakeWith<GamersNetwork_UserNameText>("Name", typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>();
+            var placeholder = Sprite.Create(new Texture2D(1, 1, TextureFormat.RGBA32, false), new Rect(0, 0, 1, 1), Vector2.zero);
+            var avatar = Make<GamersNetwork_UserToUserImageSpriteBinding>("Avatar", null, ("placeholder", placeholder));
+            Frames(2);
+            // Before the log-in every widget is hidden, with no name and the placeholder picture.
+            Assert.All(shown, child => Assert.False(child.activeSelf));
+            Assert.Equal("", name.text);
+            Assert.Same(placeholder, avatar.Data);
+
+            network.Initialize();
+            var picture = new Texture2D(4, 4, TextureFormat.RGBA32, false);
+            user.Pending.User = new User("7", "Player", picture, User.UserFeatures.DisplayName);
+            user.Pending.Result = CallResult.Success;
+            Frames(3);
+            Assert.Equal(SystemState.Initialised, network.State);
+            Assert.Equal(new[] { true, false, true, true, false, true, false }, shown.Select(child => child.activeSelf));
+            Assert.Same(user.Pending.User, userBinding.Data);
+            Assert.Equal("Player", name.text);
+            var sprite = avatar.Data;
+            Assert.Same(picture, sprite.texture);
+            Assert.Equal(new Rect(0, 0, 4, 4), sprite.rect);
+
+            // A new picture gets a new sprite and the old one is destroyed.
+            userBinding.Data.UserPic = new Texture2D(8, 8, TextureFormat.RGBA32, false);
+            Frames(2);
+            Assert.Equal(8, avatar.Data.texture.width);
+            Assert.True(sprite == null);
+        }
+
+        /// <summary>
+        /// A visibility widget on a new object; returns the child it shows or hides.
+        /// </summary>
+        private static GameObject Widget<T>(params (string field, object value)[] fields) where T : Component
+        {
+            var go = new GameObject(typeof(T).Name);
+            go.SetActive(false);
+            var child = SceneBuilder.Child(go, "child");
+            SceneBuilder.Add<T>(go, fields);
+            go.SetActive(true);
+            return child;
         }
 
         [Fact]

@@ -6,6 +6,8 @@ using System.Linq;
 using Example;
 using UnityEngine;
 using Xunit;
+using ZALVETIA.Essentials.CheatGui;
+using ZALVETIA.FileSystem;
 using ZALVETIA.GameSDK.Profiles;
 using ZALVETIA.Serializer;
 
@@ -21,7 +23,7 @@ namespace Game.Tests
     [SerializeWithScene]
     public class Crate : CrateBase, ISerializableReference, ICSSceneDeserializationListener
     {
-        [SerializeDataWithScene(1)] public float weight = 1f;
+        [SerializeDataWithScene(1), CheatGuiDisplayable(true, true)] public float weight = 1f;
         [SerializeReferenceWithScene(3)] public Crate other;
         [SerializeDataWithScene(2)] public int RefID { get; set; }
         public float weightAtAwake;
@@ -59,20 +61,23 @@ namespace Game.Tests
             return new SceneDataPrefabComponentField { internalFieldID = id, fieldData = s.ByteArray };
         }
 
-        /// <summary>Writes the level into Resources (by its path) and the scene data bundle (by its last name).</summary>
+        /// <summary>Writes the level into Resources (by its path), the scene data bundle (by its last name) and a streaming assets file.</summary>
         public static void Save(string name, SceneData data, params KeyValuePair<string, string>[] meta)
         {
             Assert.Equal(ProtoBufModelsSerializer.DeSerializationStatus.Success, ProtoBufModelsSerializer.Serialize(new CSSerializerSerializer(), data, meta.ToList(), true, out var bytes));
             Resources.Add("Project/SerializedScenes/" + name, new TextAsset(bytes));
             AssetBundle.Add(Path.Combine(Application.streamingAssetsPath, "serializedscenesdata"), name.Split('/').Last(), new TextAsset(bytes));
+            var file = Path.Combine(Application.streamingAssetsPath, "Project", "SerializedScenes", name + ".bytes");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllBytes(file, bytes);
         }
 
-        public static CSSceneLoader Loader(bool dataFromAssetBundle)
+        public static CSSceneLoader Loader(bool dataFromAssetBundle) => Loader(dataFromAssetBundle ? typeof(CSSceneDeserializerDataProvider_AssetBundle) : typeof(CSSceneDeserializerDataProvider_Resources));
+
+        public static CSSceneLoader Loader(Type dataProvider)
         {
             var loader = ScriptableObject.CreateInstance<CSSceneLoader>();
-            SceneBuilder.SetField(loader, "runtimeSceneDataProvider", dataFromAssetBundle
-                ? ScriptableObject.CreateInstance<CSSceneDeserializerDataProvider_AssetBundle>()
-                : (ACSSceneDeserializerDataProvider)ScriptableObject.CreateInstance<CSSceneDeserializerDataProvider_Resources>());
+            SceneBuilder.SetField(loader, "runtimeSceneDataProvider", typeof(ScriptableObject).GetMethod("CreateInstance").MakeGenericMethod(dataProvider).Invoke(null, null));
             SceneBuilder.SetField(loader, "runtimePrefabsProvider", ScriptableObject.CreateInstance<CSSceneDeserializerPrefabsProvider_AssetBundle>());
             return loader;
         }
@@ -81,9 +86,10 @@ namespace Game.Tests
     public class SceneDataTests : EngineTest
     {
         [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void LoadSceneRebuildsTheLevelSetsSavedValuesResolvesReferencesAndTellsListeners(bool dataFromAssetBundle)
+        [InlineData(typeof(CSSceneDeserializerDataProvider_Resources))]
+        [InlineData(typeof(CSSceneDeserializerDataProvider_AssetBundle))]
+        [InlineData(typeof(CSSceneDeserializerDataProvider_StreamingAssets))]
+        public void LoadSceneRebuildsTheLevelSetsSavedValuesResolvesReferencesAndTellsListeners(Type dataProvider)
         {
             TestLevel.Prefab("Crate", typeof(Crate));
             var data = new SceneData();
@@ -92,7 +98,10 @@ namespace Game.Tests
             b.sceneDataPrefabs.Add(TestLevel.Place("Crate", "Inner", Vector3.zero));
             data.sceneDataPrefabs.Add(b);
             TestLevel.Save("Levels/level1", data);
-            var deserializer = Make<SceneDeserializer>("Level", null, ("_sceneLoader", TestLevel.Loader(dataFromAssetBundle)));
+            Make<ZALVETIA.FileSystem.FileSystem>("FileSystem", null, ("implementation", ScriptableObject.CreateInstance<MonoFileSystemHandler>()));
+            Make<CheatGui>("Cheats");
+            Make<CheatGUIUpdaterOnLevelDeserialized>("CheatsUpdater");
+            var deserializer = Make<SceneDeserializer>("Level", null, ("_sceneLoader", TestLevel.Loader(dataProvider)));
             var done = 0;
             SceneDeserializer.CallOnSceneDeserialized(() => done++);
             Frames(1);
@@ -115,6 +124,9 @@ namespace Game.Tests
             Assert.Equal((1f, "prefab"), (crateB.weight, crateB.Label));
             var inner = crateB.transform.Find("Inner").GetComponent<Crate>();
             Assert.All(new[] { a, crateB, inner }, c => Assert.Equal((1, 1), (c.objectCalls, c.sceneCalls)));
+            // The debug window was refreshed for the loaded level.
+            Frames(1);
+            Assert.Contains("Label \"Crate (CrateA)\"", GUI.Drawn.Select(c => c.ToString()));
         }
 
         [Fact]
