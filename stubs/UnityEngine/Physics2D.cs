@@ -1,12 +1,13 @@
 // Stand-in for UnityEngine.Physics2D: the gravity, the ignored collider pairs (kept, no contacts are
 // made) and the automatic step after each FixedUpdate pass (EngineHost.FixedStep), which moves the
-// simulated bodies of active objects (see Rigidbody2D.Step).
+// simulated bodies of active objects (see Rigidbody2D.Step); skipped while simulationMode is Script
+// (see Physics2D.Simulation.cs).
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public static class Physics2D
+    public static partial class Physics2D
     {
         private static bool hooked;
         private static readonly HashSet<(Collider2D, Collider2D)> ignoredPairs = new HashSet<(Collider2D, Collider2D)>();
@@ -26,7 +27,11 @@ namespace UnityEngine
             if (hooked)
                 return;
             hooked = true;
-            EngineHost.FixedStep += () => Step(Time.fixedDeltaTime);
+            EngineHost.FixedStep += () =>
+            {
+                if (simulationMode == SimulationMode2D.FixedUpdate)
+                    Step(Time.fixedDeltaTime);
+            };
         }
 
         private static void Step(float step)

@@ -128,7 +128,7 @@ namespace UnityEngine
         }
 
         /// <summary>The velocity of a world point moving with the body: v + ω × (point − centre of mass).</summary>
-        private Vector2 GetPointVelocity(Vector2 point)
+        public Vector2 GetPointVelocity(Vector2 point)
         {
             var r = point - worldCenterOfMass;
             var w = angularVelocityValue * Mathf.Deg2Rad;

@@ -6,5 +6,12 @@ namespace ZALVETIA.Essentials {
         public static void DestroyImmediate(this UnityEngine.Object obj) {
             UnityEngine.Object.DestroyImmediate(obj);
         }
+
+        /// <summary>
+        /// Not null, where a destroyed engine object counts as null.
+        /// </summary>
+        public static bool IsNotNull(this object obj) {
+            return obj is UnityEngine.Object unityObject ? unityObject != null : obj != null;
+        }
     }
 }

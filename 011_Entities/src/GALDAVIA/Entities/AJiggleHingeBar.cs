@@ -1,7 +1,6 @@
 using ZALVETIA.Snapshots;
 using GALDAVIA.Entities.Humanoid;
 using UnityEngine;
-using GALDAVIA.Map;
 using ZALVETIA.Essentials;
 using ZALVETIA.Essentials.Math;
 using ZALVETIA.GameSDK.ConsistentPhysics;

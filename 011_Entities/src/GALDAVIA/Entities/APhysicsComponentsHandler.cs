@@ -11,7 +11,7 @@ namespace GALDAVIA.Entities
     /// skipped.
     /// </summary>
     public abstract class APhysicsComponentsHandler<TSingleton, TRegistrant1> :
-        SingletonInitializationBehaviour<TSingleton>, IConsistentPhysicsService
+        SingletonInitializationBehaviour<TSingleton>, IConsistentPhysicsService, ISnapshotComponent, IComplexComponentSnapshot
         where TSingleton : InitializationBehaviour
     {
         /// <summary>

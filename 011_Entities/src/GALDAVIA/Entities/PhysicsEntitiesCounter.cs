@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using ZALVETIA.Essentials;
-using ZALVETIA.GamersNetwork;
 using System.Linq;
 
 namespace GALDAVIA.Entities

@@ -1,5 +1,4 @@
 using ZALVETIA.Essentials;
-using ZALVETIA.GamersNetwork;
 using GALDAVIA.Entities.Humanoid;
 
 namespace GALDAVIA.Entities

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ZALVETIA.Essentials;
-using ZALVETIA.GamersNetwork;
 using ZALVETIA.GameSDK.ConsistentPhysics;
 using ZALVETIA.Serializer;
 using ZALVETIA.Snapshots;
-using GG;
 using UnityEngine;
 
 namespace GALDAVIA.Entities

@@ -2,14 +2,10 @@ using System;
 using System.Collections.Generic;
 using ZALVETIA.Essentials;
 using ZALVETIA.Essentials.Math;
-using ZALVETIA.Essentials.Physics;
-using ZALVETIA.GamersNetwork;
-using ZALVETIA.GamersNetwork.NetworkedBehaviour;
 using ZALVETIA.GameSDK.ConsistentPhysics;
 using ZALVETIA.Serializer;
 using ZALVETIA.Snapshots;
 using GALDAVIA.Directions;
-using GALDAVIA.Quests;
 using UnityEngine;
 using UnityEngine.Serialization;
 
@@ -21,7 +17,7 @@ namespace GALDAVIA.Entities
     /// </summary>
     [SerializeWithScene]
     [ExecuteAlways]
-    public class PhysicsEntity_Base : InitializationBehaviour, IPhysicsEntity, IFlippable, ISnapshotComponent
+    public class PhysicsEntity_Base : InitializationBehaviour, IPhysicsEntity, IFlippable, ISnapshotComponent, IComplexComponentSnapshot
     {
         [SerializeField, FormerlySerializedAs("_grounedCheckLayerMask")]
         private LayerMask _groundedCheckLayerMask;

@@ -1,8 +1,6 @@
 using ZALVETIA.Essentials;
-using ZALVETIA.GamersNetwork;
 using ZALVETIA.GameSDK.ConsistentPhysics;
 using ZALVETIA.Snapshots;
-using GALDAVIA.Quests;
 using UnityEngine;
 
 namespace GALDAVIA.Entities

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ZALVETIA.Essentials;
 using ZALVETIA.GameSDK.ConsistentPhysics;
-using GG;
 
 namespace GALDAVIA.Entities
 {

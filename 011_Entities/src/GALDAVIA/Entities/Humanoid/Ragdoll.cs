@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ZALVETIA.Essentials.Math;
 using ZALVETIA.GameSDK.ConsistentPhysics;
-using ZALVETIA.GameSDK.Statistics.Events;
 using ZALVETIA.Snapshots;
 using GALDAVIA.Directions;
 using UnityEngine;

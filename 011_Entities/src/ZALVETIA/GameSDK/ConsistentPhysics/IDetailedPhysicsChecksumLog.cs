@@ -1,0 +1,9 @@
+namespace ZALVETIA.GameSDK.ConsistentPhysics
+{
+    /// <summary>
+    /// Marks a component whose physics state is logged in detail when checksums are compared.
+    /// </summary>
+    public interface IDetailedPhysicsChecksumLog
+    {
+    }
+}
