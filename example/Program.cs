@@ -11,6 +11,9 @@ using ZALVETIA.GameSDK.PlayerInput.Rewired;
 using CheatGui = ZALVETIA.Essentials.CheatGui.CheatGui;
 using ZALVETIA.Serializer;
 using ZALVETIA.Snapshots;
+using ZALVETIA.GameSDK.ConsistentPhysics;
+using GALDAVIA.Entities;
+using GALDAVIA.Entities.Humanoid;
 
 namespace Example
 {
@@ -44,6 +47,7 @@ namespace Example
             var states = UnityEngine.Object.FindObjectOfType<StateManager>();
             if (states != null)
                 Debug.Log($"[Start] States: Menu:{states.GetState("Menu")} Popup:{states.GetState("Popup")}");
+            Debug.Log($"[Start] Physics loop: started {PhysicsStepper.SimulationStarted}, step {PhysicsStepper.Step}, time {PhysicsStepper.Time:0.00}");
             return ran;
         }
 
@@ -94,6 +98,16 @@ namespace Example
             SceneBuilder.Add<SceneDeserializer>(level, ("_sceneLoader", sceneLoader));
             SceneBuilder.Add<CSSceneMetaDataCache>(level, ("cSSceneLoader", sceneLoader));
             SceneBuilder.Add<DeserializedRigidbodiesSnapshotComponentChecker>(level);
+
+            // In-game systems: the consistent physics loop, stepped from the engine's fixed update, and
+            // its singleton services (entity registry, timers, jiggle bars, the humanoid movers).
+            var inGame = scene.Root("InGame");
+            SceneBuilder.Add<PhysicsStepperUpdater>(inGame);
+            SceneBuilder.Add<PhysicsEntitiesRegistry>(inGame);
+            SceneBuilder.Add<TimerHandler>(inGame);
+            SceneBuilder.Add<JiggleHingeBarHandler>(inGame);
+            SceneBuilder.Add<PhysicsObjectMover_LinearHumanoid>(inGame);
+            SceneBuilder.Add<PhysicsObjectMover_Portal>(inGame);
 
             return scene;
         }

@@ -44,6 +44,7 @@ namespace GALDAVIA.Entities
 
             // Any change to an entity marks the registry changed, which the counters listen for.
             registrant.Changed += Registrant_Changed;
+            SetChanged();
         }
 
         public override void Unregister(PhysicsEntity_Base registrant)
@@ -53,6 +54,7 @@ namespace GALDAVIA.Entities
             entitiesLookup.Remove(registrant.GetInstanceID());
 
             registrant.Changed -= Registrant_Changed;
+            SetChanged();
         }
 
         private void Registrant_Changed(IDependencyObject a)
