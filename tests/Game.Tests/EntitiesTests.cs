@@ -157,6 +157,7 @@ namespace Game.Tests
                 ("restingRigidbodies", new List<Rigidbody2D> { footRb, bottomPelvisRb, topPelvisRb, headRb }),
                 ("angles", new List<RigidbodiesAngle> { new RigidbodiesAngle { rigidbody1 = topPelvisRb, rigidbody2 = bottomPelvisRb, angle = 90f } }),
                 ("expandForceCurve", curve), ("expandSpeedCurve", curve), ("severedPhysicsMaterial", new PhysicsMaterial2D { name = "Severed" }));
+            SceneBuilder.SetField(capsule, "ragdoll", ragdoll);
             SceneBuilder.Add<BodyPartsMapping_Ragdoll>(ragdollGo, ("ragdoll", ragdoll), ("_bodyParts", bodyParts));
             var gibbed = SceneBuilder.Add<Gibbed>(Part("Gibbed", root.transform, 0f, 0f), ("physicsEntity_Humanoid", humanoid), ("ragdoll", ragdoll));
 
@@ -194,6 +195,8 @@ namespace Game.Tests
             Assert.True(PhysicsStepper.Step > 0);
             // Initialized at the start: the capsule is placed back under its entity.
             Assert.Equal(new Vector2(3f, 0.25f), zombie.Capsule.BottomRigidbody.position);
+            // The ragdoll's foot keeps its own inertia (the pelvis bodies get the configured 0.13).
+            Assert.Equal((0.1f, 0.13f), (zombie.Ragdoll.BottomRigidbody.inertia, zombie.Ragdoll.BottomPelvisRigidbody.inertia));
             Assert.Same(zombie, registry.FindByInstanceId(zombie.GetInstanceID()));
             Assert.Equal(new PhysicsEntity_AI[] { zombie, human }, registry.GetPhysicsEntities<PhysicsEntity_AI>());
             Assert.Equal(new IPhysicsEntity[] { zombie, human, plain }, registry.GetPhysicsEntities<IPhysicsEntity>());

@@ -465,7 +465,7 @@ namespace GALDAVIA.Entities.Humanoid {
 			initialTopInertia = TopRigidbody.inertia;
 			initialTopPelvisInertia = TopPelvisRigidbody.inertia;
 			initialBottomPelvisInertia = bottomPelvisInertia;
-			initialBottomInertia = topPelvisInertia;
+			initialBottomInertia = BottomRigidbody.inertia;
 
 			// The bottom and top capsules are registered in the inherited collider list.
 			colliders.Add(BottomCapsuleCollider);
