@@ -207,6 +207,13 @@ namespace Game.Tests
             Frames(2);
             Assert.False(zombie.Grounded);
 
+            // A restored snapshot recomputes the ground from the restored state.
+            ZALVETIA.Snapshots.ComponentSnapshotSystem.ClearSnapshots();
+            ZALVETIA.Snapshots.ComponentSnapshotSystem.CreateSnapshot(1);
+            zombie.GroundHit = new RaycastHit2D { collider = ground };
+            ZALVETIA.Snapshots.ComponentSnapshotSystem.RestoreSnapshot(1, true);
+            Assert.False(zombie.Grounded);
+
             human.Active = false;
             Assert.Equal(1, changes);
             plain.gameObject.SetActive(false);
