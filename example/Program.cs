@@ -14,6 +14,9 @@ using ZALVETIA.Snapshots;
 using ZALVETIA.FileSystem;
 using ZALVETIA.GamersNetwork;
 using ZALVETIA.UserHandling;
+using ZALVETIA.GameSDK.ConsistentPhysics;
+using GALDAVIA.Entities;
+using GALDAVIA.Entities.Humanoid;
 
 namespace Example
 {
@@ -47,6 +50,7 @@ namespace Example
             var states = UnityEngine.Object.FindObjectOfType<StateManager>();
             if (states != null)
                 Debug.Log($"[Start] States: Menu:{states.GetState("Menu")} Popup:{states.GetState("Popup")}");
+            Debug.Log($"[Start] Physics loop: started {PhysicsStepper.SimulationStarted}, step {PhysicsStepper.Step}, time {PhysicsStepper.Time:0.00}");
             return ran;
         }
 
@@ -107,6 +111,16 @@ namespace Example
                 ("_implementation", ScriptableObject.CreateInstance<GamersNetworkImplementation_Debug>()),
                 ("_achievements", new[] { NewAchievement("FirstEnemyKilled"), NewAchievement("ChapterOneAccomplished") }),
                 ("_leaderboards", new[] { NewLeaderboard("LowestResourceOverall", Leaderboard.LeaderboardType.Lowest_Is_Better, 1) }));
+
+            // In-game systems: the consistent physics loop, stepped from the engine's fixed update, and
+            // its singleton services (entity registry, timers, jiggle bars, the humanoid movers).
+            var inGame = scene.Root("InGame");
+            SceneBuilder.Add<PhysicsStepperUpdater>(inGame);
+            SceneBuilder.Add<PhysicsEntitiesRegistry>(inGame);
+            SceneBuilder.Add<TimerHandler>(inGame);
+            SceneBuilder.Add<JiggleHingeBarHandler>(inGame);
+            SceneBuilder.Add<PhysicsObjectMover_LinearHumanoid>(inGame);
+            SceneBuilder.Add<PhysicsObjectMover_Portal>(inGame);
 
             return scene;
         }

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ZALVETIA.Essentials;
-using ZALVETIA.GamersNetwork;
 using ZALVETIA.GameSDK.ConsistentPhysics;
 using ZALVETIA.Serializer;
 using ZALVETIA.Snapshots;
-using GG;
 using UnityEngine;
 
 namespace GALDAVIA.Entities
@@ -46,6 +44,7 @@ namespace GALDAVIA.Entities
 
             // Any change to an entity marks the registry changed, which the counters listen for.
             registrant.Changed += Registrant_Changed;
+            SetChanged();
         }
 
         public override void Unregister(PhysicsEntity_Base registrant)
@@ -55,6 +54,7 @@ namespace GALDAVIA.Entities
             entitiesLookup.Remove(registrant.GetInstanceID());
 
             registrant.Changed -= Registrant_Changed;
+            SetChanged();
         }
 
         private void Registrant_Changed(IDependencyObject a)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ZALVETIA.Essentials.Math;
 using ZALVETIA.GameSDK.ConsistentPhysics;
-using ZALVETIA.GameSDK.Statistics.Events;
 using ZALVETIA.Snapshots;
 using GALDAVIA.Directions;
 using UnityEngine;
@@ -466,7 +465,7 @@ namespace GALDAVIA.Entities.Humanoid {
 			initialTopInertia = TopRigidbody.inertia;
 			initialTopPelvisInertia = TopPelvisRigidbody.inertia;
 			initialBottomPelvisInertia = bottomPelvisInertia;
-			initialBottomInertia = topPelvisInertia;
+			initialBottomInertia = BottomRigidbody.inertia;
 
 			// The bottom and top capsules are registered in the inherited collider list.
 			colliders.Add(BottomCapsuleCollider);
