@@ -219,8 +219,9 @@ public class DecisionHandler : SingletonInitializationBehaviour<DecisionHandler>
 
     public void ClearAll()
     {
-        // Only the lookup dictionary is cleared; allWaypointDecisionSlots keeps its entries.
+        // Both the lookup dictionary and allWaypointDecisionSlots are cleared, so no old slot is saved or rebuilt twice.
         characterWPDecisions.Clear();
+        allWaypointDecisionSlots.Clear();
     }
 
     public void AddOutstandingDecision(Character character, IWaypointUseableEntity entity, Waypoint waypoint)
@@ -314,7 +315,7 @@ public class DecisionHandler : SingletonInitializationBehaviour<DecisionHandler>
         return array;
     }
 
-    public void SetWaypointDecision(WaypointDecisionSlot slot, AWaypointAction waypointAction, bool isAutoDecision)
+    public void SetWaypointDecision(WaypointDecisionSlot slot, AWaypointAction waypointAction, bool isAutoDecision = false)
     {
         slot.AutoDecisionFlag = isAutoDecision;
         slot.SelectedAction = waypointAction;

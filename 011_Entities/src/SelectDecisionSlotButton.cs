@@ -1,3 +1,4 @@
+using ZALVETIA.Essentials;
 using GALDAVIA.TacticalMode;
 
 /// <summary>

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using ZALVETIA.Essentials;
 using ZALVETIA.Essentials.States;
 using UnityEngine;
-using CS.GameRendering;
 using ZALVETIA.GameSDK;
-using ZALVETIA.GameSDK.Cursor;
-using ZALVETIA.GameSDK.Rendering;
 
 public class SelectedWaypointCursorSnapper : ACursorSnapper {
 

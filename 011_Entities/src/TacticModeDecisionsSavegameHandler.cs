@@ -1,5 +1,4 @@
 using UnityEngine;
-using ZALVETIA.GameSDK.SaveLoad;
 using ZALVETIA.GameSDK.SceneConstruction;
 using ZALVETIA.Essentials;
 using ZALVETIA.Essentials.CheatGui;

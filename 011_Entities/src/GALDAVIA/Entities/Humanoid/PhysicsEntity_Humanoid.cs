@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ZALVETIA.GameSDK.ConsistentPhysics;
+using GALDAVIA.TacticalMode;
 using UnityEngine;
 
 namespace GALDAVIA.Entities.Humanoid
@@ -10,7 +11,7 @@ namespace GALDAVIA.Entities.Humanoid
     /// ConsistentStateTransitions, and three bodies (capsule, ragdoll, gibbed) of which the one of the
     /// current setup is active and stepped after the registry each consistent step.
     /// </summary>
-    public class PhysicsEntity_Humanoid : PhysicsEntity_Controlled, IConsistentPhysicsService
+    public class PhysicsEntity_Humanoid : PhysicsEntity_Controlled, IConsistentPhysicsService, IWaypointUseableEntity
     {
         [SerializeField] private Capsule _capsule;
         [SerializeField] private Ragdoll _ragdoll;
