@@ -17,6 +17,8 @@ using ZALVETIA.UserHandling;
 using ZALVETIA.GameSDK.ConsistentPhysics;
 using GALDAVIA.Entities;
 using GALDAVIA.Entities.Humanoid;
+using GALDAVIA.TacticalMode;
+using System.Collections.Generic;
 
 namespace Example
 {
@@ -49,7 +51,7 @@ namespace Example
                 Debug.Log($"[Start] Language {localizer.CurrentLanguage} (selected {LanguageSelector.SelectedLanguage}): LC_MENU_TITLE = {Localizer.Text("LC_MENU_TITLE")}");
             var states = UnityEngine.Object.FindObjectOfType<StateManager>();
             if (states != null)
-                Debug.Log($"[Start] States: Menu:{states.GetState("Menu")} Popup:{states.GetState("Popup")}");
+                Debug.Log($"[Start] States: Menu:{states.GetState("Menu")} Popup:{states.GetState("Popup")} Ingame:{states.GetState("Ingame")}");
             Debug.Log($"[Start] Physics loop: started {PhysicsStepper.SimulationStarted}, step {PhysicsStepper.Step}, time {PhysicsStepper.Time:0.00}");
             return ran;
         }
@@ -71,7 +73,8 @@ namespace Example
             SceneBuilder.Add<FontAssetRegistry>(essentials, ("fontAssets", new System.Collections.Generic.List<TMP_FontAsset> { new TMP_FontAsset { name = "LiberationSans SDF" } }));
             SceneBuilder.Add<StateManager>(SceneBuilder.Child(essentials, "States"), ("layerDefinitions", LayerDefinitions(
                 ("Menu", "Main", new[] { "Main", "Options", "Levels" }),
-                ("Popup", "", new[] { "Open" }))));
+                ("Popup", "", new[] { "Open" }),
+                ("Ingame", "", new[] { "BuildMode", "TacticMode" }))));
 
             var debug = SceneBuilder.Child(essentials, "Debug");
             SceneBuilder.Add<CheatGui>(debug);
@@ -121,6 +124,15 @@ namespace Example
             SceneBuilder.Add<JiggleHingeBarHandler>(inGame);
             SceneBuilder.Add<PhysicsObjectMover_LinearHumanoid>(inGame);
             SceneBuilder.Add<PhysicsObjectMover_Portal>(inGame);
+
+            // Tactic mode: the level's characters, its ammunition, the decisions per character and waypoint
+            // (stepped at order 28), with the binding of the decisions still to take and their reasons;
+            // returning to the main menu wipes the saved decisions.
+            SceneBuilder.Add<CharacterRegistry>(inGame);
+            SceneBuilder.Add<LevelAmmunitionHandler>(inGame);
+            SceneBuilder.Add<RootBinding<Dictionary<WaypointDecisionSlot, DecisionHandler.DecisionValidity>>>(SceneBuilder.Child(inGame, "DecisionInvalidities"),
+                ("rootData", new Dictionary<WaypointDecisionSlot, DecisionHandler.DecisionValidity>()));
+            SceneBuilder.Add<DecisionHandler>(inGame, ("clearSavedDecisionsOnLayerStates", new List<LayerState> { new LayerState("Menu", "Main") }));
 
             return scene;
         }

@@ -26,7 +26,8 @@ public class TacticModeDecisionsSavegameHandler : ASceneConstructionHandler
     protected override byte[] _Store()
     {
         UnitySerializer usIntance = new UnitySerializer();
-        UnitySerializer.Serialize(usIntance, SingletonInitializationBehaviour<DecisionHandler>.instance);
+        // Passed as ICustomUnitySerialization: as a component it would convert to bool and only that one byte be written.
+        UnitySerializer.Serialize(usIntance, (ICustomUnitySerialization)SingletonInitializationBehaviour<DecisionHandler>.instance);
         return usIntance.ByteArray;
     }
 

@@ -30,7 +30,7 @@ namespace GALDAVIA.TacticalMode
 
         private void OnDisable()
         {
-            if (SingletonInitializationBehaviour<CharacterRegistry>.DoesSingletonInstanceExist())
+            if (SingletonInitializationBehaviour<CharacterRegistry>.DoesSingletonInstanceExist(false))
             {
                 SingletonInitializationBehaviour<CharacterRegistry>.instance.Unregister(this);
             }
