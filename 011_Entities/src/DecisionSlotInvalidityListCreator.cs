@@ -46,5 +46,8 @@ public class DecisionSlotInvalidityListCreator : InitializationBehaviour, IListC
 				instance.GetComponent<RootBinding<GALDAVIA.TacticalMode.WaypointDecisionSlot>>().SetImmediate(kvp.Key);
 			}
 		}
+		// The count is kept and told, so count visibilities follow the list.
+		this.InstanceCount = this.invaliditiesBinding.Data.Count;
+		this.SetChanged();
 	}
 }

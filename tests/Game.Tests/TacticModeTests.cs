@@ -193,6 +193,7 @@ namespace Game.Tests
                 }));
             var invalidList = SceneBuilder.Add<DecisionSlotInvalidityListCreator>(SceneBuilder.Child(ui, "InvalidDecisions"), ("prefab", invalidEntry),
                 ("invaliditiesBindingName", "DecisionInvalidities"));
+            var anyInvalid = SceneBuilder.Add<ListCountGreaterThresholdVisibility>(SceneBuilder.Child(ui, "AnyInvalid"), ("SourceName", "InvalidDecisions"));
             var go = SceneBuilder.Add<AllCriticalDecisionsHandeledLayerButton>(SceneBuilder.Child(ui, "Go"), ("layer", "Ingame"), ("state", "Simulation"),
                 ("tacticState", new LayerState("Ingame", "TacticMode")));
             go.gameObject.AddComponent<Button>();
@@ -211,6 +212,7 @@ namespace Game.Tests
             Assert.False(firstSlotSaved.IsVisible);
             var invalidRow = invalidList.transform.GetChild(0);
             Assert.Equal((DecisionValidity.NotSet, slots[0]), (invalidRow.GetComponent<DecisionSlotInvalidityRootBinding>().Data, invalidRow.GetComponent<DecisionSlotRootBinding>().Data));
+            Assert.True(anyInvalid.IsVisible);
             Click(go.gameObject);
             Assert.Equal("TacticMode", states.GetState("Ingame"));
 
@@ -220,7 +222,7 @@ namespace Game.Tests
             Frames(3);
             Assert.Equal((left, false), (slots[0].SelectedAction, selected.IsBound));
             Assert.True(timeline.GetComponentInChildren<SlotDecisionSavedVisibility>().IsVisible);
-            Assert.Equal(0, invalidList.transform.childCount);
+            Assert.Equal((0, false), (invalidList.transform.childCount, anyInvalid.IsVisible));
             Click(go.gameObject);
             Assert.Equal("Simulation", states.GetState("Ingame"));
 
