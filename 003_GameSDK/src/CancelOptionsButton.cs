@@ -1,4 +1,5 @@
 using System.Collections;
+using ZALVETIA.Essentials;
 
 public class CancelOptionsButton : CSButton
 {

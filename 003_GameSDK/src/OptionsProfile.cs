@@ -2,7 +2,6 @@ using ZALVETIA.Essentials;
 using ZALVETIA.Essentials.CheatGui;
 using ZALVETIA.GameSDK.DataProfile;
 using ZALVETIA.GameSDK.Profiles;
-using ZALVETIA.GameSDK.Tracking;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.SceneManagement.SceneManager: one loaded scene holds every object; scenes
 // hold no content of their own here: loading and unloading keep the list of loaded scene names
-// (LoadedSceneNames) and complete at once.
+// (LoadedSceneNames) and complete at once (a loaded scene is reported to sceneLoaded).
 using System.Collections.Generic;
 
 namespace UnityEngine.SceneManagement
@@ -49,6 +49,7 @@ namespace UnityEngine.SceneManagement
                 LoadedSceneNames.Clear();
             LoadedSceneNames.Add(sceneName);
             Debug.Log("LoadScene " + sceneName + " " + mode);
+            RaiseLoaded(sceneName, mode);
         }
 
         private static AsyncOperation Completed()

@@ -1,7 +1,9 @@
 // Stand-in for UnityEngine.UI selection and navigation: Select makes the control the event
 // system's selection; explicit navigation links answer FindSelectableOn… (automatic navigation by
-// layout is not simulated); Slider and Dropdown hold their value.
+// layout is not simulated); Slider and Dropdown hold their value (a slider reports a change to onValueChanged).
+using System;
 using System.Collections.Generic;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -50,10 +52,24 @@ namespace UnityEngine.UI
 
         public float maxValue { get; set; } = 1f;
 
+        [Serializable]
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
+        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+
         public float value
         {
             get => sliderValue;
-            set => sliderValue = Mathf.Clamp(value, minValue, maxValue);
+            set
+            {
+                var clamped = Mathf.Clamp(value, minValue, maxValue);
+                if (clamped == sliderValue)
+                    return;
+                sliderValue = clamped;
+                onValueChanged.Invoke(clamped);
+            }
         }
     }
 

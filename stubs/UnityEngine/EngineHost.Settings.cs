@@ -1,5 +1,5 @@
 // Stand-in for a fresh start of the player: EngineHost.Reset sets the screen, input, language,
-// frame-rate and GUI stand-ins back to their start values.
+// frame-rate, display, quality and GUI stand-ins back to their start values.
 namespace UnityEngine
 {
     public static partial class EngineHost
@@ -11,6 +11,10 @@ namespace UnityEngine
             Screen.height = 1080;
             Screen.dpi = 0f;
             Screen.sleepTimeout = SleepTimeout.SystemSetting;
+            Screen.resolutions = Screen.DefaultResolutions();
+            Screen.currentResolution = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+            Screen.fullScreenMode = FullScreenMode.FullScreenWindow;
+            QualitySettings.Reset();
             Input.touchCount = 0;
             Application.platform = RuntimePlatform.LinuxPlayer;
             Application.systemLanguage = SystemLanguage.English;

@@ -6,14 +6,14 @@ using ZALVETIA.GameSDK.Profiles;
 namespace ZALVETIA.GameSDK
 {
 	/// <summary>
-	/// Holds loading until the profile state has left NotLoaded and Loading.
+	/// Holds loading until the profile state has left Unloaded and Loading.
 	/// </summary>
 	public class ProfilesHandlerLoadingManagerSync : LoadingManagerSyncIniBehaviour
 	{
 		protected override IEnumerable Sync(CustomCoroutines.SyncMode mode)
 		{
 			// Yields one frame per check; it never ends if the profile never leaves those states.
-			while (ProfilesHandler.instance.ProfileState == ProfilesHandler.State.NotLoaded || ProfilesHandler.instance.ProfileState == ProfilesHandler.State.Loading)
+			while (ProfilesHandler.instance.ProfileState == ProfilesHandler.State.Unloaded || ProfilesHandler.instance.ProfileState == ProfilesHandler.State.Loading)
 			{
 				yield return null;
 			}
