@@ -14,6 +14,8 @@ using ZALVETIA.Snapshots;
 using ZALVETIA.FileSystem;
 using ZALVETIA.GamersNetwork;
 using ZALVETIA.UserHandling;
+using ZALVETIA.GameSDK;
+using ZALVETIA.GameSDK.Profiles;
 
 namespace Example
 {
@@ -28,16 +30,23 @@ namespace Example
         {
             var frames = args.Length > 0 ? int.Parse(args[0]) : 300;
             var dataPath = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "data");
-            Run(frames, dataPath);
+            // SteamManager's [RuntimeInitializeOnLoadMethod]: the Steam language hook, called as the
+            // engine calls it, before the scene loads; with no SteamManager running, LanguageSelector's
+            // own timeout falls back.
+            SteamManager.LanguageHook();
+            Run(frames, dataPath, realTime: true);
+            // The player closes after the last frame: the quit messages go out (the profile saves).
+            if (!EngineHost.IsQuitting)
+                EngineHost.Quit();
             return 0;
         }
 
-        public static int Run(int frames, string dataPath)
+        public static int Run(int frames, string dataPath, bool realTime = false)
         {
             Directory.CreateDirectory(dataPath);
             EngineHost.Start(dataPath);
             BuildStartScene().Load();
-            var ran = EngineHost.Run(frames);
+            var ran = realTime ? RunInRealTime(frames) : EngineHost.Run(frames);
             Debug.Log($"[Start] {ran} frames run");
             foreach (var behaviour in UnityEngine.Object.FindObjectsOfType<InitializationBehaviour>(true))
                 Debug.Log($"[Start] {behaviour.GetType().Name} on {behaviour.name}: {behaviour.State}" + (behaviour is ISingletonSystem system ? $", system {system.State}" : ""));
@@ -46,7 +55,28 @@ namespace Example
                 Debug.Log($"[Start] Language {localizer.CurrentLanguage} (selected {LanguageSelector.SelectedLanguage}): LC_MENU_TITLE = {Localizer.Text("LC_MENU_TITLE")}");
             var states = UnityEngine.Object.FindObjectOfType<StateManager>();
             if (states != null)
-                Debug.Log($"[Start] States: Menu:{states.GetState("Menu")} Popup:{states.GetState("Popup")}");
+                Debug.Log($"[Start] States: Menu:{states.GetState("Menu")} Popup:{states.GetState("Popup")} Loading:{states.GetState("Loading")}");
+            if (ProfilesHandler.DoesSingletonInstanceExist(false))
+                Debug.Log($"[Start] Profile {ProfilesHandler.instance.ProfileState}, {Path.Combine(dataPath, ProfileStorage.serializedProfileFilename)} exists: {File.Exists(Path.Combine(dataPath, ProfileStorage.serializedProfileFilename))}");
+            return ran;
+        }
+
+        /// <summary>
+        /// Frames at the pace of the game clock (FrameDeltaTime each), as a player shows them, so that
+        /// the game's waits in real time (e.g. LanguageSelector's 2 s for the language hook) end where
+        /// they would.
+        /// </summary>
+        private static int RunInRealTime(int frames)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            var ran = 0;
+            while (ran < frames && EngineHost.Run(1) == 1)
+            {
+                ran++;
+                var due = TimeSpan.FromSeconds(ran * EngineHost.FrameDeltaTime) - clock.Elapsed;
+                if (due > TimeSpan.Zero)
+                    System.Threading.Thread.Sleep(due);
+            }
             return ran;
         }
 
@@ -67,7 +97,9 @@ namespace Example
             SceneBuilder.Add<FontAssetRegistry>(essentials, ("fontAssets", new System.Collections.Generic.List<TMP_FontAsset> { new TMP_FontAsset { name = "LiberationSans SDF" } }));
             SceneBuilder.Add<StateManager>(SceneBuilder.Child(essentials, "States"), ("layerDefinitions", LayerDefinitions(
                 ("Menu", "Main", new[] { "Main", "Options", "Levels" }),
-                ("Popup", "", new[] { "Open" }))));
+                ("Popup", "", new[] { "Open" }),
+                ("SceneFader", "", new[] { "Fading" }),
+                ("Loading", "", new[] { "Loading", "Loaded" }))));
 
             var debug = SceneBuilder.Child(essentials, "Debug");
             SceneBuilder.Add<CheatGui>(debug);
@@ -108,7 +140,42 @@ namespace Example
                 ("_achievements", new[] { NewAchievement("FirstEnemyKilled"), NewAchievement("ChapterOneAccomplished") }),
                 ("_leaderboards", new[] { NewLeaderboard("LowestResourceOverall", Leaderboard.LeaderboardType.Lowest_Is_Better, 1) }));
 
+            // GameSDK: the savegame profile (Profile.dat through the file system) with the options
+            // section, the options facade, the display presets, the scene fader and the loading screen.
+            var gameSdk = scene.Root("GameSDK");
+            SceneBuilder.Add<Config_GameSDK>(gameSdk);
+            SceneBuilder.Add<ProfilesHandler>(gameSdk);
+            var options = SceneBuilder.Child(gameSdk, "Options");
+            SceneBuilder.Add<OptionsProfile>(options);
+            SceneBuilder.Add<OptionsManager>(options, ("optionsEntries", new System.Collections.Generic.List<OptionEntry>()));
+            SceneBuilder.Add<AAOptionsManager>(options, ("_aAPresets", Presets<AAOptionsManager.AAPreset>(("Off", 0), ("2xMSAA", 2), ("4xMSAA", 4), ("8xMSAA", 8))));
+            SceneBuilder.Add<FPSOptionsManager>(options, ("fpsPresets", Presets<FPSOptionsManager.FPSPreset>(("30FPS", 30), ("60FPS", 60), ("Display", 0), ("Unlimited", -1))));
+            SceneBuilder.Add<ShadowOptionsManager>(options, ("shadowPresets", new[] { ("Low", ShadowQuality.HardOnly, ShadowResolution.Low), ("Medium", ShadowQuality.All, ShadowResolution.Medium),
+                ("High", ShadowQuality.All, ShadowResolution.High) }.Select(p => SceneBuilder.New<ShadowOptionsManager.ShadowPreset>(("presetName", p.Item1), ("presetDisplayNameLokaKey", "LC_SHADOWS_" + p.Item1.ToUpperInvariant()),
+                ("fallback", ShadowAsset(p.Item2, p.Item3)))).ToList()));
+            SceneBuilder.Add<ResolutionManager>(options);
+            var fader = SceneBuilder.Child(gameSdk, "SceneFader");
+            SceneBuilder.Add<SceneFader>(fader);
+            SceneBuilder.Add<SceneFaderLayerSetter>(fader);
+            var loading = SceneBuilder.Child(gameSdk, "Loading");
+            SceneBuilder.Add<LoadingManager>(loading);
+            SceneBuilder.Add<LoadingManagerLayerStateHandler>(loading, ("setWhileLoading", new System.Collections.Generic.List<LayerState> { new LayerState("Loading", "Loading") }),
+                ("setWhenLoadingComplete", new System.Collections.Generic.List<LayerState> { new LayerState("Loading", "Loaded") }));
+
             return scene;
+        }
+
+        /// <summary>
+        /// The AA or FPS presets of the options managers' inspector lists: name, display key and value.
+        /// </summary>
+        public static System.Collections.Generic.List<T> Presets<T>(params (string name, int value)[] presets) =>
+            presets.Select(p => SceneBuilder.New<T>(("presetName", p.name), ("presetDisplayNameLokaKey", "LC_PRESET_" + p.name.ToUpperInvariant()), ("value", p.value))).ToList();
+
+        public static ShadowOption ShadowAsset(ShadowQuality quality, ShadowResolution resolution)
+        {
+            var asset = ScriptableObject.CreateInstance<ShadowOption>();
+            (asset.shadowQuality, asset.shadowResolution, asset.shadowProjection) = (quality, resolution, ShadowProjection.StableFit);
+            return asset;
         }
 
         /// <summary>

@@ -122,10 +122,10 @@ public class SteamManager : ZALVETIA.Essentials.SingletonSystem<SteamManager>
                 steamLanguage = Localizer.LanguageId.Korean.ToString();
                 break;
             case "schinese":
-                steamLanguage = Localizer.LanguageId.Chinese.ToString();
+                steamLanguage = Localizer.LanguageId.ChineseSimplified.ToString();
                 break;
             case "tchinese":
-                steamLanguage = Localizer.LanguageId.Chinese_Traditional.ToString();
+                steamLanguage = Localizer.LanguageId.ChineseTraditional.ToString();
                 break;
         }
         if(Localizer.ParseLanguageIdByName(steamLanguage, out var parsedLanguage))

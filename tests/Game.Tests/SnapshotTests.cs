@@ -94,6 +94,8 @@ namespace Game.Tests
             foreach (var name in new[] { "Ball", "Rock", "Wheel" })
                 data.sceneDataPrefabs.Add(TestLevel.Place(name, name, Vector3.zero));
             TestLevel.Save("bodies", data);
+            // The deserializer's static event may still hold checkers of scenes built by earlier tests.
+            typeof(SceneDeserializer).GetField("SceneDeserialized", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
             Make<DeserializedRigidbodiesSnapshotComponentChecker>("Checker");
             var deserializer = Make<SceneDeserializer>("Level", null, ("_sceneLoader", TestLevel.Loader(true)));
             var errors = new List<string>();
