@@ -17,6 +17,9 @@ namespace Game.Tests
         {
             Directory.CreateDirectory(DataPath);
             EngineHost.Reset(DataPath);
+            // A fresh start has no systems registered (one that never reached NotInitialized, e.g. an
+            // UnInitializable UserContext, stays in the static registry after its object is gone).
+            ZALVETIA.Essentials.SingletonSystemRegistry.SingletonSystems.Clear();
         }
 
         public virtual void Dispose()

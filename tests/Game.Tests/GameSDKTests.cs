@@ -1,0 +1,317 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Example;
+using Steamworks;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using ZALVETIA.Essentials;
+using ZALVETIA.Essentials.Coroutines.CustomCoroutines;
+using ZALVETIA.Essentials.States;
+using ZALVETIA.GameSDK;
+using ZALVETIA.GameSDK.Audio;
+using ZALVETIA.GameSDK.Profiles;
+using ZALVETIA.UserHandling;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The GameSDK jobs (003) through the start's scene: savegame profile, options store, delete
+    /// savegame, scene fading, loading screen, sound and scene-event hooks; and the Steam start-up.
+    /// </summary>
+    public class GameSDKTests : EngineTest
+    {
+        private string ProfileFile => Path.Combine(DataPath, ProfileStorage.serializedProfileFilename);
+
+        private static OptionsProfile Profile => UnityEngine.Object.FindObjectOfType<OptionsProfile>();
+
+        /// <summary>
+        /// The start's scene, loaded, after a few frames (the profile handler ignores app events in
+        /// its first frames); before runs on the scene's objects before they wake.
+        /// </summary>
+        internal static void Start(Action before = null)
+        {
+            var scene = Program.BuildStartScene();
+            before?.Invoke();
+            scene.Load();
+            Frames(5);
+        }
+
+        private Application.LogCallback capture;
+
+        private List<string> CaptureLog(LogType type)
+        {
+            var log = new List<string>();
+            capture = (text, stack, t) => { if (t == type) log.Add(text); };
+            Application.logMessageReceived += capture;
+            return log;
+        }
+
+        public override void Dispose()
+        {
+            Application.logMessageReceived -= capture;
+            base.Dispose();
+        }
+
+        [Fact]
+        public void TheProfileIsCreatedSavedOnPauseAndQuitAndReadAtTheNextStart()
+        {
+            Start();
+            var handler = ProfilesHandler.instance;
+            Assert.Equal(ProfilesHandler.State.Loaded, handler.ProfileState);
+            Assert.True(File.Exists(ProfileFile));
+            var states = new List<ProfilesHandler.State>();
+            handler.Changed += _ => states.Add(handler.ProfileState);
+
+            Profile.MusicVolume = 0.25f;
+            EngineHost.SendMessageToAll("OnApplicationPause", true);
+            Assert.Equal(new[] { ProfilesHandler.State.Saving, ProfilesHandler.State.Loaded }, states);
+            var saved = File.ReadAllBytes(ProfileFile);
+            // A further pause while paused (JustPaused) does not save.
+            Profile.MusicVolume = 0.5f;
+            EngineHost.SendMessageToAll("OnApplicationPause", true);
+            Assert.True(AppStateHandler.JustPaused);
+            Assert.Equal(saved, File.ReadAllBytes(ProfileFile));
+            // Events in the 5 frames after a resume are ignored; the quit after them saves.
+            EngineHost.SendMessageToAll("OnApplicationPause", false);
+            Frames(5);
+            // (The engine's quit message; EngineHost.Quit would also end the change queue for later tests.)
+            EngineHost.SendMessageToAll("OnApplicationQuit");
+            Assert.Equal(4, states.Count);
+
+            EngineHost.Reset(DataPath);
+            Start();
+            Assert.Equal(0.5f, Profile.MusicVolume);
+        }
+
+        [Fact]
+        public void ACorruptProfileIsReplacedByTheInitialProfile()
+        {
+            Start();
+            Profile.MusicVolume = 0.25f;
+            ProfilesHandler.instance.SaveProfile();
+            EngineHost.Reset(DataPath);
+            var bytes = File.ReadAllBytes(ProfileFile);
+            bytes[^2] ^= 0xFF;
+            File.WriteAllBytes(ProfileFile, bytes);
+            var errors = CaptureLog(LogType.Error);
+
+            Start();
+            Assert.Contains("[ProfilesHandler] Profile Deserialization failed: ChecksumMismatch", errors);
+            Assert.Equal(1f, Profile.MusicVolume);
+            Assert.NotEqual(bytes, File.ReadAllBytes(ProfileFile));
+        }
+
+        [Fact]
+        public void OptionsSurviveASaveAndANewStartAndReachTheConfigEvaluators()
+        {
+            Start();
+            var options = OptionsManager.instance;
+            (options.MusicVolume, options.SFXVolume, options.VoiceVolume) = (0.1f, 0.2f, 0.3f);
+            (options.DigitalCursorSensitivity, options.DigitalPanSensitivity, options.DigitalZoomSensitivity) = (1.5f, 2f, 2.5f);
+            options.ShowNotifications = false;
+            Profile.TutorialsEnabled = false;
+            Profile.PostFxPreset = "Soft";
+            AAOptionsManager.instance.SetQualityToPreset("4xMSAA");
+            FPSOptionsManager.instance.SetFPSToPreset("60FPS");
+            ShadowOptionsManager.instance.SetQualityToPreset("High");
+            ProfilesHandler.instance.SaveProfile();
+
+            EngineHost.Reset(DataPath);
+            Start();
+            Assert.Equal(new[] { 0.1f, 0.2f, 0.3f, 1.5f, 2f, 2.5f }, new[] { Config_GameSDK.MusicVolume, Config_GameSDK.SFXVolume, Config_GameSDK.VoiceVolume,
+                Config_GameSDK.DigitalCursorSensitivity, Config_GameSDK.DigitalPanSensitivity, Config_GameSDK.DigitalZoomSensitivity });
+            Assert.False(OptionsManager.instance.ShowNotifications);
+            Assert.False(Profile.TutorialsEnabled);
+            Assert.Equal(("Soft", "4xMSAA", "60FPS", "High"), (Profile.PostFxPreset, Profile.AAPreset, Profile.FpsPreset, Profile.ShadowPreset));
+            Assert.Equal(4, QualitySettings.antiAliasing);
+            Assert.Equal(60, Config_Essentials.highFPSEval());
+        }
+
+        [Fact]
+        public void DeleteSavegameClearsSavesAndRestarts()
+        {
+            Start();
+            var button = MakeWith<DeleteSavegameButton>("Delete", typeof(Button));
+            Frames(1);
+            File.Delete(ProfileFile);
+            SceneManager.LoadedSceneNames.Clear();
+
+            button.GetComponent<Button>().onClick.Invoke();
+            Frames(2);
+            Assert.True(File.Exists(ProfileFile));
+            Assert.Equal(ProfilesHandler.State.Loaded, ProfilesHandler.instance.ProfileState);
+            Assert.Equal(new[] { "#0" }, SceneManager.LoadedSceneNames);
+        }
+
+        [Fact]
+        public void SceneFaderFadesOutLoadsTheSceneAndIsFadedInWhenItArrives()
+        {
+            Start();
+            var fader = SceneFader.instance;
+            var overlay = new GameObject("Overlay");
+            overlay.SetActive(false);
+            var group = overlay.AddComponent<CanvasGroup>();
+            overlay.AddComponent<SceneFaderAlphaSetter>();
+            overlay.SetActive(true);
+            var states = UnityEngine.Object.FindObjectOfType<StateManager>();
+            var announced = new List<string>();
+            Action<string> announce = announced.Add;
+            SceneFader.WillChangeScene += announce;
+            try
+            {
+                fader.LoadScene("Level1", false);
+                Frames(6);
+                Assert.Equal(SceneFader.FadeState.FadingOut, fader.State);
+                Assert.InRange(group.alpha, 0.3f, 0.7f);
+                Assert.Equal("Fading", states.GetState("SceneFader"));
+                // A request during the fade is dropped.
+                fader.LoadScene("Level2", false);
+                Frames(8);
+                Assert.Equal(SceneFader.FadeState.FadedIn, fader.State);
+                Assert.Equal(new[] { "Level1" }, announced);
+                Assert.Equal("Level1", SceneManager.LoadedSceneNames.Last());
+                Assert.Equal(0f, group.alpha);
+                Assert.Equal("", states.GetState("SceneFader"));
+            }
+            finally
+            {
+                SceneFader.WillChangeScene -= announce;
+            }
+
+            Make<LoadSceneOnEnable>("Credits", null, ("sceneName", "Credits"), ("loadDelay", 0.05f));
+            Assert.Equal("Level1", SceneManager.LoadedSceneNames.Last());
+            // It loads after its delay in real time (a Task.Delay resuming on the frame loop).
+            for (var i = 0; i < 100 && SceneManager.LoadedSceneNames.Last() != "Credits"; i++)
+            {
+                System.Threading.Thread.Sleep(20);
+                Frames(1);
+            }
+            Assert.Equal("Credits", SceneManager.LoadedSceneNames.Last());
+        }
+
+        [Fact]
+        public void TheLoadingScreenWaitsAfterTheSceneLoadRunsItsSyncsAndSetsTheLayers()
+        {
+            Start(() => SceneBuilder.Add<ProfilesHandlerLoadingManagerSync>(UnityEngine.Object.FindObjectsOfType<LoadingManager>(true)[0].gameObject));
+            var loading = UnityEngine.Object.FindObjectOfType<LoadingManager>();
+            var layers = UnityEngine.Object.FindObjectOfType<StateManager>();
+            var seen = new List<LoadingManager.LoadingState>();
+            loading.Changed += _ => seen.Add(loading.State);
+            Assert.Equal(LoadingManager.LoadingState.Unloaded, loading.State);
+            Assert.Equal("Loading", layers.GetState("Loading"));
+            var wait = Make<WaitForLoadingManager>("Wait", loading.transform);
+            Frames(1);
+            wait.StartSyncronization(SyncMode.Parallel);
+
+            Frames(30);
+            Assert.Equal(new[] { LoadingManager.LoadingState.Ready, LoadingManager.LoadingState.Loading, LoadingManager.LoadingState.Loaded }, seen);
+            Assert.Equal(SyncState.Synced, UnityEngine.Object.FindObjectOfType<ProfilesHandlerLoadingManagerSync>().SyncState);
+            Frames(1);
+            Assert.Equal(SyncState.Synced, wait.SyncState);
+            Assert.Equal("Loaded", layers.GetState("Loading"));
+        }
+
+        private class AudioRecorder : InitializationBehaviour, IAudioEventHandler
+        {
+            public readonly List<(string id, Transform parent)> Played = new List<(string, Transform)>();
+
+            public void Play(string id, Transform parent = null) => Played.Add((id, parent));
+        }
+
+        private class SceneEvents : MonoBehaviour, ISceneEventDispatcher
+        {
+            public event Action<string, Vector3, Transform> SceneEvent;
+
+            public void Raise(string id, Vector3 position, Transform parent) => SceneEvent?.Invoke(id, position, parent);
+        }
+
+        private class IntBinding : RootBinding<int>
+        {
+        }
+
+        [Fact]
+        public void SoundHooksPlayThroughTheAudioServiceAndSceneEventsReachTheirListeners()
+        {
+            var audio = Make<AudioRecorder>("Audio");
+            var button = MakeWith<SoundButton>("Button", typeof(Button), ("audioEventHandlerName", "Audio"), ("audioId", "click"));
+            var silent = MakeWith<SoundButton>("Silent", typeof(Button), ("audioEventHandlerName", "NoAudio"), ("audioId", "never"));
+            var onEnable = Make<PlaySound>("Jingle", null, ("audioEventHandlerName", "Audio"), ("audioId", "jingle"), ("isParented", true));
+            var bound = MakeWith<BindingDataChangedSound>("Counter", typeof(IntBinding), ("audioEventHandlerName", "Audio"), ("audioId", "tick"), ("ignoreFirstTimeSet", true));
+            Frames(2);
+            // Without its service a hook plays nothing.
+            silent.GetComponent<Button>().onClick.Invoke();
+            button.GetComponent<Button>().onClick.Invoke();
+            var binding = bound.GetComponent<IntBinding>();
+            binding.SetImmediate(1);
+            binding.SetImmediate(2);
+
+            var prefab = new GameObject("Spark");
+            prefab.SetActive(false);
+            var mapping = SceneBuilder.New<EventObjectSpawner_Generic.SpawnObjectMapping>(("eventID", "spark"), ("_prefab", prefab));
+            var emitter = new GameObject("Emitter");
+            emitter.SetActive(false);
+            var events = emitter.AddComponent<SceneEvents>();
+            SceneBuilder.Add<AudioEventDelegator>(emitter, ("ignoreEvents", new List<string> { "quiet" }));
+            SceneBuilder.Add<EventObjectSpawner_Generic>(emitter, ("spawnConfig", new List<EventObjectSpawner_Generic.SpawnObjectMapping> { mapping }));
+            emitter.SetActive(true);
+            Frames(1);
+            var parent = new GameObject("Parent").transform;
+            events.Raise("spark", new Vector3(1, 2, 0), parent);
+            events.Raise("quiet", Vector3.zero, null);
+
+            Assert.Equal(new[] { "jingle", "click", "tick", "spark" }, audio.Played.Select(p => p.id));
+            Assert.Same(onEnable.transform, audio.Played[0].parent);
+            var spark = parent.GetChild(0);
+            Assert.Equal("Spark", spark.name);
+            Assert.Equal(new Vector3(1, 2, 0), spark.position);
+        }
+
+        [Fact]
+        public void SteamStartUpFailsWithoutTheClientAndQuitsTheGame()
+        {
+            var steam = Make<SteamManager>("Steam", null, ("_steamAppId", 480u));
+            Frames(1);
+            Assert.Equal(SystemState.NotInitialized, steam.State);
+            Assert.False(steam.DLCUnlocked(481));
+            Assert.True(EngineHost.QuitRequested);
+        }
+
+        [Fact]
+        public void TheSteamUserFailsWithoutSteamSoTheUserContextStaysUninitialized()
+        {
+            var errors = CaptureLog(LogType.Error);
+            var context = Make<UserContext>("UserContext", null, ("_implementation", ScriptableObject.CreateInstance<SteamUser>()));
+            Frames(3);
+            Assert.Equal(SystemState.Uninitialized, context.State);
+            Assert.Null(context.CurrentUser);
+            Assert.Contains(errors, e => e.StartsWith("[SteamUser] Exception in Initialize"));
+        }
+
+        [Fact]
+        public void WithoutSteamTheLanguageHookTimesOutAndTheSystemLanguageIsUsed()
+        {
+            var errors = CaptureLog(LogType.Error);
+            Application.systemLanguage = SystemLanguage.German;
+            SteamManager.LanguageHook();
+            try
+            {
+                var localizer = LocalizationTests.MakeLocalizer();
+                Make<LanguageSelector>("selector");
+                Frames(2);
+                Assert.Equal(Localizer.LanguageId.English, localizer.CurrentLanguage);
+                System.Threading.Thread.Sleep(2200);
+                Frames(2);
+                Assert.Contains("[LanguageSelector] CacheAutoLanguageID timed out getting language from LanguageHook!", errors);
+                Assert.Equal(Localizer.LanguageId.German, localizer.CurrentLanguage);
+            }
+            finally
+            {
+                LanguageSelector.LanguageHook = null;
+            }
+        }
+    }
+}
