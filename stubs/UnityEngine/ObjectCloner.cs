@@ -124,7 +124,9 @@ namespace UnityEngine
             var type = value.GetType();
             if (type.IsPrimitive || type.IsEnum || depth > 10 || !(type.IsValueType || type.IsSerializable) || value is IDictionary || type.IsValueType && type.Assembly == EngineAssembly)
                 return value;
-            var copy = Activator.CreateInstance(type, true);
+            // As the engine's serializer, a class without a parameterless constructor is made without one.
+            var copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
             CopyFields(value, copy, map, depth + 1);
             return copy;
         }

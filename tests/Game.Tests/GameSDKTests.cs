@@ -315,3 +315,135 @@ namespace Game.Tests
         }
     }
 }
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The options screen and the display settings (003) on the start's option managers.
+    /// </summary>
+    public class GameSDKOptionsTests : EngineTest
+    {
+        private readonly GameObject prefabs;
+
+        public GameSDKOptionsTests()
+        {
+            prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+        }
+
+        /// <summary>
+        /// An options row prefab: the entry with its control on a child; kept under an inactive holder.
+        /// </summary>
+        private OptionEntry Row<TEntry>(Type control, string property = null, params PlatformHelper.Platform[] platforms) where TEntry : AOptionEntry
+        {
+            var row = new GameObject(typeof(TEntry).Name);
+            row.transform.SetParent(prefabs.transform, false);
+            SceneBuilder.Child(row, "Control").AddComponent(control);
+            if (property == null) SceneBuilder.Add<TEntry>(row); else SceneBuilder.Add<TEntry>(row, ("optionPropertyName", property));
+            return new OptionEntry { optionPrefab = row, available = (platforms.Length > 0 ? platforms : new[] { PlatformHelper.Platform.Linux }).ToList() };
+        }
+
+        private static T Built<T>(OptionsViewCreator creator) where T : Component => creator.GetComponentsInChildren<T>(true).Single();
+
+        private OptionsViewCreator Screen(params OptionEntry[] rows)
+        {
+            GameSDKTests.Start(() => SceneBuilder.SetField(UnityEngine.Object.FindObjectsOfType<OptionsManager>(true)[0], "optionsEntries", rows.ToList()));
+            var screen = new GameObject("OptionsScreen");
+            screen.SetActive(false);
+            var list = SceneBuilder.Child(screen, "List");
+            var creator = SceneBuilder.Add<OptionsViewCreator>(screen, ("instantiationParent", list.transform));
+            var visibility = SceneBuilder.Add<ApplyOptionsButtonVisibility>(SceneBuilder.Child(screen, "ApplyVisibility"));
+            SceneBuilder.Child(visibility.gameObject, "Apply").AddComponent<Button>().gameObject.AddComponent<ApplyOptionsButton>();
+            SceneBuilder.Child(screen, "Cancel").AddComponent<Button>().gameObject.AddComponent<CancelOptionsButton>();
+            screen.SetActive(true);
+            Frames(3);
+            return creator;
+        }
+
+        [Fact]
+        public void TheOptionsScreenBuildsItsRowsAndAppliesOrCancelsTheirChanges()
+        {
+            var creator = Screen(Row<AAOptionEntry>(typeof(TMPro.TMP_Dropdown)), Row<SliderOptionEntry>(typeof(Slider), "MusicVolume"),
+                Row<ToggleOptionEntry>(typeof(Toggle), "ShowNotifications"), Row<SliderOptionEntry>(typeof(Slider), "SFXVolume", PlatformHelper.Platform.PS4));
+            var rows = creator.transform.Find("List");
+            Assert.Equal(3, rows.childCount);
+            var apply = creator.GetComponentInChildren<ApplyOptionsButtonVisibility>();
+            var (dropdown, slider, toggle) = (Built<TMPro.TMP_Dropdown>(creator), Built<Slider>(creator), Built<Toggle>(creator));
+            Assert.Same(slider, dropdown.navigation.selectOnDown);
+            Assert.Equal(1, dropdown.value);   // 2xMSAA
+            Assert.False(apply.IsVisible);
+
+            slider.value = 0.4f;
+            Assert.Equal(0.4f, OptionsManager.instance.MusicVolume);
+            toggle.isOn = false;
+            dropdown.value = 3;
+            Frames(1);
+            Assert.True(apply.IsVisible);
+            creator.transform.Find("ApplyVisibility/Apply").GetComponent<Button>().onClick.Invoke();
+            Frames(1);
+            Assert.False(OptionsManager.instance.ShowNotifications);
+            Assert.Equal(8, QualitySettings.antiAliasing);
+            Assert.False(apply.IsVisible);
+
+            toggle.isOn = true;
+            Frames(1);
+            Assert.True(apply.IsVisible);
+            creator.transform.Find("Cancel").GetComponent<Button>().onClick.Invoke();
+            Frames(1);
+            Assert.False(apply.IsVisible);
+        }
+
+        [Fact]
+        public void PresetsSetSampleCountFrameRateAndShadows()
+        {
+            GameSDKTests.Start();
+            var urp = ScriptableObject.CreateInstance<UnityEngine.Rendering.Universal.UniversalRenderPipelineAsset>();
+            AAOptionsManager.instance.SetQualityToPreset("8xMSAA");
+            Assert.Equal(8, QualitySettings.antiAliasing);
+            QualitySettings.SetRenderPipelineAssetAt(0, urp);
+            AAOptionsManager.instance.SetQualityToPreset("Off");
+            Assert.Equal(1, urp.msaaSampleCount);   // URP has no "off": 0 samples become 1
+
+            Assert.Equal(30, Config_Essentials.highFPSEval());
+            FPSOptionsManager.instance.SetFPSToPreset("Unlimited");
+            Assert.Equal(999, Config_Essentials.highFPSEval());
+            FPSOptionsManager.instance.SetFPSToPreset("Display");
+            UnityEngine.Screen.currentResolution = new Resolution { width = 1920, height = 1080, refreshRate = 144 };
+            Assert.Equal(144, Config_Essentials.highFPSEval());
+
+            ShadowOptionsManager.instance.SetQualityToPreset("Low");
+            Assert.Equal((ShadowQuality.HardOnly, ShadowResolution.Low, ShadowProjection.StableFit), (QualitySettings.shadows, QualitySettings.shadowResolution, QualitySettings.shadowProjection));
+            var profile = UnityEngine.Object.FindObjectOfType<OptionsProfile>();
+            Assert.Equal(("Off", "Display", "Low"), (profile.AAPreset, profile.FpsPreset, profile.ShadowPreset));
+        }
+
+        [Fact]
+        public void ResolutionWindowModeAndLanguageRowsApplyToScreenAndLocalizer()
+        {
+            var creator = Screen(Row<ResolutionOptionEntry>(typeof(TMPro.TMP_Dropdown)), Row<ScreenModeOptionEntry>(typeof(TMPro.TMP_Dropdown)), Row<LanguageOptionEntry>(typeof(TMPro.TMP_Dropdown)));
+            var manager = ResolutionManager.instance;
+            // At least 1024x768, aspect 4:3 to 2.389, refresh rate zeroed outside exclusive full screen, largest first.
+            Assert.Equal(new[] { "1920 x 1080 @ 0Hz", "1600 x 900 @ 0Hz", "1366 x 768 @ 0Hz", "1024 x 768 @ 0Hz" }, manager.SupportedResolutions.Select(r => r.ToString()));
+            var changes = 0;
+            manager.ResolutionChanged += () => changes++;
+            var dropdowns = creator.GetComponentsInChildren<TMPro.TMP_Dropdown>();
+            Assert.Equal("1920 x 1080", dropdowns[0].captionText);
+
+            dropdowns[0].value = 1;
+            Frames(1);
+            creator.transform.Find("ApplyVisibility/Apply").GetComponent<Button>().onClick.Invoke();
+            Frames(2);
+            Assert.Equal((1600, 900), (UnityEngine.Screen.width, UnityEngine.Screen.height));
+            Assert.Equal(1, changes);
+            dropdowns[1].value = 2;
+            Frames(1);
+            creator.transform.Find("ApplyVisibility/Apply").GetComponent<Button>().onClick.Invoke();
+            Frames(2);
+            Assert.Equal(FullScreenMode.Windowed, UnityEngine.Screen.fullScreenMode);
+            Assert.Equal(2, changes);
+
+            dropdowns[2].value = dropdowns[2].options.FindIndex(o => o.text.StartsWith("Deutsch"));
+            Assert.Equal(Localizer.LanguageId.German, UnityEngine.Object.FindObjectOfType<ConfigurableLocalizer>().CurrentLanguage);
+        }
+    }
+}
