@@ -21,6 +21,9 @@ namespace Game.Tests
             // Static listeners a former test's objects left waiting for a level (as the start's
             // rigidbody checker does) are not there on a fresh start.
             typeof(SceneDeserializer).GetField("SceneDeserialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            // A fresh start has no systems registered (one that never reached NotInitialized, e.g. an
+            // UnInitializable UserContext, stays in the static registry after its object is gone).
+            ZALVETIA.Essentials.SingletonSystemRegistry.SingletonSystems.Clear();
         }
 
         public virtual void Dispose()
