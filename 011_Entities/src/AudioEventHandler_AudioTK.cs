@@ -2,7 +2,6 @@ using ZALVETIA.Essentials;
 using ZALVETIA.GameSDK;
 using ZALVETIA.GameSDK.Audio;
 using CS.AudioToolkit;
-using GALDAVIA.Audio;
 using UnityEngine;
 
 public class AudioEventHandler_AudioTK : SingletonInitializationBehaviour<AudioEventHandler_AudioTK>, IAudioEventHandler {

@@ -1,11 +1,7 @@
 using ZALVETIA.Essentials;
 using ZALVETIA.GameSDK;
 using GALDAVIA;
-using GALDAVIA.DataGeneration;
 using GALDAVIA.Entities;
-using GALDAVIA.HUD;
-using GALDAVIA.Languages;
-using GALDAVIA.Simulator;
 using UnityEngine;
 
 public class BestPracticesNavigationButton : CSButton<BestPracticesManager> {

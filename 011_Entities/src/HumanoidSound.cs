@@ -6,6 +6,7 @@ using UnityEngine;
 using GALDAVIA.Entities.Humanoid;
 using GALDAVIA.Entities.Damage;
 using GALDAVIA.StimulusSystem;
+using GALDAVIA.Sim;
 
 /// <summary>
 /// Plays voice, death, ladder, sliding and impact sounds for a humanoid. Only one voice plays at a

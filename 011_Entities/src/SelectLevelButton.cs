@@ -1,4 +1,5 @@
 using UnityEngine;
+using ZALVETIA.Essentials;
 
 /// <summary>
 /// Sets a level binding to a level.

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ZALVETIA.Essentials;
 
 /// <summary>
 /// Sets an int binding to a level package.

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ZALVETIA.Essentials;
 
 /// <summary>
 /// Rebuilds the test objects in the mode picked as next.

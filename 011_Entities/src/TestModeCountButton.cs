@@ -1,4 +1,5 @@
 using UnityEngine;
+using ZALVETIA.Essentials;
 
 /// <summary>
 /// Changes the requested count by a set step, never below zero.

@@ -5,7 +5,7 @@ namespace TMPro
     {
     }
 
-    public class TMP_Text : UnityEngine.UI.MaskableGraphic
+    public partial class TMP_Text : UnityEngine.UI.MaskableGraphic
     {
         public virtual string text { get; set; } = "";
 

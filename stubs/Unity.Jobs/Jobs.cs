@@ -21,6 +21,13 @@ namespace Unity.Jobs
         public void Complete()
         {
         }
+
+        /// <summary>
+        /// Scheduled jobs have already run.
+        /// </summary>
+        public static void ScheduleBatchedJobs()
+        {
+        }
     }
 
     public static class IJobExtensions

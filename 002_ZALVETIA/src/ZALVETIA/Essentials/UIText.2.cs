@@ -51,10 +51,7 @@ namespace ZALVETIA.Essentials
         [SerializeField] private string Source2Name;
         [Injected] protected T2 Source2;
         [SerializeField] private string Source3Name;
-        /// <summary>
-        /// Source3 is declared as T2, not T3, so the third type argument is never requested.
-        /// </summary>
-        [Injected] protected T2 Source3;
+        [Injected] protected T3 Source3;
 
         protected override System.Collections.IEnumerable AwakeEx()
         {
