@@ -51,7 +51,7 @@ namespace Example
                 Debug.Log($"[Start] Language {localizer.CurrentLanguage} (selected {LanguageSelector.SelectedLanguage}): LC_MENU_TITLE = {Localizer.Text("LC_MENU_TITLE")}");
             var states = UnityEngine.Object.FindObjectOfType<StateManager>();
             if (states != null)
-                Debug.Log($"[Start] States: Menu:{states.GetState("Menu")} Popup:{states.GetState("Popup")} Ingame:{states.GetState("Ingame")}");
+                Debug.Log($"[Start] States: Menu:{states.GetState("Menu")} Popup:{states.GetState("Popup")} Ingame:{states.GetState("Ingame")} BestPractices:{states.GetState("BestPractices")}");
             Debug.Log($"[Start] Physics loop: started {PhysicsStepper.SimulationStarted}, step {PhysicsStepper.Step}, time {PhysicsStepper.Time:0.00}");
             return ran;
         }
@@ -74,7 +74,11 @@ namespace Example
             SceneBuilder.Add<StateManager>(SceneBuilder.Child(essentials, "States"), ("layerDefinitions", LayerDefinitions(
                 ("Menu", "Main", new[] { "Main", "Options", "Levels" }),
                 ("Popup", "", new[] { "Open" }),
-                ("Ingame", "", new[] { "BuildMode", "TacticMode" }))));
+                ("Ingame", "", new[] { "BuildMode", "TacticMode" }),
+                ("BestPractices", "", new[] { "Tip_Waypoints", "Tip_Resources" }))));
+            var audio = SceneBuilder.Child(essentials, "Audio");
+            SceneBuilder.Add<AudioEventHandler_AudioTK>(audio);
+            SceneBuilder.Add<AchievementSoundPlayer>(audio);
 
             var debug = SceneBuilder.Child(essentials, "Debug");
             SceneBuilder.Add<CheatGui>(debug);
@@ -133,6 +137,23 @@ namespace Example
             SceneBuilder.Add<RootBinding<Dictionary<WaypointDecisionSlot, DecisionHandler.DecisionValidity>>>(SceneBuilder.Child(inGame, "DecisionInvalidities"),
                 ("rootData", new Dictionary<WaypointDecisionSlot, DecisionHandler.DecisionValidity>()));
             SceneBuilder.Add<DecisionHandler>(inGame, ("clearSavedDecisionsOnLayerStates", new List<LayerState> { new LayerState("Menu", "Main") }));
+
+            // Levels: the selected package and level, the levels with the player's progress, the finish
+            // criteria of the loaded level, the leaderboards fed by the progress and the tips for the
+            // selected level.
+            var levels = scene.Root("Levels");
+            SceneBuilder.Add<RootBinding<int>>(SceneBuilder.Child(levels, "SelectedLevelPackage"), ("rootData", 1));
+            var levelList = Enumerable.Range(1, 16).Select(n => SceneBuilder.New<Level>(("levelNumber", n), ("levelNameLokaKey", $"LC_Level{n:00}"))).ToList();
+            SceneBuilder.Add<RootBinding<Level>>(SceneBuilder.Child(levels, "SelectedLevel"), ("rootData", levelList[0]));
+            SceneBuilder.Add<LevelsManager>(levels, ("levels", levelList), ("selectedPackageBindingName", "SelectedLevelPackage"));
+            SceneBuilder.Add<GALDAVIA.Levels.StatisticsManager>(levels);
+            SceneBuilder.Add<LevelFinishHandler>(levels);
+            SceneBuilder.Add<LeaderboardsManager>(levels);
+            SceneBuilder.Add<BestPracticesManager>(levels, ("bestPractices", new List<BestPracticesManager.BestPractice>
+            {
+                SceneBuilder.New<BestPracticesManager.BestPractice>(("_name", "Tip_Waypoints")),
+                SceneBuilder.New<BestPracticesManager.BestPractice>(("_name", "Tip_Resources"), ("_levelThreshold", 3)),
+            }));
 
             return scene;
         }
