@@ -60,7 +60,7 @@ namespace Example
                 Debug.Log($"[Start] Language {localizer.CurrentLanguage} (selected {LanguageSelector.SelectedLanguage}): LC_MENU_TITLE = {Localizer.Text("LC_MENU_TITLE")}");
             var states = UnityEngine.Object.FindObjectOfType<StateManager>();
             if (states != null)
-                Debug.Log($"[Start] States: Menu:{states.GetState("Menu")} Popup:{states.GetState("Popup")} Loading:{states.GetState("Loading")} Ingame:{states.GetState("Ingame")}");
+                Debug.Log($"[Start] States: Menu:{states.GetState("Menu")} Popup:{states.GetState("Popup")} Loading:{states.GetState("Loading")} Ingame:{states.GetState("Ingame")} BestPractices:{states.GetState("BestPractices")}");
             Debug.Log($"[Start] Physics loop: started {PhysicsStepper.SimulationStarted}, step {PhysicsStepper.Step}, time {PhysicsStepper.Time:0.00}");
             if (ProfilesHandler.DoesSingletonInstanceExist(false))
                 Debug.Log($"[Start] Profile {ProfilesHandler.instance.ProfileState}, {Path.Combine(dataPath, ProfileStorage.serializedProfileFilename)} exists: {File.Exists(Path.Combine(dataPath, ProfileStorage.serializedProfileFilename))}");
@@ -106,7 +106,11 @@ namespace Example
                 ("Popup", "", new[] { "Open" }),
                 ("Ingame", "", new[] { "BuildMode", "TacticMode" }),
                 ("SceneFader", "", new[] { "Fading" }),
-                ("Loading", "", new[] { "Loading", "Loaded" }))));
+                ("Loading", "", new[] { "Loading", "Loaded" }),
+                ("BestPractices", "", new[] { "Tip_Waypoints", "Tip_Resources" }))));
+            var audio = SceneBuilder.Child(essentials, "Audio");
+            SceneBuilder.Add<AudioEventHandler_AudioTK>(audio);
+            SceneBuilder.Add<AchievementSoundPlayer>(audio);
 
             var debug = SceneBuilder.Child(essentials, "Debug");
             SceneBuilder.Add<CheatGui>(debug);
@@ -187,6 +191,23 @@ namespace Example
             SceneBuilder.Add<LoadingManager>(loading);
             SceneBuilder.Add<LoadingManagerLayerStateHandler>(loading, ("setWhileLoading", new System.Collections.Generic.List<LayerState> { new LayerState("Loading", "Loading") }),
                 ("setWhenLoadingComplete", new System.Collections.Generic.List<LayerState> { new LayerState("Loading", "Loaded") }));
+
+            // Levels: the selected package and level, the levels with the player's progress, the finish
+            // criteria of the loaded level, the leaderboards fed by the progress and the tips for the
+            // selected level.
+            var levels = scene.Root("Levels");
+            SceneBuilder.Add<RootBinding<int>>(SceneBuilder.Child(levels, "SelectedLevelPackage"), ("rootData", 1));
+            var levelList = Enumerable.Range(1, 16).Select(n => SceneBuilder.New<Level>(("levelNumber", n), ("levelNameLokaKey", $"LC_Level{n:00}"))).ToList();
+            SceneBuilder.Add<RootBinding<Level>>(SceneBuilder.Child(levels, "SelectedLevel"), ("rootData", levelList[0]));
+            SceneBuilder.Add<LevelsManager>(levels, ("levels", levelList), ("selectedPackageBindingName", "SelectedLevelPackage"));
+            SceneBuilder.Add<GALDAVIA.Levels.StatisticsManager>(levels);
+            SceneBuilder.Add<LevelFinishHandler>(levels);
+            SceneBuilder.Add<LeaderboardsManager>(levels);
+            SceneBuilder.Add<BestPracticesManager>(levels, ("bestPractices", new List<BestPracticesManager.BestPractice>
+            {
+                SceneBuilder.New<BestPracticesManager.BestPractice>(("_name", "Tip_Waypoints")),
+                SceneBuilder.New<BestPracticesManager.BestPractice>(("_name", "Tip_Resources"), ("_levelThreshold", 3)),
+            }));
 
             return scene;
         }

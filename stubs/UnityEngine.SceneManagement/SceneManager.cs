@@ -49,6 +49,8 @@ namespace UnityEngine.SceneManagement
                 LoadedSceneNames.Clear();
             LoadedSceneNames.Add(sceneName);
             Debug.Log("LoadScene " + sceneName + " " + mode);
+            if (mode == LoadSceneMode.Single)
+                SetActive(sceneName);
             RaiseLoaded(sceneName, mode);
         }
 

@@ -9,6 +9,7 @@ namespace UnityEngine
         public static void SceneLoaded(string sceneName)
         {
             SceneManager.LoadedSceneNames.Add(sceneName);
+            SceneManager.SetActive(sceneName);
             SceneManager.RaiseLoaded(sceneName, LoadSceneMode.Single);
         }
     }

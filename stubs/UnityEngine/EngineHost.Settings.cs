@@ -1,5 +1,5 @@
 // Stand-in for a fresh start of the player: EngineHost.Reset sets the screen, input, language,
-// frame-rate, display, quality and GUI stand-ins back to their start values.
+// frame-rate, display, quality, GUI and loaded-scene stand-ins back to their start values.
 namespace UnityEngine
 {
     public static partial class EngineHost
@@ -7,6 +7,7 @@ namespace UnityEngine
         private static void ResetSettings()
         {
             GUI.Reset();
+            SceneManagement.SceneManager.Reset();
             Screen.width = 1920;
             Screen.height = 1080;
             Screen.dpi = 0f;
