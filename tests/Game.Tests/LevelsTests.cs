@@ -104,7 +104,7 @@ namespace Game.Tests
             Assert.Same(levels[0], selectedLevel.Data);
             Assert.Equal(new[] { true, false }, new[] { 0, 1 }.Select(i => list.transform.GetChild(i).GetComponent<LevelUnlockedVisibility>().IsVisible == true));
             Assert.Equal("1-1 Play", Text(levelText));
-            Assert.Equal("<uppercase>Score: 1</uppercase> - ERR:LC_LevelPack01", Text(episodeText));
+            Assert.Equal("<uppercase>Score: 1</uppercase> - Level Pack 1", Text(episodeText));
 
             Succeed(1, 3);
             Frames(2);
