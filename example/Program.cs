@@ -50,7 +50,7 @@ namespace Example
         {
             Directory.CreateDirectory(dataPath);
             EngineHost.Start(dataPath);
-            BuildStartScene().Load();
+            BuildStartScene().Load("MainMenu");
             var ran = realTime ? RunInRealTime(frames) : EngineHost.Run(frames);
             Debug.Log($"[Start] {ran} frames run");
             foreach (var behaviour in UnityEngine.Object.FindObjectsOfType<InitializationBehaviour>(true))
@@ -148,7 +148,7 @@ namespace Example
                 ("implementation", ScriptableObject.CreateInstance<MonoFileSystemHandler>()));
             SceneBuilder.Add<ZALVETIA.GamersNetwork.GamersNetwork>(scene.Root("GamersNetwork"),
                 ("_implementation", ScriptableObject.CreateInstance<GamersNetworkImplementation_Debug>()),
-                ("_achievements", new[] { NewAchievement("FirstEnemyKilled"), NewAchievement("ChapterOneAccomplished") }),
+                ("_achievements", AchievementIds.Select(NewAchievement).ToArray()),
                 ("_leaderboards", new[] { NewLeaderboard("LowestResourceOverall", Leaderboard.LeaderboardType.Lowest_Is_Better, 1) }));
 
             // In-game systems: the consistent physics loop, stepped from the engine's fixed update, and
@@ -170,13 +170,35 @@ namespace Example
                 ("rootData", new Dictionary<WaypointDecisionSlot, DecisionHandler.DecisionValidity>()));
             SceneBuilder.Add<DecisionHandler>(inGame, ("clearSavedDecisionsOnLayerStates", new List<LayerState> { new LayerState("Menu", "Main") }));
 
-            // GameSDK: the savegame profile (Profile.dat through the file system) with the options
-            // section, the options facade, the display presets, the scene fader and the loading screen.
+            // Levels: the selected package and level, the levels with the player's progress, the finish
+            // criteria of the loaded level, the achievements and leaderboards fed by the progress and the
+            // tips for the selected level.
+            var levels = scene.Root("Levels");
+            SceneBuilder.Add<RootBinding<int>>(SceneBuilder.Child(levels, "SelectedLevelPackage"), ("rootData", 1));
+            var levelList = Enumerable.Range(1, 16).Select(n => SceneBuilder.New<Level>(("levelNumber", n), ("levelNameLokaKey", $"LC_Level{n:00}"))).ToList();
+            SceneBuilder.Add<RootBinding<Level>>(SceneBuilder.Child(levels, "SelectedLevel"), ("rootData", levelList[0]));
+            SceneBuilder.Add<LevelsManager>(levels, ("levels", levelList), ("selectedPackageBindingName", "SelectedLevelPackage"));
+            SceneBuilder.Add<GALDAVIA.Levels.StatisticsManager>(levels);
+            SceneBuilder.Add<LevelFinishHandler>(levels);
+            SceneBuilder.Add<AchievementsManager>(levels);
+            SceneBuilder.Add<LeaderboardsManager>(levels);
+            SceneBuilder.Add<BestPracticesManager>(levels, ("bestPractices", new List<BestPracticesManager.BestPractice>
+            {
+                SceneBuilder.New<BestPracticesManager.BestPractice>(("_name", "Tip_Waypoints")),
+                SceneBuilder.New<BestPracticesManager.BestPractice>(("_name", "Tip_Resources"), ("_levelThreshold", 3)),
+            }));
+
+            // GameSDK: the savegame profile (Profile.dat through the file system) with the options, levels
+            // and statistics sections (the Levels root stands first: they look its systems up), the
+            // options facade, the display presets, the scene fader and the loading screen.
             var gameSdk = scene.Root("GameSDK");
             SceneBuilder.Add<Config_GameSDK>(gameSdk);
             SceneBuilder.Add<ProfilesHandler>(gameSdk);
             var options = SceneBuilder.Child(gameSdk, "Options");
             SceneBuilder.Add<OptionsProfile>(options);
+            var progress = SceneBuilder.Child(gameSdk, "Progress");
+            SceneBuilder.Add<GALDAVIA.Levels.LevelsProfile>(progress);
+            SceneBuilder.Add<GALDAVIA.Levels.StatisticsProfile>(progress);
             SceneBuilder.Add<OptionsManager>(options, ("optionsEntries", new System.Collections.Generic.List<OptionEntry>()));
             SceneBuilder.Add<AAOptionsManager>(options, ("_aAPresets", Presets<AAOptionsManager.AAPreset>(("Off", 0), ("2xMSAA", 2), ("4xMSAA", 4), ("8xMSAA", 8))));
             SceneBuilder.Add<FPSOptionsManager>(options, ("fpsPresets", Presets<FPSOptionsManager.FPSPreset>(("30FPS", 30), ("60FPS", 60), ("Display", 0), ("Unlimited", -1))));
@@ -191,23 +213,6 @@ namespace Example
             SceneBuilder.Add<LoadingManager>(loading);
             SceneBuilder.Add<LoadingManagerLayerStateHandler>(loading, ("setWhileLoading", new System.Collections.Generic.List<LayerState> { new LayerState("Loading", "Loading") }),
                 ("setWhenLoadingComplete", new System.Collections.Generic.List<LayerState> { new LayerState("Loading", "Loaded") }));
-
-            // Levels: the selected package and level, the levels with the player's progress, the finish
-            // criteria of the loaded level, the leaderboards fed by the progress and the tips for the
-            // selected level.
-            var levels = scene.Root("Levels");
-            SceneBuilder.Add<RootBinding<int>>(SceneBuilder.Child(levels, "SelectedLevelPackage"), ("rootData", 1));
-            var levelList = Enumerable.Range(1, 16).Select(n => SceneBuilder.New<Level>(("levelNumber", n), ("levelNameLokaKey", $"LC_Level{n:00}"))).ToList();
-            SceneBuilder.Add<RootBinding<Level>>(SceneBuilder.Child(levels, "SelectedLevel"), ("rootData", levelList[0]));
-            SceneBuilder.Add<LevelsManager>(levels, ("levels", levelList), ("selectedPackageBindingName", "SelectedLevelPackage"));
-            SceneBuilder.Add<GALDAVIA.Levels.StatisticsManager>(levels);
-            SceneBuilder.Add<LevelFinishHandler>(levels);
-            SceneBuilder.Add<LeaderboardsManager>(levels);
-            SceneBuilder.Add<BestPracticesManager>(levels, ("bestPractices", new List<BestPracticesManager.BestPractice>
-            {
-                SceneBuilder.New<BestPracticesManager.BestPractice>(("_name", "Tip_Waypoints")),
-                SceneBuilder.New<BestPracticesManager.BestPractice>(("_name", "Tip_Resources"), ("_levelThreshold", 3)),
-            }));
 
             return scene;
         }
@@ -246,6 +251,14 @@ namespace Example
             return SceneBuilder.ListOf(type, layers.Select(l => SceneBuilder.New(type, ("_layer", l.layer), ("_state", l.state),
                 ("_allowedStates", l.allowed.ToList()))).ToArray());
         }
+
+        /// <summary>
+        /// The achievements AchievementsManager reports: chapters accomplished, chapters with all resource
+        /// badges, unique enemies killed and the first enemy killed.
+        /// </summary>
+        public static readonly string[] AchievementIds = new[] { "One", "Two", "Three", "Four", "Five" }
+            .SelectMany(n => new[] { $"Chapter{n}Accomplished", $"Chapter{n}AllResourceBadges" })
+            .Concat(new[] { "UniqueEnemiesKilled1", "UniqueEnemiesKilled2", "FirstEnemyKilled" }).ToArray();
 
         /// <summary>
         /// An achievement as the GamersNetwork asset lists it, with its id on the Debug network.

@@ -12,9 +12,13 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() => new Scene { name = activeSceneName };
 
+        /// <summary>
+        /// A fresh start: no scene and no listeners (a persistent listener never unsubscribes).
+        /// </summary>
         internal static void Reset()
         {
             activeSceneName = null;
+            activeSceneChanged = null;
             LoadedSceneNames.Clear();
         }
 

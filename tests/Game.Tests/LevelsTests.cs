@@ -4,13 +4,16 @@ using CS.AudioToolkit;
 using Example;
 using GALDAVIA.Entities;
 using GALDAVIA.Entities.Vehicle;
+using GALDAVIA.Levels;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using ZALVETIA.Essentials;
 using ZALVETIA.Essentials.States;
 using ZALVETIA.GamersNetwork;
+using ZALVETIA.GameSDK.Profiles;
 using GN = ZALVETIA.GamersNetwork.GamersNetwork;
 
 namespace Game.Tests
@@ -32,7 +35,7 @@ namespace Game.Tests
     /// <summary>
     /// Levels: the menu's systems (selected package and level bindings, LevelsManager with two packages of
     /// eight levels, the localizer) and the level-select screen, objectives HUD, tips and gamer-network
-    /// managers built in code as the scenes hold them.
+    /// managers built in code as the scenes hold them; the achievements and the saved progress in the start's scene.
     /// </summary>
     public class LevelsTests : EngineTest
     {
@@ -79,6 +82,17 @@ namespace Game.Tests
         {
             for (var n = from; n <= to; n++)
                 manager.LevelSucceeded(levels[n - 1], 100 + n, n % 2 == 0, 10);
+        }
+
+        /// <summary>
+        /// The start's scene, loaded as the named scene, after a few frames; the manager is its LevelsManager.
+        /// </summary>
+        private List<Level> Start(string sceneName)
+        {
+            Program.BuildStartScene().Load(sceneName);
+            Frames(5);
+            manager = Object.FindObjectOfType<LevelsManager>();
+            return manager.GetLevelsOfSelectedPackage();
         }
 
         [Fact]
@@ -258,6 +272,66 @@ namespace Game.Tests
             GN.ReportAchievement("FirstEnemyKilled");
             Frames(2);
             Assert.Contains("AchievementUnlocked", AudioController.Played.Select(p => p.audioID));
+        }
+
+        [Fact]
+        public void AchievementsSendProgressInTheMainMenuAndCompletionAtOnce()
+        {
+            // In a level the partial progress (the start's report, then four levels of chapter one with
+            // three badges and 10 unique kills each) waits.
+            var package = Start("Level");
+            Object.FindObjectOfType<GN>().Initialize();
+            float Percent(string id) => GN.GetAchievement(id).Percent;
+            for (var i = 0; i < 4; i++)
+                manager.LevelSucceeded(package[i], 100, i < 3, 10);
+            Frames(2);
+            Assert.All(Program.AchievementIds, id => Assert.Equal(-1f, Percent(id)));
+            // The first kill is complete: it is sent at once.
+            Object.FindObjectOfType<StatisticsManager>().TotalEnemyKills = 1;
+            Frames(2);
+            Assert.Equal(100f, Percent("FirstEnemyKilled"));
+
+            // The main menu sends the latest queued values (chapter two's negative progress as 0).
+            SceneManager.LoadScene("MainMenu");
+            Assert.Equal(new[] { 50f, 0f, 37.5f, 0f, 40f, 10f }, new[] { "ChapterOneAccomplished", "ChapterTwoAccomplished", "ChapterOneAllResourceBadges",
+                "ChapterTwoAllResourceBadges", "UniqueEnemiesKilled1", "UniqueEnemiesKilled2" }.Select(Percent));
+            // In the main menu progress goes out at once.
+            manager.LevelSucceeded(package[4], 100, false, 10);
+            Frames(2);
+            Assert.Equal((62.5f, 50f), (Percent("ChapterOneAccomplished"), Percent("UniqueEnemiesKilled1")));
+        }
+
+        [Fact]
+        public void LevelsProgressAndKillsSurviveASaveAndANewStart()
+        {
+            var package = Start("MainMenu");
+            for (var i = 0; i < 8; i++)
+                manager.LevelSucceeded(package[i], 1000L * i + 5, i % 2 == 0, i);
+            manager.UnlockPackage(2);
+            Object.FindObjectOfType<StatisticsManager>().TotalEnemyKills = 7;
+            Frames(2);
+            var saved = manager.Results.Select(r => (r.levelNumber, r.resources, r.badge, r.uniqueKills)).ToList();
+            ProfilesHandler.instance.SaveProfile();
+
+            EngineHost.Reset(DataPath);
+            var raised = 0;
+            System.Action onRaised = () => raised++;
+            LevelsProfile.HighestSucceededLevelChanged += onRaised;
+            StatisticsProfile.KillsChanged += onRaised;
+            try
+            {
+                Start("MainMenu");
+            }
+            finally
+            {
+                LevelsProfile.HighestSucceededLevelChanged -= onRaised;
+                StatisticsProfile.KillsChanged -= onRaised;
+            }
+            Assert.Equal(saved, manager.Results.Select(r => (r.levelNumber, r.resources, r.badge, r.uniqueKills)));
+            Assert.Equal((8, LevelsManager.LevelPackageState.Unlocked, 7), (manager.HighestSucceededLevel, manager.GetPackageState(2),
+                Object.FindObjectOfType<StatisticsManager>().TotalEnemyKills));
+            // A loaded progress is neither a rise of the highest level nor new kills.
+            Assert.Equal(0, raised);
         }
     }
 }
