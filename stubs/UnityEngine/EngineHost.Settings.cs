@@ -1,5 +1,5 @@
 // Stand-in for a fresh start of the player: EngineHost.Reset sets the screen, input, language,
-// frame-rate, display, quality, GUI and loaded-scene stand-ins back to their start values.
+// frame-rate, display, quality, GUI, 2D physics and loaded-scene stand-ins back to their start values.
 namespace UnityEngine
 {
     public static partial class EngineHost
@@ -7,6 +7,8 @@ namespace UnityEngine
         private static void ResetSettings()
         {
             GUI.Reset();
+            Physics2D.gravity = new Vector2(0f, -9.81f);
+            Physics2D.simulationMode = SimulationMode2D.FixedUpdate;
             SceneManagement.SceneManager.Reset();
             Screen.width = 1920;
             Screen.height = 1080;

@@ -24,6 +24,8 @@ namespace Game.Tests
             // A fresh start has no systems registered (one that never reached NotInitialized, e.g. an
             // UnInitializable UserContext, stays in the static registry after its object is gone).
             ZALVETIA.Essentials.SingletonSystemRegistry.SingletonSystems.Clear();
+            // Nor is the consistent physics loop running.
+            ZALVETIA.GameSDK.ConsistentPhysics.PhysicsStepper.StopSimulation();
         }
 
         public virtual void Dispose()

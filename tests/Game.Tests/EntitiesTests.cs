@@ -40,15 +40,7 @@ namespace Game.Tests
 
         public EntitiesTests()
         {
-            PhysicsStepper.StopSimulation();
             Physics2D.gravity = Vector2.zero;
-        }
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            PhysicsStepper.StopSimulation();
-            Physics2D.gravity = new Vector2(0f, -9.81f);
         }
 
         internal static GameObject Systems(bool updater = false)

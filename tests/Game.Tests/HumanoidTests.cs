@@ -21,15 +21,7 @@ namespace Game.Tests
     {
         public HumanoidTests()
         {
-            PhysicsStepper.StopSimulation();
             Physics2D.gravity = Vector2.zero;
-        }
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            PhysicsStepper.StopSimulation();
-            Physics2D.gravity = new Vector2(0f, -9.81f);
         }
 
         private static HumanoidState S(Intent intent, PhysicsSetup setup = PhysicsSetup.Capsule) => new HumanoidState(intent, setup);
