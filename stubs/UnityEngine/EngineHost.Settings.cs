@@ -19,6 +19,8 @@ namespace UnityEngine
             Screen.fullScreenMode = FullScreenMode.FullScreenWindow;
             QualitySettings.Reset();
             Input.touchCount = 0;
+            Input.KeysDown.Clear();
+            Input.MouseButtonsDown.Clear();
             Application.platform = RuntimePlatform.LinuxPlayer;
             Application.systemLanguage = SystemLanguage.English;
             Application.targetFrameRate = -1;

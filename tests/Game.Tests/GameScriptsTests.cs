@@ -23,20 +23,8 @@ namespace Game.Tests
     {
         public GameScriptsTests()
         {
-            PhysicsStepper.StopSimulation();
             Physics2D.gravity = Vector2.zero;
             AudioController.Played.Clear();
-            Input.KeysDown.Clear();
-            Input.MouseButtonsDown.Clear();
-        }
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            PhysicsStepper.StopSimulation();
-            Physics2D.gravity = new Vector2(0f, -9.81f);
-            Input.KeysDown.Clear();
-            Input.MouseButtonsDown.Clear();
         }
 
         private static Collision2D Hit(Vector2 velocity, params (Vector2 point, float impulse)[] contacts) => new Collision2D

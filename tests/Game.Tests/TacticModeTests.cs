@@ -37,17 +37,10 @@ namespace Game.Tests
 
         public TacticModeTests()
         {
-            PhysicsStepper.StopSimulation();
             Physics2D.gravity = Vector2.zero;
             ComponentSnapshotSystem.ClearSnapshots();
             CSSceneReferences.ClearCache();
             Level();
-        }
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            Physics2D.gravity = new Vector2(0f, -9.81f);
         }
 
         private static T Ref<T>(T component, int refId) where T : Component, ISerializableReference
