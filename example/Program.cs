@@ -25,22 +25,25 @@ using ZALVETIA.GameSDK.Profiles;
 namespace Example
 {
     /// <summary>
-    /// The start: builds the start scene's systems, runs the frame loop and prints the log. Stops
-    /// when the game calls Application.Quit or after the frame count given on the command line.
-    /// Arguments: [frames (300)] [data folder (data/ beside the program)].
+    /// The start: builds the start scene's systems with SteamManager's licence check, runs the frame
+    /// loop and prints the log. Stops when the game calls Application.Quit or after the frame count
+    /// given on the command line.
+    /// Arguments: [frames (300)] [data folder (data/ beside the program)], then the game's own
+    /// parameters (e.g. -lang German).
     /// </summary>
     public static class Program
     {
         public static int Main(string[] args)
         {
             var frames = args.Length > 0 ? int.Parse(args[0]) : 300;
-            var dataPath = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "data");
+            // The data folder is the second argument unless that is a parameter (e.g. "-lang German").
+            var dataPath = args.Length > 1 && !args[1].StartsWith("-") ? args[1] : Path.Combine(AppContext.BaseDirectory, "data");
             // SteamManager's [RuntimeInitializeOnLoadMethod]: the Steam language hook, called as the
-            // engine calls it, before the scene loads; with no SteamManager running, LanguageSelector's
+            // engine calls it, before the scene loads; with SteamManager not initialized, LanguageSelector's
             // own timeout falls back.
             SteamManager.LanguageHook();
             Run(frames, dataPath, realTime: true);
-            // The player closes after the last frame: the quit messages go out (the profile saves).
+            // The player closes after the last frame or the game's quit: the quit messages go out (the profile saves).
             if (!EngineHost.IsQuitting)
                 EngineHost.Quit();
             return 0;
@@ -50,8 +53,12 @@ namespace Example
         {
             Directory.CreateDirectory(dataPath);
             EngineHost.Start(dataPath);
-            BuildStartScene().Load("MainMenu");
-            var ran = realTime ? RunInRealTime(frames) : EngineHost.Run(frames);
+            var scene = BuildStartScene();
+            // The desktop (Steam) build's first scene holds SteamManager, the licence check: without a
+            // running Steam client (or without owning the game) it quits the game.
+            SceneBuilder.Add<SteamManager>(scene.Root("SteamManager"));
+            scene.Load("MainMenu");
+            var ran = RunFrames(frames, realTime);
             Debug.Log($"[Start] {ran} frames run");
             foreach (var behaviour in UnityEngine.Object.FindObjectsOfType<InitializationBehaviour>(true))
                 Debug.Log($"[Start] {behaviour.GetType().Name} on {behaviour.name}: {behaviour.State}" + (behaviour is ISingletonSystem system ? $", system {system.State}" : ""));
@@ -68,19 +75,26 @@ namespace Example
         }
 
         /// <summary>
-        /// Frames at the pace of the game clock (FrameDeltaTime each), as a player shows them, so that
-        /// the game's waits in real time (e.g. LanguageSelector's 2 s for the language hook) end where
-        /// they would.
+        /// Frames until the game asks to quit or the count is reached; the quit itself (the quit
+        /// messages, every object destroyed) is left to the caller, after the systems' states are
+        /// logged. In real time the frames come at the pace of the game clock (FrameDeltaTime each), as
+        /// a player shows them, so that the game's waits in real time (e.g. LanguageSelector's 2 s for
+        /// the language hook) end where they would.
         /// </summary>
-        private static int RunInRealTime(int frames)
+        private static int RunFrames(int frames, bool realTime)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
             var ran = 0;
-            while (ran < frames && EngineHost.Run(1) == 1)
+            // As in the engine, a quit asked for during a frame (or while the scene loads) ends the loop
+            // once that frame is done.
+            while (ran < frames)
             {
+                EngineHost.Frame();
                 ran++;
+                if (EngineHost.QuitRequested)
+                    break;
                 var due = TimeSpan.FromSeconds(ran * EngineHost.FrameDeltaTime) - clock.Elapsed;
-                if (due > TimeSpan.Zero)
+                if (realTime && due > TimeSpan.Zero)
                     System.Threading.Thread.Sleep(due);
             }
             return ran;

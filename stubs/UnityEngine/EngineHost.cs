@@ -25,12 +25,12 @@ namespace UnityEngine
         public static bool IsQuitting { get; private set; }
 
         /// <summary>
-        /// Sets the data folder (Application.persistentDataPath), reads the saved PlayerPrefs and
-        /// makes the frame loop's SynchronizationContext current on this thread.
+        /// Sets the data folder (Application.persistentDataPath, always absolute as the engine's is),
+        /// reads the saved PlayerPrefs and makes the frame loop's SynchronizationContext current on this thread.
         /// </summary>
         public static void Start(string persistentDataPath)
         {
-            Application.persistentDataPath = persistentDataPath;
+            Application.persistentDataPath = System.IO.Path.GetFullPath(persistentDataPath);
             PlayerPrefs.Load();
             SynchronizationContext.SetSynchronizationContext(synchronizationContext);
         }

@@ -325,10 +325,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheStartRunsItsFrameLoop()
+        public void TheStartSceneBringsUpTheFramework()
         {
-            Assert.Equal(5, Program.Run(5, DataPath));
-            Assert.Equal(5, Time.frameCount);
+            Program.BuildStartScene().Load();
+            Frames(5);
             Assert.NotNull(Initializer.Instance);
             var config = UnityEngine.Object.FindObjectOfType<Config_Essentials>();
             Assert.Equal(YieldState.Done, config.State);

@@ -271,13 +271,28 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SteamStartUpFailsWithoutTheClientAndQuitsTheGame()
+        public void TheStartStopsAtTheLicenceCheckWithoutTheSteamClient()
         {
-            var steam = Make<SteamManager>("Steam", null, ("_steamAppId", 480u));
-            Frames(1);
+            var errors = CaptureLog(LogType.Error);
+            Assert.Equal(1, Program.Run(300, DataPath));
+            Assert.True(EngineHost.QuitRequested);
+            var steam = UnityEngine.Object.FindObjectOfType<SteamManager>();
             Assert.Equal(SystemState.NotInitialized, steam.State);
             Assert.False(steam.DLCUnlocked(481));
-            Assert.True(EngineHost.QuitRequested);
+            Assert.Contains(errors, e => e.StartsWith("[SteamManager] Exception calling SteamClient.Init()"));
+        }
+
+        [Fact]
+        public void TheStartTakesAParameterAfterTheFrameCountAsNoDataFolder()
+        {
+            var start = new System.Diagnostics.ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
+            foreach (var argument in new[] { Path.Combine(AppContext.BaseDirectory, "Example.dll"), "300", "-lang", "German" })
+                start.ArgumentList.Add(argument);
+            using var process = System.Diagnostics.Process.Start(start);
+            var output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            Assert.Contains("[Start] 1 frames run", output);
+            Assert.Contains($"Profile Loaded, {Path.Combine(AppContext.BaseDirectory, "data", ProfileStorage.serializedProfileFilename)} exists: True", output);
         }
 
         [Fact]

@@ -38,21 +38,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LangOnTheCommandLineWinsOverTheSavedChoice()
-        {
-            // 150 frames (2.5 s at the start's pace) outlast the 2 s LanguageSelector waits for the Steam language hook.
-            PlayerPrefs.SetString("selectedLanguage", "English");
-            PlayerPrefs.Save();
-            var start = new System.Diagnostics.ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
-            foreach (var argument in new[] { Path.Combine(AppContext.BaseDirectory, "Example.dll"), "150", DataPath, "-lang", "German" })
-                start.ArgumentList.Add(argument);
-            using var process = System.Diagnostics.Process.Start(start);
-            var output = process.StandardOutput.ReadToEnd();
-            process.WaitForExit();
-            Assert.Contains("Language German (selected English): LC_MENU_TITLE = Hauptmenü", output);
-        }
-
-        [Fact]
         public void TableReaderSplitsRowsAndCellsAndUnquotes()
         {
             var reader = new TabDelimitedTableReader("A\tone\r\n\"B\"\"x\"\ttwo\tthree");

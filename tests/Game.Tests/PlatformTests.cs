@@ -513,9 +513,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheStartBringsUpItsPlatformServices()
+        public void TheStartSceneBringsUpItsPlatformServices()
         {
-            Program.Run(30, DataPath);
+            Program.BuildStartScene().Load();
+            Frames(30);
 
             Assert.Equal(SystemState.UnInitializable, UnityEngine.Object.FindObjectOfType<UserContext>().State);
             Assert.Equal(SystemState.Operational, UnityEngine.Object.FindObjectOfType<FS>().State);
