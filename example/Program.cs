@@ -110,7 +110,8 @@ namespace Example
             SceneBuilder.Add<Config_Essentials>(essentials, ("applicationVersion", "1.0"));
 
             var localization = SceneBuilder.Child(essentials, "Localization");
-            SceneBuilder.Add<ConfigurableLocalizer>(localization, ("localisations", LanguageConfigs()));
+            SceneBuilder.Add<ConfigurableLocalizer>(localization, ("localisations", LanguageConfigs()),
+                ("_availableLanguages", Localizer.LanguageId.English | Localizer.LanguageId.German));
             SceneBuilder.Add<LanguageSelector>(localization);
 
             SceneBuilder.Add<ScreenBasedUIScaler>(essentials);
@@ -163,10 +164,12 @@ namespace Example
             SceneBuilder.Add<ZALVETIA.GamersNetwork.GamersNetwork>(scene.Root("GamersNetwork"),
                 ("_implementation", ScriptableObject.CreateInstance<GamersNetworkImplementation_Debug>()),
                 ("_achievements", AchievementIds.Select(NewAchievement).ToArray()),
-                ("_leaderboards", new[] { NewLeaderboard("LowestResourceOverall", Leaderboard.LeaderboardType.Lowest_Is_Better, 1) }));
+                ("_leaderboards", new[] { "", "E1", "E2", "E3", "E4", "E5" }
+                    .Select(chapter => NewLeaderboard("LowestResourceOverall" + chapter, Leaderboard.LeaderboardType.Lowest_Is_Better, 1)).ToArray()));
 
             // In-game systems: the consistent physics loop, stepped from the engine's fixed update, and
-            // its singleton services (entity registry, timers, jiggle bars, the humanoid movers).
+            // its singleton services (entity registry, timers, jiggle bars, the humanoid movers, the vehicle
+            // attachments).
             var inGame = scene.Root("InGame");
             SceneBuilder.Add<PhysicsStepperUpdater>(inGame);
             SceneBuilder.Add<PhysicsEntitiesRegistry>(inGame);
@@ -174,6 +177,7 @@ namespace Example
             SceneBuilder.Add<JiggleHingeBarHandler>(inGame);
             SceneBuilder.Add<PhysicsObjectMover_LinearHumanoid>(inGame);
             SceneBuilder.Add<PhysicsObjectMover_Portal>(inGame);
+            SceneBuilder.Add<HumanoidVehicleAttachmentHandler>(inGame);
 
             // Tactic mode: the level's characters, its ammunition, the decisions per character and waypoint
             // (stepped at order 28), with the binding of the decisions still to take and their reasons;

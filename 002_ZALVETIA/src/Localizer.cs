@@ -171,16 +171,15 @@ public abstract class Localizer : SingletonInitializationBehaviour<Localizer>
 
   public virtual bool SetLanguage(LanguageId languageID)
   {
-    // Assigned before the check, so a failed call leaves CurrentLanguageImplementation null while
-    // CurrentLanguage keeps the previous id; later Text calls then return the "no language" error
-    // text.
-    CurrentLanguageImplementation = GetLanguageImplementation(languageID);
-    if (CurrentLanguageImplementation == null)
+    // A failed call keeps the current language, so texts stay in it.
+    var implementation = GetLanguageImplementation(languageID);
+    if (implementation == null)
     {
       Debug.LogError("Language with ID '" + languageID + "' does not exist");
       return false;
     }
 
+    CurrentLanguageImplementation = implementation;
     CurrentLanguage = languageID;
     // Only called on success, so listeners are not notified of a failed switch.
     SetChanged();

@@ -26,13 +26,12 @@ public abstract class AOptionEntry : ZALVETIA.Essentials.InitializationBehaviour
     }
 
     /// <summary>
-    /// Cancel and apply both run ApplyOption, so an entry with pending changes is written through
-    /// on either button; CancelOption is never called from here.
+    /// Cancel runs CancelOption on an entry with pending changes, so nothing is written through.
     /// </summary>
     private void OnCancelOptions()
     {
         if (SomethingToApply())
-            ApplyOption();
+            CancelOption();
     }
 
     private void OnApplyOptions()

@@ -25,8 +25,8 @@ public class SceneFaderAlphaSetter : InitializationBehaviour
 		set
 		{
 			cGroup.alpha = value;
-			// Raycasts are blocked only at fully transparent, value 0.
-			cGroup.blocksRaycasts = value == 0;
+			// Raycasts are blocked while the overlay is visible, value above 0.
+			cGroup.blocksRaycasts = value > 0;
 		}
 	}
 

@@ -167,6 +167,7 @@ namespace Game.Tests
                 Frames(6);
                 Assert.Equal(SceneFader.FadeState.FadingOut, fader.State);
                 Assert.InRange(group.alpha, 0.3f, 0.7f);
+                Assert.True(group.blocksRaycasts);
                 Assert.Equal("Fading", states.GetState("SceneFader"));
                 // A request during the fade is dropped.
                 fader.LoadScene("Level2", false);
@@ -175,6 +176,7 @@ namespace Game.Tests
                 Assert.Equal(new[] { "Level1" }, announced);
                 Assert.Equal("Level1", SceneManager.LoadedSceneNames.Last());
                 Assert.Equal(0f, group.alpha);
+                Assert.False(group.blocksRaycasts);
                 Assert.Equal("", states.GetState("SceneFader"));
             }
             finally
@@ -401,9 +403,15 @@ namespace Game.Tests
             Assert.False(apply.IsVisible);
 
             toggle.isOn = true;
+            dropdown.value = 0;
             Frames(1);
             Assert.True(apply.IsVisible);
             creator.transform.Find("Cancel").GetComponent<Button>().onClick.Invoke();
+            Frames(1);
+            // Cancel applies nothing; shown again, the rows hold the stored values.
+            Assert.Equal((false, 8), (OptionsManager.instance.ShowNotifications, QualitySettings.antiAliasing));
+            creator.gameObject.SetActive(false);
+            creator.gameObject.SetActive(true);
             Frames(1);
             Assert.False(apply.IsVisible);
         }

@@ -119,8 +119,8 @@ namespace Game.Tests
             capsule.ConsistentUpdate();
             Assert.Equal(2f, capsuleCollider.size.y, 4);
 
-            // A rider on a pickup falls off once tilted past the angle limit.
-            Make<HumanoidVehicleAttachmentHandler>("Handler");
+            // A rider on a pickup falls off once tilted past the angle limit (the start's scene holds the handler).
+            Program.BuildStartScene().Load();
             Frames(1);
             var rider = EntitiesTests.Humanoid<PhysicsEntity_Humanoid>("Rider", 0f, 0f);
             SceneBuilder.SetField(rider, "state", new HumanoidState(Intent.RidingPickup, PhysicsSetup.Capsule));

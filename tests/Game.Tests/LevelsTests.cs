@@ -248,15 +248,9 @@ namespace Game.Tests
         [Fact]
         public void AchievementsAndLeaderboards()
         {
-            Menu();
-            var network = Make<GN>("GamersNetwork", null, ("_implementation", ScriptableObject.CreateInstance<GamersNetworkImplementation_Debug>()),
-                ("_achievements", new[] { Program.NewAchievement("FirstEnemyKilled") }),
-                ("_leaderboards", new[] { "LowestResourceOverall", "LowestResourceOverallE1", "LowestResourceOverallE2" }
-                    .Select(id => Program.NewLeaderboard(id, Leaderboard.LeaderboardType.Lowest_Is_Better, 0)).ToArray()));
-            Frames(2);
-            network.Initialize();
-            Make<LeaderboardsManager>("Leaderboards");
-            Make<AchievementSoundPlayer>("AchievementSound");
+            // The start's gamer network holds the boards its LeaderboardsManager reports to.
+            Start("MainMenu");
+            Object.FindObjectOfType<GN>().Initialize();
             AudioController.Played.Clear();
             Frames(3);
 

@@ -38,6 +38,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASystemLanguageWithoutATableFallsBackToEnglishWhichIsKept()
+        {
+            // The start's localizer offers the languages it ships, so a French system falls back to English.
+            Application.systemLanguage = SystemLanguage.French;
+            Program.BuildStartScene().Load();
+            Frames(3);
+            Assert.Equal(Localizer.LanguageId.English, LanguageSelector.AutoLanguageId);
+            // Asked for a language without a table, the localizer keeps the current one.
+            Assert.False(UnityEngine.Object.FindObjectOfType<ConfigurableLocalizer>().SetLanguage(Localizer.LanguageId.French));
+            Assert.Equal("Main menu", Localizer.Text("LC_MENU_TITLE"));
+        }
+
+        [Fact]
         public void TableReaderSplitsRowsAndCellsAndUnquotes()
         {
             var reader = new TabDelimitedTableReader("A\tone\r\n\"B\"\"x\"\ttwo\tthree");
