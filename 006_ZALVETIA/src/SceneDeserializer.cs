@@ -36,6 +36,9 @@ public class SceneDeserializer : InitializationBehaviour
 		}
 
 		IsDuringDeserialization = true;
+		// The level loaded before is no longer the deserialized one: listeners added during this
+		// load wait for it.
+		DeSerialized = false;
 		// The flag is set before the async load starts and is reset only by the done callback or
 		// OnDisableEx. On error nothing here clears it.
 		_sceneLoader.LoadScene (sceneName, () => SceneDeserializionDone (sceneName), onError);

@@ -8,6 +8,7 @@ using GALDAVIA.Entities.Humanoid;
 using UnityEngine;
 using Xunit;
 using ZALVETIA.GameSDK.ConsistentPhysics;
+using ZALVETIA.Serializer;
 
 namespace Game.Tests
 {
@@ -18,15 +19,6 @@ namespace Game.Tests
         public bool HasTriggered { get; private set; }
         public int Triggers;
         public void Trigger() { HasTriggered = true; Triggers++; }
-    }
-
-    /// <summary>A damage zone that keeps what it took.</summary>
-    public class RecordingDamageZone : ADamageZone
-    {
-        public List<ImpulseImpact> Impulses = new List<ImpulseImpact>();
-        public List<DamageImpact> Damages = new List<DamageImpact>();
-        public override void ApplyImpulse(ImpulseImpact impulseImpact) => Impulses.Add(impulseImpact);
-        public override void ApplyDamage(DamageImpact damageImpact) => Damages.Add(damageImpact);
     }
 
     /// <summary>
@@ -43,11 +35,9 @@ namespace Game.Tests
             Physics2D.gravity = Vector2.zero;
         }
 
-        internal static GameObject Systems(bool updater = false)
+        internal static GameObject Systems()
         {
             var go = new GameObject("InGame");
-            if (updater)
-                go.AddComponent<PhysicsStepperUpdater>();
             go.AddComponent<PhysicsEntitiesRegistry>();
             go.AddComponent<TimerHandler>();
             go.AddComponent<JiggleHingeBarHandler>();
@@ -172,7 +162,7 @@ namespace Game.Tests
         [Fact]
         public void RegistryKeepsEntitiesInitializesThemAtTheStartRefreshesThemEachStepAndReportsChanges()
         {
-            Systems(updater: true);
+            Systems();
             var registry = PhysicsEntitiesRegistry.instance;
             var ground = Ground(0f, dynamic: false);
             var zombie = Humanoid<PhysicsEntity_AI_Zombie>("Zombie", 3f, 0f);
@@ -181,7 +171,8 @@ namespace Game.Tests
             zombie.Capsule.BottomRigidbody.position = new Vector2(9f, 9f);
             var changes = 0;
             registry.Changed += _ => changes++;
-            Frames(3);
+            Frames(1);
+            Steps(2);
 
             Assert.True(PhysicsStepper.SimulationStarted);
             Assert.True(PhysicsStepper.Step > 0);
@@ -196,7 +187,7 @@ namespace Game.Tests
 
             // Refreshed each step: the ground goes away, the entity is airborne.
             ground.transform.position = new Vector3(0f, -5f, 0f);
-            Frames(2);
+            Steps(2);
             Assert.False(zombie.Grounded);
 
             // A restored snapshot recomputes the ground from the restored state.
@@ -210,6 +201,39 @@ namespace Game.Tests
             Assert.Equal(1, changes);
             plain.gameObject.SetActive(false);
             Assert.Null(registry.FindByInstanceId(plain.GetInstanceID()));
+        }
+
+        [Fact]
+        public void ALoadedLevelStartsThePhysicsLoopAndANewLevelStartsItAgain()
+        {
+            var prefab = TestLevel.Prefab("Cannonball", typeof(Rigidbody2D), typeof(Cannonball));
+            SceneBuilder.SetField(prefab.GetComponent<Cannonball>(), "direction", new Vector2(1f, 0f));
+            SceneBuilder.SetField(prefab.GetComponent<Cannonball>(), "speed", 3f);
+            var data = new SceneData();
+            data.sceneDataPrefabs.Add(new SceneDataPrefab { prefabName = "Cannonball", displayName = "Ball", scale = Vector3.one });
+            TestLevel.Save("Levels/cannon", data);
+            Program.BuildStartScene().Load();
+            Frames(10);
+            // The main menu runs no simulation.
+            Assert.False(PhysicsStepper.SimulationStarted);
+
+            var deserializer = Object.FindObjectOfType<SceneDeserializer>();
+            Rigidbody2D LoadLevel()
+            {
+                deserializer.LoadScene("Levels/cannon");
+                for (var i = 0; i < 20 && !SceneDeserializer.DeSerialized; i++)
+                    Frames(1);
+                Frames(10);
+                return GameObject.Find("Ball").GetComponent<Rigidbody2D>();
+            }
+            var ball = LoadLevel();
+            Assert.Equal(3f, ball.velocity.x);
+            Assert.True(ball.position.x > 0.3f);
+            var steps = PhysicsStepper.Step;
+            // The next level's cannonball is launched at its own start.
+            ball = LoadLevel();
+            Assert.Equal(3f, ball.velocity.x);
+            Assert.InRange(PhysicsStepper.Step, 1, steps);
         }
 
         [Fact]

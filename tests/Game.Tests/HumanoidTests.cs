@@ -110,34 +110,37 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MeleeHitsTheTargetsDamageZoneOnceInReachAndEndsTheAttack()
+        public void MeleeHitTurnsTheTargetIntoARagdollPushedByTheBlowAndEndsTheAttack()
         {
             Systems();
             Ground(0f);
             var attacker = Humanoid<PhysicsEntity_Humanoid>("Attacker", 0f, 0f);
             var target = Humanoid<PhysicsEntity_Humanoid>("Target", 0.6f, 0f, flipped: true);
-            var zone = target.gameObject.AddComponent<RecordingDamageZone>();
+            target.gameObject.SetActive(false);
+            SceneBuilder.Add<DamageZone_Humanoid>(target.gameObject, ("physicsEntity_Humanoid", target));
+            target.gameObject.SetActive(true);
             SceneBuilder.SetField(attacker.MeleeAgent, "lookahead", 1f);
             SceneBuilder.SetField(attacker.Capsule, "meleeNoisePrefab", new GameObject("Noise"));
             var attacked = 0;
             attacker.MeleeAgent.Attacked += () => attacked++;
             Frames(1);
             Steps(1);
+            var hits = States(target);
 
             attacker.MeleeAgent.Attack(target);
             Assert.Equal((Intent.MeleeAttacking, 1), (attacker.State.Intent, attacked));
             Assert.Contains(attacker, target.MeleeAgent.Attackers);
             Steps(14);
-            Assert.Empty(zone.Damages);
+            Assert.Empty(hits);
             Steps(2);
-            var impulse = Assert.Single(zone.Impulses);
-            Assert.Equal((2f, ADamageZone.Origin.Manually), (impulse.impulse, impulse.origin));
-            Assert.Equal(1f, impulse.direction.magnitude, 3);
-            Assert.Equal(1f, Assert.Single(zone.Damages).damage);
+            // The blow (2 along the attack, away from the attacker) pushes the ragdoll body nearest to it.
+            Assert.Equal(new[] { new HumanoidState(Intent.Ragdoll, PhysicsSetup.Ragdoll) }, hits);
+            var ragdoll = target.Ragdoll;
+            Assert.InRange(new[] { ragdoll.TopRigidbody, ragdoll.TopPelvisRigidbody, ragdoll.BottomPelvisRigidbody, ragdoll.BottomRigidbody }.Max(b => b.velocity.x), 1f, 2f);
             Assert.Single(GameObject.Find("MeleeNoise").transform.Cast<Transform>());
 
             StepUntil(attacker, Intent.Upright);
-            Assert.Single(zone.Damages);
+            Assert.Single(hits);
             Assert.Null(attacker.MeleeAgent.Target);
             Assert.Empty(target.MeleeAgent.Attackers);
         }
