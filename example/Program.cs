@@ -167,7 +167,7 @@ namespace Example
                 ("_leaderboards", new[] { "", "E1", "E2", "E3", "E4", "E5" }
                     .Select(chapter => NewLeaderboard("LowestResourceOverall" + chapter, Leaderboard.LeaderboardType.Lowest_Is_Better, 1)).ToArray()));
 
-            // In-game systems: the consistent physics loop, stepped from the engine's fixed update, and
+            // In-game systems: the consistent physics loop, stepped from the engine's fixed update once a level is loaded, and
             // its singleton services (entity registry, timers, jiggle bars, the humanoid movers, the vehicle
             // attachments).
             var inGame = scene.Root("InGame");
