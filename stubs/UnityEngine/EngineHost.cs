@@ -118,6 +118,8 @@ namespace UnityEngine
         /// </summary>
         public static void Reset(string persistentDataPath)
         {
+            // The awaits of the objects' OnDestroy resume on the frame loop, as the engine's do.
+            SynchronizationContext.SetSynchronizationContext(synchronizationContext);
             DestroyAll();
             synchronizationContext.Pump();
             pendingDestroys.Clear();

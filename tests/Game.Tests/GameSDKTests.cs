@@ -321,7 +321,12 @@ namespace Game.Tests
                 Frames(2);
                 Assert.Equal(Localizer.LanguageId.English, localizer.CurrentLanguage);
                 System.Threading.Thread.Sleep(2200);
-                Frames(2);
+                // The timeout resumes on the frame loop once the thread pool (kept busy by the waiting hook) fires it.
+                for (var i = 0; i < 50 && localizer.CurrentLanguage != Localizer.LanguageId.German; i++)
+                {
+                    System.Threading.Thread.Sleep(20);
+                    Frames(1);
+                }
                 Assert.Contains("[LanguageSelector] CacheAutoLanguageID timed out getting language from LanguageHook!", errors);
                 Assert.Equal(Localizer.LanguageId.German, localizer.CurrentLanguage);
             }
