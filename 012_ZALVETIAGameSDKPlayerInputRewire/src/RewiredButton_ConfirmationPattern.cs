@@ -50,10 +50,14 @@ public class RewiredButton_ConfirmationPattern : RewiredButton
 		
 		if (obj.actionName == this.Action)
 		{
-			// With length 3 the button performs on the third correct press in a row.
+			// With length 3 the button performs on the third correct press in a row; the next
+			// perform needs the whole pattern again.
 			var newCount = ++ControllerPatternPerformedCount;
 			if (newCount >= controllerPatternLength)
+			{
+				ControllerPatternPerformedCount = 0;
 				this.Perform();
+			}
 		}
 		else
 		{

@@ -505,8 +505,12 @@ namespace ZALVETIA.GameSDK.PlayerInput.Rewired
 				var selectedDistance = float.PositiveInfinity;
 				var selectedNavigationInput = 0f;
 
-				// Throws if the bound selectable is not registered.
-				var selectedScreenPos = registeredSelectables.First(x => x.selectable == selectedRewiredSelectableBinding.Data).ScreenPos;
+				// A bound selectable that is not registered here (another navigator's, or unregistered)
+				// gives no position to navigate from.
+				var selected = registeredSelectables.FirstOrDefault(x => x.selectable == selectedRewiredSelectableBinding.Data);
+				if (selected.selectable == null)
+					return false;
+				var selectedScreenPos = selected.ScreenPos;
 
 				// Digital presses get 4 passes, each widening the accepted cone. Analog input gets
 				// a single strict pass.
@@ -574,11 +578,12 @@ namespace ZALVETIA.GameSDK.PlayerInput.Rewired
 		/// <summary>
 		/// Follows the Unity navigation chain in one direction and skips over controls that are
 		/// unregistered, not RewiredSelectables, or cannot be performed. A chain that loops back on
-		/// itself never ends.
+		/// itself ends at the first control it meets again, with no result.
 		/// </summary>
 		RewiredSelectable TryNavigateEventSystem(Direction direction)
 		{
 			var current = selectedRewiredSelectableBinding.Data.Selectable;
+			var visited = new HashSet<UnityEngine.UI.Selectable> { current };
 			while (true)
 			{
 				switch (direction)
@@ -597,7 +602,7 @@ namespace ZALVETIA.GameSDK.PlayerInput.Rewired
 						break;
 				}
 
-				if (current == null)
+				if (current == null || !visited.Add(current))
 				{
 					break;
 				}

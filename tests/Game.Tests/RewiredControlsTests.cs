@@ -197,6 +197,22 @@ namespace Game.Tests
             Assert.Same(bottom.gameObject, EventSystem.current.currentSelectedGameObject);
             Press("Submit");
             Assert.Equal(1, clicks);
+
+            // A link back to the control itself is no move: the screen-space search finds the top.
+            bottom.Selectable.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnUp = bottom.Selectable };
+            Press("Up");
+            Assert.Same(top, Navigator().SelectedSelectable);
+
+            // A bound control this navigator does not hold (unregistered) is no place to move from.
+            var exceptions = 0;
+            Application.LogCallback count = (text, stack, type) => { if (type == LogType.Exception) exceptions++; };
+            Application.logMessageReceived += count;
+            Navigator().Unregister(top);
+            EventSystem.current.SetSelectedGameObject(top.gameObject);
+            Press("Down");
+            Application.logMessageReceived -= count;
+            Assert.Equal(0, exceptions);
+            Assert.Same(top, Navigator().SelectedSelectable);
         }
 
         private static RewiredSelectablesNavigator_Generic Navigator() => Object.FindObjectOfType<RewiredSelectablesNavigator_Generic>();
