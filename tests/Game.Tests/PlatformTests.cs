@@ -343,6 +343,13 @@ namespace Game.Tests
                 GN.ReportAchievement("FirstEnemyKilled");
                 Frames(2);
                 Assert.Equal(1, achieved);
+
+                // A report the implementation takes answers its caller with success.
+                var other = Program.NewAchievement("Other");
+                SceneBuilder.SetField(other, "_percent", 50f);
+                var response = new Response_Report();
+                other.Report(network.Implementation, response);
+                Assert.Equal(CallResult.Success, response.Result);
             }
             finally
             {
@@ -367,6 +374,12 @@ namespace Game.Tests
             Assert.Equal(30, GN.GetLeaderboard("Highest").Score);
             // 5 is under the board's minimum of 10 and is not sent; 70 and 20 are not better.
             Assert.Equal(new[] { "score Lowest 50", "score Highest 30" }, implementation.Calls);
+            // A score the implementation takes answers its caller with success.
+            var other = Program.NewLeaderboard("Other", Leaderboard.LeaderboardType.Higher_Is_Better, 0);
+            SceneBuilder.SetField(other, "_score", 7L);
+            var response = new Response_Report();
+            other.Report(ScriptableObject.CreateInstance<GamersNetworkImplementation_Debug>(), response);
+            Assert.Equal(CallResult.Success, response.Result);
 
             Make<Config_Essentials>("Config", null, ("debugBuild", true));
             GN.ReportLeaderboardScore("Lowest", 10);

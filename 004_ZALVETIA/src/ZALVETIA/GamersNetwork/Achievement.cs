@@ -127,8 +127,8 @@ namespace ZALVETIA.GamersNetwork
 			}
 			else
 			{
-				// Success leaves response.Result untouched; only the failure path sets it here.
 				RemotePercent = reportingValue;
+				response.Result = CallResult.OK;
 			}
 
 			IsReporting = false;

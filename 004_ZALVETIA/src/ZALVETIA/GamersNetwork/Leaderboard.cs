@@ -147,6 +147,7 @@ namespace ZALVETIA.GamersNetwork
 			else
 			{
 				RemoteScore = reportingValue;
+				response.Result = CallResult.OK;
 			}
 
 			IsReporting = false;
