@@ -82,6 +82,7 @@ namespace ZALVETIA.GamersNetwork.GDK
             else
             {
                 RemotePayload = reportingValue;
+                response.Result = CallResult.SUCCESS;
             }
             IsReporting = false;
         }
