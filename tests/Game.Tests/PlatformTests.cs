@@ -526,6 +526,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PS5ActivitiesThatSendNothingEndTheirReport()
+        {
+            var ps5 = ScriptableObject.CreateInstance<GamersNetworkImplementation_PS5>();
+            // Abandoning sends nothing (not implemented): the report ends with success.
+            var abandoned = new ZALVETIA.GamersNetwork.PS5.Activities.Activity { State = ZALVETIA.GamersNetwork.PS5.Activities.Activity.ActivityState.Abandoned };
+            var response = new Response_Report();
+            abandoned.Report(ps5, response);
+            Assert.Equal(CallResult.Success, response.Result);
+            Assert.False(abandoned.IsReporting);
+
+            // A new outcome of an activity not started is refused for good, and the activity is not left reporting.
+            var notStarted = new ZALVETIA.GamersNetwork.PS5.Activities.Activity { Outcome = GamersNetworkImplementation_PS5.ActivityOutcome.FAILED };
+            response = new Response_Report();
+            notStarted.Report(ps5, response);
+            Assert.Equal(CallResult.Failed, response.Result);
+            Assert.False(response.CanRetry);
+            Assert.False(notStarted.IsReporting);
+        }
+
+        [Fact]
         public void TheStartSceneBringsUpItsPlatformServices()
         {
             Program.BuildStartScene().Load();

@@ -119,10 +119,12 @@ namespace ZALVETIA.GamersNetwork.PS5.Activities
                     {
                         Debug.Log($"[Activity] Reporting Activity abandoned {_activityId.Quoted()}. (NOT IMPLEMENTED)");
                     }
+                    reportResponse.Result = CallResult.SUCCESS;
                     break;
 
                 default:
                     Debug.LogError($"[Activity] Reporting Activity with State {State.Quoted()} not allowed!");
+                    IsReporting = false;
                     response.CanRetry = false;
                     response.Result = CallResult.ERROR;
                     return;
@@ -138,6 +140,7 @@ namespace ZALVETIA.GamersNetwork.PS5.Activities
             {
                 RemoteState = reportingState;
                 RemoteOutcome = reportingOutcome;
+                response.Result = CallResult.SUCCESS;
             }
             IsReporting = false;
         }
