@@ -96,7 +96,7 @@ namespace ZALVETIA.GamersNetwork
 						          + _implementation.Quoted() + " successfully.");
 						
 						// A fresh token source is created on every successful initialisation;
-						// DeInitialize cancels it, which ends that run of the retry loop.
+						// DeInitialize and Logout cancel it, which ends that run of the retry loop.
 						cts = new CancellationTokenSource();
 						RunDelayedReportQueue(cts);
 						break;
@@ -514,8 +514,9 @@ namespace ZALVETIA.GamersNetwork
 
 		async void _Logout()
 		{
-			// Logout calls the implementation's DeInitialize but does not cancel the retry loop or
-			// clear the queue; the state is set to Disabled even when the call fails.
+			// Logout cancels the retry loop and calls the implementation's DeInitialize but does not
+			// clear the queue, so the next log-in sends what is queued; the state is set to Disabled
+			// even when the call fails.
 			if (instance.State == SystemState.Initialised)
 			{
 				if (!instance._implementation.SupportedFeatures.HasFlag(GamersNetworkImplementationFeatures.Logout))
@@ -524,6 +525,7 @@ namespace ZALVETIA.GamersNetwork
 					return;
 				}
 					
+				cts?.Cancel();
 				Response response = new Response();
 				instance._implementation.DeInitialize(response);
 
