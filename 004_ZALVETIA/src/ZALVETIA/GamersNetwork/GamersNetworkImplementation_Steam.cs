@@ -54,10 +54,8 @@ namespace ZALVETIA.GamersNetwork
                 {
                     statsRetrieveResponse = new Response();
 
-                    SteamUserStats.OnUserStatsReceived += (id, result) => 
-                    {
-                        statsRetrieveResponse.Result = result == Steamworks.Result.OK ? CallResult.SUCCESS : CallResult.ERROR;
-                    };
+                    SteamUserStats.OnUserStatsReceived -= OnUserStatsReceived;
+                    SteamUserStats.OnUserStatsReceived += OnUserStatsReceived;
 
                     if (!SteamUserStats.RequestCurrentStats())
                     {
@@ -74,8 +72,14 @@ namespace ZALVETIA.GamersNetwork
             }
         }
 
+        void OnUserStatsReceived(SteamId id, Steamworks.Result result)
+        {
+            statsRetrieveResponse.Result = result == Steamworks.Result.OK ? CallResult.SUCCESS : CallResult.ERROR;
+        }
+
         public override void DeInitialize(Response response)
         {
+            SteamUserStats.OnUserStatsReceived -= OnUserStatsReceived;
             if(statsRetrieveResponse != null)
             {
                 statsRetrieveResponse.Cancel();
