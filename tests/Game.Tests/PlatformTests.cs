@@ -343,6 +343,13 @@ namespace Game.Tests
                 GN.ReportAchievement("FirstEnemyKilled");
                 Frames(2);
                 Assert.Equal(1, achieved);
+
+                // A report the implementation takes answers its caller with success.
+                var other = Program.NewAchievement("Other");
+                SceneBuilder.SetField(other, "_percent", 50f);
+                var response = new Response_Report();
+                other.Report(network.Implementation, response);
+                Assert.Equal(CallResult.Success, response.Result);
             }
             finally
             {
@@ -367,6 +374,12 @@ namespace Game.Tests
             Assert.Equal(30, GN.GetLeaderboard("Highest").Score);
             // 5 is under the board's minimum of 10 and is not sent; 70 and 20 are not better.
             Assert.Equal(new[] { "score Lowest 50", "score Highest 30" }, implementation.Calls);
+            // A score the implementation takes answers its caller with success.
+            var other = Program.NewLeaderboard("Other", Leaderboard.LeaderboardType.Higher_Is_Better, 0);
+            SceneBuilder.SetField(other, "_score", 7L);
+            var response = new Response_Report();
+            other.Report(ScriptableObject.CreateInstance<GamersNetworkImplementation_Debug>(), response);
+            Assert.Equal(CallResult.Success, response.Result);
 
             Make<Config_Essentials>("Config", null, ("debugBuild", true));
             GN.ReportLeaderboardScore("Lowest", 10);
@@ -510,6 +523,26 @@ namespace Game.Tests
             SceneBuilder.Add<T>(go, fields);
             go.SetActive(true);
             return child;
+        }
+
+        [Fact]
+        public void PS5ActivitiesThatSendNothingEndTheirReport()
+        {
+            var ps5 = ScriptableObject.CreateInstance<GamersNetworkImplementation_PS5>();
+            // Abandoning sends nothing (not implemented): the report ends with success.
+            var abandoned = new ZALVETIA.GamersNetwork.PS5.Activities.Activity { State = ZALVETIA.GamersNetwork.PS5.Activities.Activity.ActivityState.Abandoned };
+            var response = new Response_Report();
+            abandoned.Report(ps5, response);
+            Assert.Equal(CallResult.Success, response.Result);
+            Assert.False(abandoned.IsReporting);
+
+            // A new outcome of an activity not started is refused for good, and the activity is not left reporting.
+            var notStarted = new ZALVETIA.GamersNetwork.PS5.Activities.Activity { Outcome = GamersNetworkImplementation_PS5.ActivityOutcome.FAILED };
+            response = new Response_Report();
+            notStarted.Report(ps5, response);
+            Assert.Equal(CallResult.Failed, response.Result);
+            Assert.False(response.CanRetry);
+            Assert.False(notStarted.IsReporting);
         }
 
         [Fact]
