@@ -54,7 +54,8 @@ public class BestPracticesManager : SingletonInitializationBehaviour<BestPractic
         // -1 always shows; threshold 3 shows from level 3 on.
         currentBestPractices = bestPractices.Where(x => x.LevelThreshold == -1 || x.LevelThreshold <= selectedLevelBinding.Data.LevelNumber);
 
-        // When the stored name matches no unlocked tip, fall back to the first one.
+        // When the stored name matches no unlocked tip, fall back to the first one (none when the
+        // level unlocks no tip).
         if (GetCurrentSetBP() == null) {
             ShowNext();
         }
@@ -90,7 +91,7 @@ public class BestPracticesManager : SingletonInitializationBehaviour<BestPractic
     public void ShowNext() {
         var current = GetCurrentSetBP();
         // Wraps forward: with 4 tips, index 3 gives (3 + 1) % 4 = 0.
-        var nextBP = current == null ? currentBestPractices.First() : currentBestPractices.ElementAt((currentBestPractices.IndexOf(x => ((object)x) == ((object)current)) + 1) % BPCount);
+        var nextBP = current == null ? currentBestPractices.FirstOrDefault() : currentBestPractices.ElementAt((currentBestPractices.IndexOf(x => ((object)x) == ((object)current)) + 1) % BPCount);
         Show(nextBP);
     }
 
@@ -99,7 +100,7 @@ public class BestPracticesManager : SingletonInitializationBehaviour<BestPractic
         var current = GetCurrentSetBP();
         // Adding BPCount keeps the dividend non-negative: index 0 with 4 tips gives (0 - 1 + 4) %
         // 4 = 3.
-        var prevBP = current == null ? currentBestPractices.First() : currentBestPractices.ElementAt((currentBestPractices.IndexOf(x => ((object)x) == ((object)current)) - 1 + BPCount) % BPCount);
+        var prevBP = current == null ? currentBestPractices.FirstOrDefault() : currentBestPractices.ElementAt((currentBestPractices.IndexOf(x => ((object)x) == ((object)current)) - 1 + BPCount) % BPCount);
         Show(prevBP);
     }
 

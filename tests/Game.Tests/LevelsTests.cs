@@ -216,7 +216,8 @@ namespace Game.Tests
             Make<StateManager>("States", null, ("layerDefinitions", Program.LayerDefinitions(("BestPractices", "", new[] { "One", "Two", "Three" }))));
             var level = Make<RootBinding<Level>>("SelectedLevel", null, ("rootData", levels[0]));
             BestPracticesManager.BestPractice Tip(string name, int threshold) => SceneBuilder.New<BestPracticesManager.BestPractice>(("_name", name), ("_levelThreshold", threshold));
-            var tips = Make<BestPracticesManager>("Tips", null, ("bestPractices", new List<BestPracticesManager.BestPractice> { Tip("One", -1), Tip("Two", 3), Tip("Three", 1) }));
+            var all = new List<BestPracticesManager.BestPractice> { Tip("One", -1), Tip("Two", 3), Tip("Three", 1) };
+            var tips = Make<BestPracticesManager>("Tips", null, ("bestPractices", all));
             var next = MakeWith<BestPracticesNavigationButton>("Next", typeof(Button));
             var prev = MakeWith<BestPracticesNavigationButton>("Prev", typeof(Button), ("direction", BestPracticesNavigationButton.Direction.Prev));
             var page = MakeWith<BestPracticesPageText>("Page", typeof(TextMeshProUGUI));
@@ -243,6 +244,14 @@ namespace Game.Tests
             Click(prev);
             Frames(1);
             Assert.Equal("3 / 3", Text(page));
+
+            // A level that unlocks no tip has none to page through.
+            all.RemoveAll(t => t.Name != "Two");
+            level.SetImmediate(levels[0]);
+            Frames(2);
+            Click(next);
+            Click(prev);
+            Assert.Equal((0, -1), (tips.BPCount, tips.CurrentBPIdx));
         }
 
         [Fact]
