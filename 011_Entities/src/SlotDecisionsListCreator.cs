@@ -63,11 +63,12 @@ public class SlotDecisionsListCreator : InitializationBehaviour
         base.OnServiceChanged();
 
         // The list is rebuilt only when the selected slot id changes; changes inside the same slot
-        // do not refresh it.
-        if (selectedSlotBinding.IsBound
-            && selectedSlotBinding.Data.UniqueSlotId != slotIdx)
+        // do not refresh it. No bound slot counts as id -2 (ids start at 0, -1 forces a rebuild),
+        // so unbinding rebuilds once into an empty list.
+        var selectedSlotIdx = selectedSlotBinding.IsBound ? selectedSlotBinding.Data.UniqueSlotId : -2;
+        if (selectedSlotIdx != slotIdx)
         {
-            slotIdx = selectedSlotBinding.Data.UniqueSlotId;
+            slotIdx = selectedSlotIdx;
             Recreate();
         }
     }

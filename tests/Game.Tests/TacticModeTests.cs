@@ -213,7 +213,7 @@ namespace Game.Tests
             Click(picker.transform.GetChild(0).gameObject);
             handler.UpdateConsistent();
             Frames(3);
-            Assert.Equal((left, false), (slots[0].SelectedAction, selected.IsBound));
+            Assert.Equal((left, false, 0), (slots[0].SelectedAction, selected.IsBound, picker.transform.childCount));
             Assert.True(timeline.GetComponentInChildren<SlotDecisionSavedVisibility>().IsVisible);
             Assert.Equal((0, false), (invalidList.transform.childCount, anyInvalid.IsVisible));
             Click(go.gameObject);
