@@ -114,9 +114,7 @@ public class TestHandler : InitializationBehaviour
         // check if we don't have to do anything
         if (instantiatedObjects.Count == testCount)
         {
-            // An equal count returns here, so no arrays are rebuilt; in Job mode Update then uses
-            // freed arrays.
-            return;
+            // Nothing to spawn or delete; in Job mode the freed arrays are still rebuilt below.
         }
         else if (instantiatedObjects.Count < testCount)
         {

@@ -249,6 +249,11 @@ namespace Game.Tests
             x = first.position.x;
             Frames(1);
             Assert.True(first.position.x > x);
+            // Keeping the count rebuilds the job's arrays; the job goes on moving them.
+            handler.PreserveObjectCount();
+            x = first.position.x;
+            Frames(1);
+            Assert.True(first.position.x > x);
         }
     }
 }
