@@ -294,7 +294,8 @@ namespace Game.Tests
                 Steps(1);
                 angles.Add(Mathf.DeltaAngle(0f, barGo.transform.rotation.eulerAngles.z));
             }
-            Assert.True(angles[0] < 0f);
+            // From rest the bar turns about its hinge at 3g/(2L) (inertia m·L²/3 about its end), one 0.02 s step.
+            Assert.Equal(-1.5f * 9.81f * Mathf.Rad2Deg * 0.02f * 0.02f, angles[0], 3);
             Assert.All(angles, a => Assert.InRange(a, -30.01f, 30.01f));
             Assert.True(angles.Min() < -25f);
 

@@ -90,8 +90,9 @@ namespace GALDAVIA.Entities
             // Component-wise product of the unit velocity direction and the acceleration; zero
             // velocity normalizes to zero, so no inertial force.
             Vector2 inertialForce = hingeVelocity.normalized  * hingeAcceleration * mass;
-            // Moment of inertia of a thin rod about its centre: mass 1 and length 1 give 1/12.
-            float I = 1.0f / 12 * mass * length * length;
+            // Moment of inertia of a thin rod about its end, the hinge it swings about: mass 1 and
+            // length 1 give 1/3.
+            float I = 1.0f / 3 * mass * length * length;
             Vector3 barStrecthDir = -(LocalToWorld * new Vector3(1, 0, 0));
             // Lever arm from the hinge to the bar's centre, half the length along the bar.
             Vector3 r = barStrecthDir * length / 2;
