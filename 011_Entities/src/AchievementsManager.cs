@@ -160,6 +160,7 @@ public class AchievementsManager : InitializationBehaviour
         LevelsProfile.HighestSucceededLevelChanged -= AddChapterAccomplishedAction;
         LevelsManager.LevelOfPackageDone -= AddLevelDoneAction;
         StatisticsProfile.KillsChanged -= AddKillsAccomplishedAction;
+        SceneManager.activeSceneChanged -= SceneManager_activeSceneChanged;
     }
     void AddChapterAccomplishedAction() => ChapterAccomplishedAction?.Invoke();
     void AddLevelDoneAction(int package) => LevelDoneAction?.Invoke(package);

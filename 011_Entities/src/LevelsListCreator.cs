@@ -67,10 +67,9 @@ public class LevelsListCreator : InitializationBehaviour
 
                 obj.GetComponent<RootBinding<Level>>().SetImmediate(level);
 
-                if(selectLevel && levelsManager.IsUnlocked(level))
+                if(selectLevel && firstUnlockedLevel == null && levelsManager.IsUnlocked(level))
                 {
-                    // Keeps overwriting, so the last unlocked level wins, not the first; null if
-                    // none is unlocked.
+                    // Only the first unlocked level is kept; null if none is unlocked.
                     firstUnlockedLevel = level;
                 }
             }
