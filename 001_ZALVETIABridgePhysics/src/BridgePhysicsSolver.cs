@@ -182,6 +182,10 @@ namespace ZALVETIA.BridgePhysics
             tmp_positionAndVelocity?.Dispose();
             odeSolver?.Dispose();
             forceComputer?.Dispose();
+            // Cleared so a second Dispose, or the one inside Init, does not free them again.
+            BridgeState = null;
+            tmp_bridgeForceComputationResult = null;
+            tmp_positionAndVelocity = null;
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
 // Stand-in for Unity.Collections: NativeArray<T> over a managed buffer that all copies of the struct
 // share (job structs receive copies and write through them), the Allocator enum and the job safety
-// attributes.
+// attributes. Disposing an array that is already freed throws, as the engine's safety checks do.
 using System;
 
 namespace Unity.Collections
@@ -46,6 +46,7 @@ namespace Unity.Collections
 
         public void Dispose()
         {
+            _ = Buffer;
             buffer = null;
         }
     }

@@ -80,6 +80,10 @@ namespace Game.Tests
             solver.Dispose();
             Assert.False(state.jointMasses.IsCreated);
             Assert.False(state.links.IsCreated);
+            // A second Dispose and a new Init after it free nothing twice.
+            solver.Dispose();
+            Assert.True(MakeBridge(solver, BridgePhysicsSolver.ODESolverAlgorithm.Midpoint, 10f).links.IsCreated);
+            solver.Dispose();
         }
     }
 }
