@@ -134,6 +134,8 @@ namespace Game.Tests
                     behaviour = Make<StagedBehaviour>("locked");
                     Initializer.ActivateOnUnlock(queuedObject);
                 }
+                // A second start without the force flag leaves it queued.
+                Initializer.StartInitialization(behaviour);
                 Assert.False(behaviour.AwakeExRan);
                 Assert.False(queuedObject.activeSelf);
             }
@@ -196,6 +198,13 @@ namespace Game.Tests
             Frames(1);
             Assert.Equal(YieldState.Error, failing.State);
             Assert.Equal("boom", failing.Exception.Message);
+            // Waiting on a yield that already ended in Error goes on at once.
+            IEnumerable AfterFailing()
+            {
+                yield return failing;
+                steps.Add("after error");
+            }
+            Assert.Equal(YieldState.Done, CoroutineEx.Start(host, AfterFailing()).State);
 
             // A coroutine whose container behaviour is disabled stops at once.
             var container = Make<StagedBehaviour>("container");
@@ -240,10 +249,13 @@ namespace Game.Tests
                 DependencySynchronizer.Add(() => order.Add("nested"), 0, 0, 0);
             }, 0, 1, 1);
             DependencySynchronizer.Remove(removed);
+            // Equal ranks run in the order they were added.
+            foreach (var tie in new[] { "tie1", "tie2", "tie3" })
+                DependencySynchronizer.Add(() => order.Add(tie), 0, 2, 0);
 
             DependencySynchronizer.RunQueue();
 
-            Assert.Equal(new[] { "h1d1", "nested", "h1d3", "h2", "p1" }, order);
+            Assert.Equal(new[] { "h1d1", "nested", "h1d3", "h2", "tie1", "tie2", "tie3", "p1" }, order);
         }
 
         [Fact]

@@ -68,8 +68,8 @@ namespace ZALVETIA.Essentials
             else if (initializingBehaviour.State == YieldState.Yielding)
             {
                 // A behaviour still waiting for an unlock is pulled from the queue and started
-                // now, so it is never started twice.
-                if (initializeAfterUnlock.Contains(initializingBehaviour) == true)
+                // now when there is no lock or the start is forced, so it is never started twice.
+                if ((lockCount <= 0 || forceStartWhenLock == true) && initializeAfterUnlock.Contains(initializingBehaviour) == true)
                 {
                     initializeAfterUnlock.Remove(initializingBehaviour);
                     _Initialize(initializingBehaviour);

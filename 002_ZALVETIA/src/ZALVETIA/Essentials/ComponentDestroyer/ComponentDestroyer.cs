@@ -95,22 +95,19 @@ namespace ZALVETIA.Essentials.ComponentDestroyer
         {
             foreach (var type in remainingTypesToCreateNodesFrom)
             {
-                if (!nodes.ContainsKey(type))
+                // A node already made as an earlier type's requirement still gets its own
+                // requirements linked here.
+                ComponentNode node = GetOrCreateNode(type, nodes);
+
+                // Inherited RequireComponent attributes are included. Each attribute may name
+                // up to three types.
+                var requireComponents = ((RequireComponent[])type.GetCustomAttributes(typeof(RequireComponent), true)).SelectMany(r => GetRequiredComponents(r)).Distinct();
+                foreach (var requiredComponent in requireComponents)
                 {
-                    ComponentNode node = new ComponentNode(type);
+                    ComponentNode dependency = GetOrCreateNode(requiredComponent, nodes);
 
-                    // Inherited RequireComponent attributes are included. Each attribute may name
-                    // up to three types.
-                    var requireComponents = ((RequireComponent[])type.GetCustomAttributes(typeof(RequireComponent), true)).SelectMany(r => GetRequiredComponents(r)).Distinct();
-                    foreach (var requiredComponent in requireComponents)
-                    {
-                        ComponentNode dependency = GetOrCreateNode(requiredComponent, nodes);
-
-                        node.dependencies.Add(dependency);
-                        dependency.dependents.Add(node);
-                    }
-
-                    nodes[type] = node;
+                    node.dependencies.Add(dependency);
+                    dependency.dependents.Add(node);
                 }
             }
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace ZALVETIA.Essentials.Dependency
 {
@@ -64,17 +65,18 @@ namespace ZALVETIA.Essentials.Dependency
                 return;
             while (_delayedAdded.Count > 0)
             {
-                _sortList.Add(_delayedAdded.First);
-                _delayedAdded.RemoveFirst();
+                _sortList.Add(_delayedAdded.Last);
+                _delayedAdded.RemoveLast();
             }
             // The new items are sorted in descending order so that one backward pass from the tail
-            // can insert them all. Each insert goes after items that compare equal, so ties keep
-            // FIFO order.
-            _sortList.Sort((a, b) => b.Value.CompareTo(a.Value));
+            // can insert them all. Each insert goes after the list's items that compare equal. New
+            // ties are taken newest first and the sort is stable, so each goes in before the tie
+            // inserted just before it, and all ties keep FIFO order.
+            var sortedNodes = _sortList.OrderByDescending(n => n.Value).ToList();
             var position = _list.Last;
-            for (int i = 0; i < _sortList.Count; i++)
+            for (int i = 0; i < sortedNodes.Count; i++)
             {
-                var node = _sortList[i];
+                var node = sortedNodes[i];
                 for (; position != null && position.Value.CompareTo(node.Value) > 0; position = position.Previous)
                 {
                 }

@@ -15,6 +15,7 @@ public class StateButton_AdditionalDisabledStates : StateButton
 
 	protected override void OnServiceChanged()
 	{
+		base.OnServiceChanged();
 		// Gets or adds the handler lazily, because a service change can arrive before any handler
 		// is assigned.
 		if (interactabilityHandler == null)
@@ -25,8 +26,9 @@ public class StateButton_AdditionalDisabledStates : StateButton
 				interactabilityHandler = gameObject.AddComponent<InteractabilityHandler>();
 			}
 		}
-		// An empty list never disables the button, since Exists returns false.
-		interactabilityHandler.SetInteractable(this, !disabledWhenInStates.Exists(x => Source.IsSet(x)));
+		// The base's own state check is kept, since this call replaces its result. An empty list
+		// adds nothing, since Exists returns false.
+		interactabilityHandler.SetInteractable(this, !(disabledWhenStateSet && !setFromStack && Source.IsSet(layer, state)) && !disabledWhenInStates.Exists(x => Source.IsSet(x)));
 	}
 }
 }

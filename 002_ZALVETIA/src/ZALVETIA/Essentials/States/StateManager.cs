@@ -64,7 +64,8 @@ public class StateManager : InitializationBehaviour
 
 	private void CallLayerStateChanged(LayerStateTransition transition)
 	{
-		foreach (var keyValuePair in _layerStateChangedDelegates)
+		// A copy is walked, so a handler may subscribe or unsubscribe while the others run.
+		foreach (var keyValuePair in _layerStateChangedDelegates.ToList())
 		{
 			// A handler that throws stops the handlers after it, both in this bucket and in later
 			// orders.

@@ -132,8 +132,8 @@ namespace ZALVETIA.Essentials.Coroutines.CustomCoroutines
         }
 
         /// <summary>
-        /// Loops past IYield values that are already Done, so waiting on a finished yield costs no
-        /// frame. Exceptions thrown by the user enumerator become the Error state rather than
+        /// Loops past IYield values that are already finished (Done or Error), so waiting on a
+        /// finished yield costs no frame. Exceptions thrown by the user enumerator become the Error state rather than
         /// escaping to the caller.
         /// </summary>
         private void StepToNextUnfinishedElement(bool performEnumeratorInitializationStep)
@@ -275,7 +275,8 @@ namespace ZALVETIA.Essentials.Coroutines.CustomCoroutines
         private static bool IsDoneIYield(object obj)
         {
             IYield y = obj as IYield;
-            return y != null && y.State == YieldState.Done;
+            // An IYield that ended in Error is finished too and is stepped past, as one that is Done.
+            return y != null && y.IsFinished();
         }
 
         private static bool IsUnityYieldInstruction(object obj)
