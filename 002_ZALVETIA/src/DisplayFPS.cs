@@ -60,7 +60,7 @@ public class DisplayFPS : ZALVETIA.Essentials.SingletonMonoBehaviour<DisplayFPS>
 		this._textStyle.fontSize = (int)(Screen.height * 0.02f);
 		// A disabled component gets no OnGUI calls, so the counter stays hidden unless
 		// startVisible is set.
-		this.enabled = this.startVisible;
+		this.enabled = this.isVisible = this.startVisible;
 	}
 
 	void OnGUI() {

@@ -43,6 +43,8 @@ public class InteractabilityHandler : MonoBehaviour
       return;
     }
 
-    canvasGroup.interactable = interactabilityDisabler.Count == 0;
+    // Neither a Selectable nor a CanvasGroup: Awake disabled the handler and there is nothing to set.
+    if (canvasGroup != null)
+      canvasGroup.interactable = interactabilityDisabler.Count == 0;
   }
 }

@@ -60,8 +60,10 @@ public class ScreenBasedCanvasScaler : InitializationBehaviour
         // 960x540.
         canvasScaler.referenceResolution = initialReferenceResolution / ActualScaleFactor;
 
-        // This changes only when scaling up. At a factor of 1 or below, the previous value stays.
+        // This is scaled only when scaling up. At a factor of 1 or below, the initial value is used.
         if (ActualScaleFactor > 1.0f)
             canvasScaler.referencePixelsPerUnit = initialReferencePixelsPerUnit * screenBasedUIScaler.GetScale(ScreenBasedUIScaler.Mode.VisualElements) / ActualScaleFactor;
+        else
+            canvasScaler.referencePixelsPerUnit = initialReferencePixelsPerUnit;
     }
 }

@@ -108,6 +108,7 @@ public class ScreenBasedUIScaler : SingletonInitializationBehaviour<ScreenBasedU
         {
             scaleFactorText = manualScaleText;
             scaleFactorVisual = manualScaleVisual;
+            SetChanged();
             return;
         }
 

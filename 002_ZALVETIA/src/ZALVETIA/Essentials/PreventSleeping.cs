@@ -45,9 +45,12 @@ namespace ZALVETIA.Essentials
                 else
                 {
                     // Only the first activation saves Screen.sleepTimeout. Later activations go
-                    // from 0 and keep the saved value and the stale frame time.
+                    // from 0, keep the saved value and the stale frame time, and restart the
+                    // no-input count.
                     if (_duration < 0)
                         _Initialize();
+                    else if (_duration == 0)
+                        _Reset();
                     _duration = value;
                 }
             }

@@ -143,9 +143,9 @@ namespace ZALVETIA.Essentials
 
         private void UpdateTextNow()
         {
-            // A duration of 0 gives NaN or infinity; Clamp01 and the delta==1 case keep the final
-            // value exact. For example, start 10, target 20, delta 0.5 on a linear curve gives 15.
-            var delta = Mathf.Clamp01(currentTime / duration);
+            // A duration of 0 shows the final value at once; Clamp01 and the delta==1 case keep the
+            // final value exact. For example, start 10, target 20, delta 0.5 on a linear curve gives 15.
+            var delta = duration > 0 ? Mathf.Clamp01(currentTime / duration) : 1f;
             currentValue = Mathf.RoundToInt(Mathf.Lerp(startValue, DesiredValue, delta == 1f ? 1f : curve.Evaluate(delta)));
             if (string.IsNullOrWhiteSpace(localizedWildcard))
             {

@@ -39,6 +39,7 @@ namespace ZALVETIA.Essentials.Coroutines.CustomCoroutines
         private void Complete(IYield @yield)
         {
             this.First = @yield;
+            this.HasCompleted = true;
 
             for (int i = 0; i < _yields.Count; i++)
             {
