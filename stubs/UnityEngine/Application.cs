@@ -44,7 +44,7 @@ namespace UnityEngine
 
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 
-        public static bool isEditor => false;
+        public static bool isEditor { get; set; }
 
         public static bool isPlaying => true;
 

@@ -22,6 +22,7 @@ namespace UnityEngine
             Input.KeysDown.Clear();
             Input.MouseButtonsDown.Clear();
             Application.platform = RuntimePlatform.LinuxPlayer;
+            Application.isEditor = false;
             Application.systemLanguage = SystemLanguage.English;
             Application.targetFrameRate = -1;
         }

@@ -33,6 +33,9 @@ namespace UnityEngine
             return MathF.Acos(cos) * Mathf.Rad2Deg;
         }
 
+        /// <summary>Angle in degrees, -180..180, positive when to lies counter-clockwise of from.</summary>
+        public static float SignedAngle(Vector2 from, Vector2 to) => Angle(from, to) * MathF.Sign(from.x * to.y - from.y * to.x);
+
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);

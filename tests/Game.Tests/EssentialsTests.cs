@@ -40,6 +40,14 @@ namespace Game.Tests
     [RequireComponent(typeof(Rigidbody))]
     public class NeedsBody : MonoBehaviour
     {
+        public bool BodyAtDestroy;
+
+        private void OnDestroy() => BodyAtDestroy = GetComponent<Rigidbody>() != null;
+    }
+
+    [RequireComponent(typeof(NeedsBody))]
+    public class NeedsNeedsBody : MonoBehaviour
+    {
     }
 
     public class EssentialsTests : EngineTest
@@ -92,10 +100,17 @@ namespace Game.Tests
             var toOptions = MakeWith<StateButton>("toOptions", typeof(Button), ("layer", "Menu"), ("state", "Options"),
                 ("pushCurrentStateToStack", true), ("disabledWhenStateSet", true));
             var back = MakeWith<StateButton>("back", typeof(Button), ("layer", "Menu"), ("setFromStack", true));
+            var extra = MakeWith<StateButton_AdditionalDisabledStates>("extra", typeof(Button), ("layer", "Menu"), ("state", "Options"),
+                ("disabledWhenStateSet", true), ("disabledWhenInStates", new List<LayerState> { new LayerState("Popup", "Open") }));
             var mainMenu = Panel<StateVisibility>("mainMenu", ("visibilityCondition", "Menu:Main & !Popup:Open"));
             var log = new List<string>();
             states.LayerStateChanged += t => log.Add(t.Layer + ":" + t.StateFrom + ">" + t.StateTo + (t.TransitionedFromStack ? " back" : ""));
             states.LayerStateChanged += new OrderedListener { Log = log }.OnChanged;
+            // A handler that unsubscribes itself while the change is told.
+            var onceCount = 0;
+            StateManager.OnLayerStateChanged once = null;
+            once = t => { onceCount++; states.LayerStateChanged -= once; };
+            states.LayerStateChanged += once;
             Frames(3);
             Assert.True(Shown(mainMenu));
 
@@ -105,16 +120,20 @@ namespace Game.Tests
             Frames(1);
             Assert.False(Shown(mainMenu));
             Assert.False(toOptions.GetComponent<Button>().interactable);
+            Assert.False(extra.GetComponent<Button>().interactable);
 
             back.GetComponent<Button>().onClick.Invoke();
             Assert.Equal("Main", states.GetState("Menu"));
             Frames(1);
             Assert.True(Shown(mainMenu));
             Assert.True(toOptions.GetComponent<Button>().interactable);
+            Assert.True(extra.GetComponent<Button>().interactable);
 
             states.Set("Popup", "Open");
             Frames(1);
             Assert.False(Shown(mainMenu));
+            Assert.False(extra.GetComponent<Button>().interactable);
+            Assert.Equal(1, onceCount);
             // The ordered listener (-5) runs before the plain one (-1).
             Assert.Equal(new[] { "ordered Options", "Menu:Main>Options", "ordered Main", "Menu:Options>Main back", "ordered Open", "Popup:>Open" }, log);
             Assert.False(states.IsSet("Menu", "Levels", out var wasError));
@@ -345,13 +364,19 @@ namespace Game.Tests
             Assert.True(PlatformHelper.IsPlatformWithMouse() && !PlatformHelper.IsMobilePlatform());
             Application.platform = RuntimePlatform.Android;
             Assert.True(PlatformHelper.IsMobilePlatform() && !PlatformHelper.IsPlatformWithMouse());
-            Assert.Throws<System.NotImplementedException>(() => PlatformHelper.GetPlatform(RuntimePlatform.LinuxEditor));
+            Assert.Equal(PlatformHelper.Platform.Editor, PlatformHelper.GetPlatform(RuntimePlatform.LinuxEditor));
+            Assert.Throws<System.NotImplementedException>(() => PlatformHelper.GetPlatform((RuntimePlatform)99));
 
             new SavedBool("music").Set(false);
             new SavedString("name").Set("Ada");
             Assert.False(new SavedBool("music").Get(true));
             Assert.True(new SavedBool("sound").Get(true));
             Assert.Equal("Ada", new SavedString("name").Get("player"));
+            // In the editor nothing is read, so a Get before any Set gives the default.
+            Application.isEditor = true;
+            Assert.True(new SavedBool("music").Get(true));
+            Assert.Equal("player", new SavedString("name").Get("player"));
+            Application.isEditor = false;
             Assert.Equal(0, PlayerPrefs.GetInt("music", 1));
         }
 
@@ -374,6 +399,11 @@ namespace Game.Tests
             Assert.True(ComponentDestroyer.Destroy(components));
             Assert.Empty(components);
             Assert.Null(body.GetComponent<Rigidbody>());
+            // A required type listed after its user still has its own requirement destroyed after it.
+            var chain = new GameObject("chain").AddComponent<NeedsNeedsBody>();
+            var needsBody = chain.GetComponent<NeedsBody>();
+            Assert.True(ComponentDestroyer.Destroy(new List<Component> { chain, needsBody, chain.GetComponent<Rigidbody>() }));
+            Assert.True(needsBody.BodyAtDestroy);
 
             var first = Make<UniqueGameObjectByName>("Audio");
             var second = Make<UniqueGameObjectByName>("Audio");

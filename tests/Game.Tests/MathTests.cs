@@ -84,6 +84,11 @@ namespace Game.Tests
             // Every weight is back for the next call; the zero-weight item is never drawn, so the third slot stays empty.
             Assert.Equal(new[] { "b", "a", null }, list.GetRandomElements(random, 3));
             Assert.Null(list.GetRandomElements(random, 4));
+            // An element the caller disabled stays out after a draw without repeats.
+            list[0].Disable();
+            Assert.Equal(new[] { "b" }, list.GetRandomElements(new SequenceRandom(0.1), 1));
+            Assert.Equal("b", list.GetRandomElement(new SequenceRandom(0.1)));
+            list[0].Enable();
 
             Assert.True(list.Remove(d => d.data == "b"));
             Assert.Equal("a", list.GetRandomElement(new SequenceRandom(0.9)));
@@ -166,6 +171,7 @@ namespace Game.Tests
             var square = new List<Vector2> { new Vector2(0, 0), new Vector2(2, 0), new Vector2(2, 2), new Vector2(0, 2) };
             Assert.True(square.IsPointInPolygon(new Vector2(1, 1)));
             Assert.False(square.IsPointInPolygon(new Vector2(10, 10)));
+            Assert.False(square.IsPointInPolygon(new Vector2(2.1f, 1)));   // just outside an edge
 
             Vector2 start = new Vector2(0, 0), end = new Vector2(4, 0);
             // Above the segment, before its start, past its end.
@@ -183,6 +189,10 @@ namespace Game.Tests
                 Near(c.closest, both.closestPointOnLine);
                 Assert.Equal(c.distance, both.distance, 5);
             }
+            // A segment of zero length measures to its point.
+            Assert.Equal(5f, Vector2Helper.DistanceFromLineSegment(start, start, new Vector2(3, 4)), 5);
+            Near(start, Vector2Helper.ClosestPointOnLineSegment(start, start, new Vector2(3, 4)));
+            Assert.Equal(5f, Vector2Helper.ClosestPointOnAndDistanceToLineSegment(start, start, new Vector2(3, 4)).distance, 5);
         }
 
         [Fact]

@@ -48,6 +48,7 @@ namespace ZALVETIA.Essentials
                 case RuntimePlatform.WindowsEditor:
                 case RuntimePlatform.OSXPlayer:
                 case RuntimePlatform.OSXEditor:
+                case RuntimePlatform.LinuxEditor:
                 case RuntimePlatform.WebGLPlayer:
                 case RuntimePlatform.WSAPlayerX64:
                 case RuntimePlatform.WSAPlayerX86:
@@ -111,9 +112,10 @@ namespace ZALVETIA.Essentials
         {
             switch (runtimePlatform)
             {
-                // Both editors map to Editor, not to their host OS.
+                // All three editors map to Editor, not to their host OS.
                 case RuntimePlatform.OSXEditor:
                 case RuntimePlatform.WindowsEditor:
+                case RuntimePlatform.LinuxEditor:
                     return Platform.Editor;
                 case RuntimePlatform.Android:
                     return Platform.Android;

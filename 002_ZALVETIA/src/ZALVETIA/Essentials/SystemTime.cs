@@ -16,9 +16,9 @@ namespace ZALVETIA.Essentials
         /// <summary>
         /// Returns the amount of time passed since the passed Time.
         /// </summary>
-        /// <param name="dateTime">Time of Origin</param>
+        /// <param name="dateTime">Time of Origin, local or UTC as its Kind says</param>
         /// <returns>Time difference to now in seconds</returns>
-        public static double timeSince(DateTime dateTime) => (DateTime.UtcNow.Ticks - dateTime.Ticks) * 0.0000001;
+        public static double timeSince(DateTime dateTime) => (DateTime.UtcNow.Ticks - dateTime.ToUniversalTime().Ticks) * 0.0000001;
 
         /// <summary>
         /// Captured when the class is first touched, so "launch" means the first use of SystemTime,

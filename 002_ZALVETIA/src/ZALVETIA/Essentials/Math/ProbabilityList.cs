@@ -202,11 +202,11 @@ namespace ZALVETIA.Essentials.Math
 			return null;
 		}
 
-		private void _EnableAll()
+		private void _EnableAll(List<DataWithProbability<T>> elements)
 		{
-			for (int i = 0; i < _list.Count; i++)
+			for (int i = 0; i < elements.Count; i++)
 			{
-				_list[i].Enable();
+				elements[i].Enable();
 			}
 
 			_Normalize();
@@ -234,6 +234,7 @@ namespace ZALVETIA.Essentials.Math
 			}
 			else
 			{
+				var picked = new List<DataWithProbability<T>>(count);
 				for (int trial = 0; trial < count; trial++)
 				{
 					var dataElement = _GetRandomDataElement(random);
@@ -242,12 +243,13 @@ namespace ZALVETIA.Essentials.Math
 					if (dataElement == null) break;
 					values[trial] = dataElement.data;
 					dataElement.Disable();
+					picked.Add(dataElement);
 					if (trial < count - 1)
 						_Normalize();
 				}
-				// Enable restores every stored weight, including ones set through the probability
-				// setter since.
-				_EnableAll();
+				// Enable restores the stored weights of the picked elements only, including ones
+				// set through the probability setter since; elements the caller disabled stay so.
+				_EnableAll(picked);
 			}
 
 			return values;

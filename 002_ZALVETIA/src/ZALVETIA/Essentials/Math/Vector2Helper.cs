@@ -194,8 +194,9 @@ namespace ZALVETIA.Essentials.Math
 		}
 
 		/// <summary>
-		/// Vector2.Angle gives unsigned degrees in 0..180, so every edge adds to the sum. An empty
-		/// list sums to 0 and counts as outside.
+		/// Vector2.SignedAngle gives degrees in -180..180, so the edges sum to a full turn around an
+		/// inside point and cancel to 0 for an outside one. An empty list sums to 0 and counts as
+		/// outside.
 		/// </summary>
 		public static bool IsPointInPolygon(this List<Vector2> polygon, Vector2 point)
 		{
@@ -205,13 +206,13 @@ namespace ZALVETIA.Essentials.Math
 			{
 				Vector2 v1 = polygon[i];
 				Vector2 v2 = polygon[(i + 1) % n];
-				angle += Vector2.Angle(v1 - point, v2 - point);
+				angle += Vector2.SignedAngle(v1 - point, v2 - point);
 			}
 
 			angle *= Mathf.Deg2Rad;
 
-			// The point counts as inside when the summed angle exceeds one radian.
-			return Mathf.Abs(angle) > 1;
+			// The point counts as inside when the summed angle exceeds half a turn.
+			return Mathf.Abs(angle) > Mathf.PI;
 		}
 
 
@@ -229,7 +230,8 @@ namespace ZALVETIA.Essentials.Math
 			// Example: segment (0,0)-(4,0) and point (1,3) give t = 0.25 and distance 3.
 			float t = Vector2.Dot(d, segmentSubstract) / lengthSquared;
 			
-			if(t <= 0)
+			// A segment of zero length is its start point.
+			if(t <= 0 || lengthSquared == 0)
 			{
 				//projection is outside the line and closer to startPoint
 				return d.magnitude;
@@ -261,7 +263,8 @@ namespace ZALVETIA.Essentials.Math
 			
 			float t = Vector2.Dot(d, segmentSubstract) / lengthSquared;
 			
-			if(t <= 0)
+			// A segment of zero length is its start point.
+			if(t <= 0 || lengthSquared == 0)
 			{
 				//projection is outside the line and closer to startPoint
 				return startPoint;
@@ -294,7 +297,8 @@ namespace ZALVETIA.Essentials.Math
 
 			float t = Vector2.Dot(d, segmentSubtract) / lengthSquared;
 
-			if(t <= 0)
+			// A segment of zero length is its start point.
+			if(t <= 0 || lengthSquared == 0)
 			{
 				//projection is outside the line and closer to startPoint
 				return (startPoint, d.magnitude);

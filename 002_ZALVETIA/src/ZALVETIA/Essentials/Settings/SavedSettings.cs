@@ -4,7 +4,8 @@ namespace ZALVETIA.Essentials.Settings
 {
     /// <summary>
     /// Caches the pref after its first read. In the editor PlayerPrefs is never touched, so the
-    /// value lives only here. Being a struct, each copy keeps its own cache.
+    /// value lives only here and a Get before any Set gives the default. Being a struct, each copy
+    /// keeps its own cache.
     /// </summary>
     public struct SavedBool
     {
@@ -25,7 +26,7 @@ namespace ZALVETIA.Essentials.Settings
                 value = PlayerPrefs.GetInt(name, defaultValue ? 1 : 0) != 0;
             }
 
-            return value.Value;
+            return value ?? defaultValue;
         }
         
         public void Set(bool value)
@@ -63,7 +64,7 @@ namespace ZALVETIA.Essentials.Settings
                 value = PlayerPrefs.GetString(name, defaultValue ?? "");
             }
 
-            return value;
+            return value ?? defaultValue;
         }
 
         public void Set(string value)
