@@ -161,6 +161,16 @@ namespace Game.Tests
             Assert.Equal("Bridge 1", late.Single(p => p.Key == "title").Value);
             Assert.Same(late, CSSceneMetaDataCache.GetMetaData("meta-level", null));
             Assert.Same(late, CSSceneMetaDataCache.GetMetaData("meta-level").Result);
+
+            // A level with no data file gives null to its waiters, and a later request loads again.
+            var missing = CSSceneMetaDataCache.GetMetaData("meta-later");
+            Frames(3);
+            Assert.True(missing.IsCompleted);
+            Assert.Null(missing.Result);
+            TestLevel.Save("meta-later", new SceneData(), new KeyValuePair<string, string>("title", "Bridge 2"));
+            var later = CSSceneMetaDataCache.GetMetaData("meta-later");
+            Frames(3);
+            Assert.Equal("Bridge 2", later.Result.Single().Value);
         }
 
         [Fact]

@@ -28,13 +28,17 @@ namespace ZALVETIA.Serializer {
         }
 
         /// <summary>
-        /// async void: an exception thrown while loading cannot be caught by the caller. Nothing
-        /// loads when onDone is null.
+        /// async void: an exception thrown while loading cannot be caught by the caller; onDone
+        /// still gets null then. Nothing loads when onDone is null.
         /// </summary>
         public async void LoadSceneMeta(string name, Action<List<KeyValuePair<string,string>>> onDone = null) {
             if(onDone!=null) {
-                var res = await GetDataProvider().LoadSceneMetaData(name);
-                onDone(res);
+                List<KeyValuePair<string,string>> res = null;
+                try {
+                    res = await GetDataProvider().LoadSceneMetaData(name);
+                } finally {
+                    onDone(res);
+                }
             }
         }
         

@@ -32,13 +32,15 @@ namespace ZALVETIA.Serializer {
                 metaCache.Add(sceneName, meta);
                 instance.cSSceneLoader.LoadSceneMeta(sceneName, (result) => {
                     meta.data = result;
+                    // A failed load leaves no entry, so a later request loads again.
+                    if(result==null) metaCache.Remove(sceneName);
                     meta.Loaded();
                 });
             }
 
             // If the load finished synchronously, data is already set and the callback is not
             // queued.
-            if(meta.data==null && delayedLoaded!=null) {
+            if(!meta.loaded && delayedLoaded!=null) {
                 meta.callbackCache += delayedLoaded;
             }
 
@@ -46,8 +48,7 @@ namespace ZALVETIA.Serializer {
         }
 
         /// <summary>
-        /// Waits frame by frame until the entry is loaded; if the load never completes, this never
-        /// returns.
+        /// Waits frame by frame until the entry is loaded; a failed load gives null.
         /// </summary>
         public static async Task<List<KeyValuePair<string,string>>> GetMetaData(string sceneName) {
             if(!metaCache.TryGetValue(sceneName, out var meta)) {
@@ -55,6 +56,8 @@ namespace ZALVETIA.Serializer {
                 metaCache.Add(sceneName, meta);
                 instance.cSSceneLoader.LoadSceneMeta(sceneName, (result) => {
                     meta.data = result;
+                    // A failed load leaves no entry, so a later request loads again.
+                    if(result==null) metaCache.Remove(sceneName);
                     meta.Loaded();
                 });
             }
