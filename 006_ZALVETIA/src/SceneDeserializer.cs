@@ -39,9 +39,12 @@ public class SceneDeserializer : InitializationBehaviour
 		// The level loaded before is no longer the deserialized one: listeners added during this
 		// load wait for it.
 		DeSerialized = false;
-		// The flag is set before the async load starts and is reset only by the done callback or
-		// OnDisableEx. On error nothing here clears it.
-		_sceneLoader.LoadScene (sceneName, () => SceneDeserializionDone (sceneName), onError);
+		// The flag is set before the async load starts and is reset by the done callback, the
+		// error callback or OnDisableEx.
+		_sceneLoader.LoadScene (sceneName, () => SceneDeserializionDone (sceneName), () => {
+			IsDuringDeserialization = false;
+			onError?.Invoke ();
+		});
 	}
 
 	protected override void OnDisableEx() {

@@ -145,6 +145,15 @@ namespace Game.Tests
             Frames(5);
 
             Assert.Equal(2, errors);
+
+            // The level's deserializer takes a new load after a failed one.
+            var deserializer = Make<SceneDeserializer>("Level", null, ("_sceneLoader", loader));
+            Frames(1);
+            deserializer.LoadScene("no-such-level", () => errors++);
+            Frames(3);
+            deserializer.LoadScene("broken", () => errors++);
+            Frames(5);
+            Assert.Equal(4, errors);
         }
 
         [Fact]
