@@ -96,9 +96,10 @@ using Rect = UnityEngine.Rect;
 			screenshot.ReadPixels (new Rect (0, 0, texWidth, texHeight), 0, 0);
 			RenderTexture.active = null;
 
-			// Only the camera object is destroyed; the RenderTexture created above is not released
-			// here.
+			// The camera object and the RenderTexture it rendered into are destroyed; only the
+			// screenshot is handed out.
 			Object.DestroyImmediate (cam.gameObject);
+			Object.DestroyImmediate (renderTexture);
 
 			return screenshot;
 		}

@@ -129,6 +129,7 @@ namespace UnityEngine
             fixedTimeAccumulator = 0f;
             Application.QuitRequested = false;
             Application.OpenedURLs.Clear();
+            RenderTexture.Made.Clear();
             ResetSettings();
             IsQuitting = false;
             Start(persistentDataPath);

@@ -1,4 +1,7 @@
-// Stand-in for UnityEngine.RenderTexture: a render target's size and the active target.
+// Stand-in for UnityEngine.RenderTexture: a render target's size, the active target and the targets
+// made since the last reset (a destroyed one is released).
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public partial class RenderTexture : Texture
@@ -7,8 +10,14 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
+            Made.Add(this);
         }
 
         public static RenderTexture active { get; set; }
+
+        /// <summary>
+        /// The render textures made, in order.
+        /// </summary>
+        public static List<RenderTexture> Made { get; } = new List<RenderTexture>();
     }
 }

@@ -214,6 +214,7 @@ namespace Game.Tests
             new ZLibStream(new MemoryStream(png, 41, ReadInt(png, 33)), CompressionMode.Decompress).CopyTo(pixels);
             Assert.Equal(200 * (1 + 500 * 3), pixels.Length);
             Assert.Null(GameObject.Find("Screengrabber"));
+            Assert.True(RenderTexture.Made.Single() == null);
         }
 
         private static int ReadInt(byte[] b, int at) => b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3];
