@@ -177,7 +177,7 @@ namespace ZALVETIA.Serializer
                     }
                     else
                     {
-                        Debug.LogError($"Referenced Component of Type \"{f.fieldInfo.GetType()}\" with RefID \"{f.refID}\" not found. Reference will be null on Component {f.component}", f.component);
+                        Debug.LogError($"Referenced Component of Type \"{f.fieldInfo.FieldType}\" with RefID \"{f.refID}\" not found. Reference will be null on Component {f.component}", f.component);
                     }
                 }
 
@@ -196,7 +196,7 @@ namespace ZALVETIA.Serializer
                     }
                     else
                     {
-                        Debug.LogError($"Referenced Component of Type \"{p.propertyInfo.GetType()}\" with RefID \"{p.refID}\" not found. Reference will be null on Component {p.component}", p.component);
+                        Debug.LogError($"Referenced Component of Type \"{p.propertyInfo.PropertyType}\" with RefID \"{p.refID}\" not found. Reference will be null on Component {p.component}", p.component);
                     }
                 }
             }
@@ -609,8 +609,8 @@ namespace ZALVETIA.Serializer
 
         /// <summary>
         /// Accepts a saved entry when it starts with the component's relative path, its type
-        /// segment ends with the short type name and its "/..." postfix, if any, equals the
-        /// component's.
+        /// segment names the short type name (alone or after a '.' or '+') and its "/..." postfix,
+        /// if any, equals the component's.
         /// </summary>
         private static bool ComponentMatch(SceneDataPrefabComponent x, GameObject componentGameObject, GameObject prefabRootObject, Component component)
         {
@@ -631,7 +631,7 @@ namespace ZALVETIA.Serializer
 
             var componentType = component.GetType();
             //prüfen auf  Type
-            if (!serializedType.EndsWith(componentType.Name))
+            if (serializedType != componentType.Name && !serializedType.EndsWith("." + componentType.Name) && !serializedType.EndsWith("+" + componentType.Name))
             {
                 return false;
             }

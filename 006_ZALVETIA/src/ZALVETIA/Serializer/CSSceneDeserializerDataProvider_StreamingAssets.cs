@@ -16,8 +16,9 @@ namespace ZALVETIA.Serializer {
         protected override async Task<byte[]> LoadRawSceneData (string sceneName) {
             // Unlike the Resources provider, this builds a real file path and appends ".bytes".
             var sceneDataPath = Application.streamingAssetsPath + "/"+ scenesDataStreamingAssetsSubPath + "/" + sceneName +".bytes";
-            // This folds every "//", including any inside the streaming assets root itself.
-            sceneDataPath = sceneDataPath.Replace("//","/");
+            // This folds every "//" after the streaming assets root, so a root with a scheme
+            // ("jar:file://...") stays whole.
+            sceneDataPath = Application.streamingAssetsPath + sceneDataPath.Substring(Application.streamingAssetsPath.Length).Replace("//","/");
             if(log) {
                 Debug.Log("[CSSceneDeserializerDataProvider_StreamingAssets]: Reading sceneData-file " + sceneName.Quoted() + " from path " + sceneDataPath.Quoted());
             }
