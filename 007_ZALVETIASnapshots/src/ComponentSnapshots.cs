@@ -82,12 +82,12 @@ namespace ZALVETIA.Snapshots
             }
 
             /// <summary>
-            /// BeforeSnapshot runs first so the component can fetch the engine objects its
-            /// attributed getters read.
+            /// BeforeSnapshot runs first, on components that have it, so the component can fetch
+            /// the engine objects its attributed getters read.
             /// </summary>
             internal void Snapshot(Component component, int id)
             {
-                (component as ISnapshotComponent).BeforeSnapshot();
+                (component as ISnapshotComponent)?.BeforeSnapshot();
 
                 var componentDefinition = TryGetComponentDefinition(component.GetType(), true);
 

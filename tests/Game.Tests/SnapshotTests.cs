@@ -17,6 +17,12 @@ namespace Game.Tests
         public Action<int> AfterRestoreSnapshot => step => steps.Add(-step);
     }
 
+    /// <summary>A plain component with a snapshot member and no BeforeSnapshot.</summary>
+    public class Tally : MonoBehaviour
+    {
+        [ComponentSnapshot] public int count;
+    }
+
     public class SnapshotTests : EngineTest
     {
         public SnapshotTests() => ComponentSnapshotSystem.ClearSnapshots();
@@ -56,6 +62,14 @@ namespace Game.Tests
             Assert.NotSame(items, inventory.items);
             Assert.Same(owner, inventory.owner);
             Assert.Equal(new List<int> { 4, -4 }, inventory.steps);
+
+            // A component without BeforeSnapshot is recorded and restored by its own call.
+            var counter = new GameObject("Tally").AddComponent<Tally>();
+            counter.count = 7;
+            ComponentSnapshots.CreateComponentSnapshot(counter, 4);
+            counter.count = 0;
+            ComponentSnapshots.RestoreComponentSnapshot(counter, 4);
+            Assert.Equal(7, counter.count);
         }
 
         [Fact]
