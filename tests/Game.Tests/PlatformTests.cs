@@ -161,6 +161,9 @@ namespace Game.Tests
             // A missing source fails the copy and leaves the destination untouched.
             Assert.Equal(CallResult.Error, Await(FileSystemExtensions.CopyFileAsync("missing.dat", "c.dat")));
             Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(DataPath, "c.dat")));
+            // So does a missing source in a move.
+            Assert.Equal(CallResult.Error, Await(FileSystemExtensions.MoveFileAsync("missing.dat", "c.dat")));
+            Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(DataPath, "c.dat")));
         }
 
         [Fact]

@@ -30,9 +30,10 @@ namespace ZALVETIA.FileSystem
             try
             {
                 // Deletes the destination first, because File.Move throws when the destination
-                // already exists. The DeleteFile result is ignored, so a missing destination does
-                // not stop the move.
-                await FileSystem.DeleteFile(destination);
+                // already exists; only when the source is there to move, so a failed move keeps it.
+                // The DeleteFile result is ignored, so a missing destination does not stop the move.
+                if (File.Exists(source))
+                    await FileSystem.DeleteFile(destination);
                 // File.Move bypasses the pluggable backend and works on the local disk directly.
                 // When it throws, the copy-and-delete path below is used instead.
                 File.Move(source, destination);
