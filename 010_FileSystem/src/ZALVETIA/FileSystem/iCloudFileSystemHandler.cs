@@ -185,6 +185,7 @@ namespace ZALVETIA.FileSystem
 {
   using ZALVETIA.Essentials;
   using System;
+  using System.Collections.Generic;
   using System.Globalization;
   using System.IO;
   using System.Threading.Tasks;
@@ -340,7 +341,10 @@ namespace ZALVETIA.FileSystem
     string _userSpecificPath;
     Prime31ICloud prime31ICloud;
     AiCloudDialogEventHandler dialogEventHandler;
-    uint previousContentChecksum;
+    /// <summary>
+    /// The content checksum of each file's last write in this session.
+    /// </summary>
+    readonly Dictionary<string, uint> previousContentChecksums = new Dictionary<string, uint>();
     /// <summary>
     /// Set while reconciling with the cloud; every file operation is refused with Failed until it
     /// clears, so game writes cannot race the sync.
@@ -423,11 +427,10 @@ namespace ZALVETIA.FileSystem
         container.Result = CallResult.Failed;
         return;
       }
-      // Writes are skipped when the content checksum matches the last write in this session. The
-      // checksum starts at 0, so content that hashes to 0 is never written on the first try.
-      var previousChecksum = previousContentChecksum;
+      // Writes are skipped when the content checksum matches the last write of this file in this
+      // session and the file is still there.
       var newChecksum = Essentials.Math.Adler32.ComputeChecksum(content, 1);
-      if (previousChecksum == newChecksum)
+      if (previousContentChecksums.TryGetValue(fileName, out var previousChecksum) && previousChecksum == newChecksum && File.Exists(UserSpecificPath + fileName))
       {
         Log("File has not changed.");
         container.Result = CallResult.Succeeded;
@@ -456,7 +459,7 @@ namespace ZALVETIA.FileSystem
         CloudHistory.UpdateChecksum(fileName, localFile.tail);
       }
       WriteToLocal(fileName, contentWithTail);
-      previousContentChecksum = newChecksum;
+      previousContentChecksums[fileName] = newChecksum;
       container.Result = CallResult.Succeeded;
     }
 
@@ -479,7 +482,8 @@ namespace ZALVETIA.FileSystem
         container.Result = CallResult.Failed;
         return;
       }
-      container.Data = File.ReadAllBytes(UserSpecificPath + fileName);
+      // The game gets its save back without the tail WriteAllBytes appended.
+      container.Data = ContentWithTail.GetContentWithTailOrWithout(File.ReadAllBytes(UserSpecificPath + fileName)).content;
       container.Result = CallResult.Succeeded;
     }
 
@@ -498,10 +502,10 @@ namespace ZALVETIA.FileSystem
         return;
       }
       File.Delete(absolutePath);
-      // The local file is already gone when the cloud is unavailable, yet the call reports Failed.
+      // The local file, the primary store, is gone; without the cloud there is nothing more to delete.
       if (!prime31ICloud.FileSystemIsAvailable)
       {
-        container.Result = CallResult.Failed;
+        container.Result = CallResult.Succeeded;
         return;
       }
       // The cloud side is addressed by path relative to the user folder.
@@ -588,8 +592,8 @@ namespace ZALVETIA.FileSystem
     }
 
     /// <summary>
-    /// async void: exceptions, for example a missing local master file, are not seen by any caller.
-    /// The finally block still clears syncingCloud.
+    /// async void: exceptions are not seen by any caller. The finally block still clears
+    /// syncingCloud. A missing local master file (a fresh install) reads as empty.
     /// </summary>
     async void FileSystemBecameAvailableOrContentChanged()
     {
@@ -599,12 +603,14 @@ namespace ZALVETIA.FileSystem
       try
       {
         syncingCloud = true;
-        var localFile = ContentWithTail.GetContentWithTailOrWithout(File.ReadAllBytes(UserSpecificPath + masterFile));
+        var localFile = ContentWithTail.GetContentWithTailOrWithout(File.Exists(UserSpecificPath + masterFile) ? File.ReadAllBytes(UserSpecificPath + masterFile) : null);
         LogFile("Local", localFile);
         // No cloud copy exists: the local copy is uploaded, given a tail first if it has none.
         if (!prime31ICloud.Exists(masterFile))
         {
-          // upload
+          // upload, once there is a local save
+          if (!File.Exists(UserSpecificPath + masterFile))
+            return;
           if (localFile.tail == null)
             localFile.SetLocalTail();
           Log("Local → Cloud");
@@ -653,9 +659,9 @@ namespace ZALVETIA.FileSystem
 
     string GetRelativePath(string absolutePath)
     {
-      // The extra "/" only adds a trailing slash to the base URI, so MakeRelativeUri drops the
-      // whole folder path. Unescaping turns %20 back into spaces.
-      var prefix = new Uri(UserSpecificPath + "/", UriKind.Absolute);
+      // UserSpecificPath already ends in "/", so MakeRelativeUri drops the whole folder path.
+      // Unescaping turns %20 back into spaces.
+      var prefix = new Uri(UserSpecificPath, UriKind.Absolute);
       var path = new Uri(absolutePath, UriKind.Absolute);
       if (prefix.Scheme != path.Scheme)
         throw new ArgumentException();
