@@ -145,6 +145,15 @@ namespace Game.Tests
             Frames(5);
 
             Assert.Equal(2, errors);
+
+            // The level's deserializer takes a new load after a failed one.
+            var deserializer = Make<SceneDeserializer>("Level", null, ("_sceneLoader", loader));
+            Frames(1);
+            deserializer.LoadScene("no-such-level", () => errors++);
+            Frames(3);
+            deserializer.LoadScene("broken", () => errors++);
+            Frames(5);
+            Assert.Equal(4, errors);
         }
 
         [Fact]
@@ -161,6 +170,16 @@ namespace Game.Tests
             Assert.Equal("Bridge 1", late.Single(p => p.Key == "title").Value);
             Assert.Same(late, CSSceneMetaDataCache.GetMetaData("meta-level", null));
             Assert.Same(late, CSSceneMetaDataCache.GetMetaData("meta-level").Result);
+
+            // A level with no data file gives null to its waiters, and a later request loads again.
+            var missing = CSSceneMetaDataCache.GetMetaData("meta-later");
+            Frames(3);
+            Assert.True(missing.IsCompleted);
+            Assert.Null(missing.Result);
+            TestLevel.Save("meta-later", new SceneData(), new KeyValuePair<string, string>("title", "Bridge 2"));
+            var later = CSSceneMetaDataCache.GetMetaData("meta-later");
+            Frames(3);
+            Assert.Equal("Bridge 2", later.Result.Single().Value);
         }
 
         [Fact]
@@ -195,6 +214,7 @@ namespace Game.Tests
             new ZLibStream(new MemoryStream(png, 41, ReadInt(png, 33)), CompressionMode.Decompress).CopyTo(pixels);
             Assert.Equal(200 * (1 + 500 * 3), pixels.Length);
             Assert.Null(GameObject.Find("Screengrabber"));
+            Assert.True(RenderTexture.Made.Single() == null);
         }
 
         private static int ReadInt(byte[] b, int at) => b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3];
