@@ -103,6 +103,18 @@ namespace Game.Tests
             Assert.Contains("[ProfilesHandler] Profile Deserialization failed: ChecksumMismatch", errors);
             Assert.Equal(1f, Profile.MusicVolume);
             Assert.NotEqual(bytes, File.ReadAllBytes(ProfileFile));
+
+            // A profile that cannot be read (held by another process) is kept: no save writes over it.
+            Profile.MusicVolume = 0.25f;
+            ProfilesHandler.instance.SaveProfile();
+            EngineHost.Reset(DataPath);
+            using (File.Open(ProfileFile, FileMode.Open, FileAccess.Read, FileShare.None))
+                Start();
+            Assert.Equal(1f, Profile.MusicVolume);
+            EngineHost.SendMessageToAll("OnApplicationPause", true);
+            EngineHost.Reset(DataPath);
+            Start();
+            Assert.Equal(0.25f, Profile.MusicVolume);
         }
 
         [Fact]

@@ -28,10 +28,11 @@ public static class ProfileStorage
 		Debug.Log("[ProfileStorage] Reading profile");
 		Response_Data response = await FS.ReadAllBytes(serializedProfileFilename);
 		
-		// On failure the returned data is whatever the response holds.
+		// On failure null is returned, whatever the response holds.
 		if (response.Result == CallResult.Failure)
 		{
 			Debug.LogError("[ProfileStorage] Error reading profile: " + serializedProfileFilename);
+			return null;
 		}
 		
 		return response.Data;
@@ -63,8 +64,9 @@ public static class ProfileStorage
 				Debug.Log("[ProfileStorage] Writing profile complete");
 			}
 		}
-		catch
+		catch (System.Exception exception)
 		{
+			Debug.LogError("[ProfileStorage] Error writing profile!\n" + exception);
 		}
 
 		// Called whether the write succeeded, failed or threw.

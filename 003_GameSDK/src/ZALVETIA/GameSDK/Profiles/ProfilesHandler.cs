@@ -34,6 +34,11 @@ namespace ZALVETIA.GameSDK.Profiles
 
         private int lastResumeTime = -1;
         private ProfileContainer serializedProfile;
+        /// <summary>
+        /// Set when the stored profile exists but could not be read; saves are skipped until a new
+        /// profile is created, so the stored file is not written over.
+        /// </summary>
+        private bool profileUnreadable;
 
         /// <summary>
         /// Holds one byte blob per handler id; the list is created on first access, so Valid is
@@ -170,7 +175,7 @@ namespace ZALVETIA.GameSDK.Profiles
 
         /// <summary>
         /// The finally block marks the profile Loaded whether reading succeeded, failed or no file
-        /// existed.
+        /// existed. A file that cannot be read is kept: the handlers keep their initial data.
         /// </summary>
         private async void LoadOrCreateProfileFile()
         {
@@ -181,6 +186,8 @@ namespace ZALVETIA.GameSDK.Profiles
                 if(await ProfileStorage.DoesProfileExist())
                 {
                     byte[] serializedProfileFile = await ProfileStorage.Read();
+                    profileUnreadable = serializedProfileFile == null;
+                    if (profileUnreadable) return;
                     // On any status other than Success the stored profile is discarded and a fresh
                     // one is created and saved.
                     var result = ProtoBufModelsSerializer.Deserialize<SerializedProfile>(new DataProfileSerializer(), serializedProfileFile, out SerializedProfile profileData, out var hints);
@@ -216,6 +223,7 @@ namespace ZALVETIA.GameSDK.Profiles
         public void CreateInitialProfile()
         {
             ProfileState = State.Loading;
+            profileUnreadable = false;
             serializedProfile = new ProfileContainer();
             for (int i = 0; i < profileDataHandlers.Count; i++)
             {
@@ -231,6 +239,8 @@ namespace ZALVETIA.GameSDK.Profiles
         public bool SaveProfile()
         {
             if (ProfileState == State.Saving) return false;
+            // The stored profile could not be read at the start: it is not written over.
+            if (profileUnreadable) return true;
             if (ProfileState != State.Loaded)
             {
                 Debug.LogError($"[{nameof(ProfilesHandler)}] Status is {ProfileState}. Saving profile is not allwed and will be skipped");
@@ -269,6 +279,7 @@ namespace ZALVETIA.GameSDK.Profiles
             if (result != ProtoBufModelsSerializer.DeSerializationStatus.Success)
             {
                 Debug.LogError($"[{nameof(ProfilesHandler)}] Error saving profile. Result: {result}");
+                ProfileState = State.Loaded;
                 return true;
             }
             // The state returns to Loaded only in the write callback, so saves requested meanwhile
