@@ -120,7 +120,8 @@ public class UnitySerializer
     {
         using (var profile = TordeRelProfiling.Profile("[UnitySerializer] serialize"))
         {
-            Type objType = obj.GetType();
+            // A Type's runtime type is an engine-internal subclass, so it is looked up as Type.
+            Type objType = obj is Type ? typeof(Type) : obj.GetType();
             // Lists are checked before the custom interface, so a list type that also implements
             // ICustomUnitySerialization is written as a count plus its elements. Deserialize makes
             // the same choice in the same order.
@@ -131,9 +132,15 @@ public class UnitySerializer
                 // dispatched on its runtime type, so the reading side must be given the matching
                 // element type.
                 Serialize(_instance, list.Count);
+                // A null element has no runtime type: the element type's writer stores its null
+                // marker (a Mesh's false flag, a byte array's -1).
+                Type elemType = objType.IsArray ? objType.GetElementType() : objType.GetGenericArguments().FirstOrDefault();
                 for (int i = 0; i < list.Count; i++)
                 {
-                    Serialize(_instance, list[i]);
+                    if (list[i] == null && elemType != null && serializerLookup.TryGetValue(elemType, out Action<UnitySerializer, object> serializeNull))
+                        serializeNull.Invoke(_instance, null);
+                    else
+                        Serialize(_instance, list[i]);
                 }
                 return;
             }
@@ -338,9 +345,10 @@ public class UnitySerializer
 
     public static void Serialize(UnitySerializer _instance, Type t)
     {
-        // The type is stored by its ToString name. Type.GetType returns null when that name cannot
-        // be resolved on load.
-        string typeName = t.ToString();
+        // The type is stored by its assembly-qualified name, so types of other assemblies (the
+        // engine's) resolve on load; names stored without the assembly still resolve as before for
+        // this assembly's and the core library's types.
+        string typeName = t.AssemblyQualifiedName;
         Serialize(_instance, typeName);
     }
 
@@ -352,7 +360,16 @@ public class UnitySerializer
     public static void Serialize(UnitySerializer _instance, string s)
     {
         // The prefix is the character count, and each character is stored as a single byte. For
-        // example, "abc" takes 4 + 3 = 7 bytes.
+        // example, "abc" takes 4 + 3 = 7 bytes. A string with a character above 255 is stored as
+        // UTF-8 behind its negated byte count instead, so strings stored one byte a character
+        // read as before.
+        if (s.Any(c => c > 255))
+        {
+            byte[] utf8 = System.Text.Encoding.UTF8.GetBytes(s);
+            _instance.byteStream.AddRange(BitConverter.GetBytes(-utf8.Length));
+            _instance.byteStream.AddRange(utf8);
+            return;
+        }
         _instance.byteStream.AddRange(BitConverter.GetBytes(s.Length));
         foreach (char c in s)
             _instance.byteStream.Add((byte)c);
@@ -360,8 +377,17 @@ public class UnitySerializer
 
     public static string DeserializeString(UnitySerializer _instance)
     {
-        // The minimum size of 1 matches the one byte written per character.
-        int length = CheckLength(_instance, DeserializeInt(_instance), 1);
+        // The minimum size of 1 matches the one byte written per character (or per UTF-8 byte
+        // behind a negative prefix).
+        int length = DeserializeInt(_instance);
+        if (length < 0)
+        {
+            length = CheckLength(_instance, -length, 1);
+            string utf8 = System.Text.Encoding.UTF8.GetString(_instance.ByteArray, _instance.index, length);
+            _instance.index += length;
+            return utf8;
+        }
+        length = CheckLength(_instance, length, 1);
         string s = "";
 
         for (int i = 0; i < length; i++)
@@ -505,7 +531,14 @@ public class UnitySerializer
     public static void Serialize(UnitySerializer _instance, ParticleSystem.MinMaxCurve minMaxCurve)
     {
         // Only the multiplier and the max curve are stored. The reader rebuilds the MinMaxCurve
-        // from these two values alone.
+        // from these two values alone. A constant has no curve: its value takes the multiplier's
+        // place and -1 the key count's, as -1 marks a null byte array.
+        if (minMaxCurve.curveMax == null)
+        {
+            Serialize(_instance, minMaxCurve.constant);
+            Serialize(_instance, -1);
+            return;
+        }
         Serialize(_instance, minMaxCurve.curveMultiplier);
         Serialize(_instance, minMaxCurve.curveMax);
     }
@@ -513,6 +546,11 @@ public class UnitySerializer
     public static ParticleSystem.MinMaxCurve DeserializeMinMaxCurve(UnitySerializer _instance)
     {
         float mult = DeserializeFloat(_instance);
+        if (BitConverter.ToInt32(_instance.ByteArray, _instance.index) == -1)
+        {
+            _instance.index += 4;
+            return new ParticleSystem.MinMaxCurve(mult);
+        }
         AnimationCurve c = DeserializeAnimationCurve(_instance);
         return new ParticleSystem.MinMaxCurve(mult, c);
     }
@@ -647,7 +685,9 @@ public class UnitySerializer
             vertices[i] = DeserializeVector3(_instance);
         }
         // The vertices are assigned before the per-vertex arrays, because Unity checks those array
-        // lengths against the vertex count.
+        // lengths against the vertex count. More than 65535 vertices need 32-bit indices, which
+        // are set first.
+        mesh.indexFormat = verticesLength > 65535 ? UnityEngine.Rendering.IndexFormat.UInt32 : UnityEngine.Rendering.IndexFormat.UInt16;
         mesh.vertices = vertices;
 
         // Each color is four 4-byte floats, so at least 16 bytes.

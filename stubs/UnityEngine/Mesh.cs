@@ -19,6 +19,8 @@ namespace UnityEngine
 
         public int vertexCount => vertices.Length;
 
+        public Rendering.IndexFormat indexFormat { get; set; }
+
         /// <summary>Setting the count keeps the existing submeshes that still fit; new ones are empty.</summary>
         public int subMeshCount
         {

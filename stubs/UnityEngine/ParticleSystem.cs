@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.ParticleSystem: only the MinMaxCurve value that UnitySerializer writes and reads.
+// Stand-in for UnityEngine.ParticleSystem: only the MinMaxCurve value (a curve or a constant) that UnitySerializer writes and reads.
 namespace UnityEngine
 {
     public partial class ParticleSystem : Component
@@ -7,6 +7,15 @@ namespace UnityEngine
         {
             public float curveMultiplier { get; set; }
             public AnimationCurve curveMax { get; set; }
+            public float constant { get; set; }
+
+            /// <summary>A constant: no curve, the multiplier 0.</summary>
+            public MinMaxCurve(float constant)
+            {
+                curveMultiplier = 0;
+                curveMax = null;
+                this.constant = constant;
+            }
 
             public MinMaxCurve(float multiplier, AnimationCurve curve)
             {

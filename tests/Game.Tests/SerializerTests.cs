@@ -38,7 +38,7 @@ namespace Game.Tests
         {
             var s = new UnitySerializer();
             var scores = new Scores { byName = { ["ann"] = 3, ["bob"] = -7 } };
-            foreach (var value in new object[] { 42, 1.5f, 2.25, "save", true, (byte)9, 7u, new byte[] { 1, 2 }, new Vector3(1, 2, 3),
+            foreach (var value in new object[] { 42, 1.5f, 2.25, "save", "Zoë Ωmega 存档", typeof(UnitySerializer), true, (byte)9, 7u, new byte[] { 1, 2 }, new Vector3(1, 2, 3),
                                                  new Quaternion(0, 0, 0, 1), new Color(.1f, .2f, .3f, .4f), LogType.Warning,
                                                  new List<float> { 1, 2 }, new[] { "a", "b" }, new List<Scores> { scores } })
                 UnitySerializer.Serialize(s, value);
@@ -49,6 +49,8 @@ namespace Game.Tests
             Assert.Equal(1.5f, Read(read, typeof(float)));
             Assert.Equal(2.25, Read(read, typeof(double)));
             Assert.Equal("save", Read(read, typeof(string)));
+            Assert.Equal("Zoë Ωmega 存档", Read(read, typeof(string)));
+            Assert.Equal(typeof(UnitySerializer), Read(read, typeof(Type)));
             Assert.Equal(true, Read(read, typeof(bool)));
             Assert.Equal((byte)9, Read(read, typeof(byte)));
             Assert.Equal(7u, Read(read, typeof(uint)));
@@ -63,6 +65,10 @@ namespace Game.Tests
             Assert.Equal(scores.byName, readScores.Single().byName);
             Assert.Null(UnitySerializer.DeserializeByteArray(read));   // -1 marks null
             Assert.Equal(s.ByteArray.Length, read.ByteArray.Length);
+            // Characters up to 255 keep their one byte each, as stored before.
+            var latin = new UnitySerializer();
+            UnitySerializer.Serialize(latin, "Zoë");
+            Assert.Equal(new byte[] { 3, 0, 0, 0, (byte)'Z', (byte)'o', 0xEB }, latin.ByteArray);
         }
 
         [Fact]
@@ -74,8 +80,9 @@ namespace Game.Tests
             var mesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.one, new Vector3(1, 0, 0) }, uv = new[] { Vector2.zero, new Vector2(1, 1), Vector2.zero } };
             mesh.subMeshCount = 2;
             mesh.SetIndices(new[] { 0, 1, 2 }, MeshTopology.Triangles, 1);
+            var big = new Mesh { vertices = new Vector3[70000] };
             var s = new UnitySerializer();
-            foreach (var value in new object[] { curve, new ParticleSystem.MinMaxCurve(3, curve), new Rect(1, 2, 3, 4), new LayerMask { value = 5 }, mesh,
+            foreach (var value in new object[] { curve, new ParticleSystem.MinMaxCurve(3, curve), new ParticleSystem.MinMaxCurve(7), big, new Rect(1, 2, 3, 4), new LayerMask { value = 5 }, mesh,
                                                  new JointTranslationLimits2D { min = -1, max = 1 }, new JointAngleLimits2D { min = -30, max = 45 },
                                                  new JointMotor2D { motorSpeed = 10, maxMotorTorque = 20 } })
                 UnitySerializer.Serialize(s, value);
@@ -86,12 +93,16 @@ namespace Game.Tests
             Assert.Equal((5f, .5f, -.5f, 2), (keys[1].value, keys[1].inTangent, keys[1].outTangent, keys[1].tangentMode));
             var minMax = (ParticleSystem.MinMaxCurve)Read(s, typeof(ParticleSystem.MinMaxCurve));
             Assert.Equal((3f, 2), (minMax.curveMultiplier, minMax.curveMax.keys.Length));
+            var constant = (ParticleSystem.MinMaxCurve)Read(s, typeof(ParticleSystem.MinMaxCurve));
+            Assert.Equal((7f, null), (constant.constant, constant.curveMax));
+            var readBig = (Mesh)Read(s, typeof(Mesh));
+            Assert.Equal((70000, UnityEngine.Rendering.IndexFormat.UInt32), (readBig.vertexCount, readBig.indexFormat));
             Assert.Equal(4f, ((Rect)Read(s, typeof(Rect))).height);
             Assert.Equal(5, ((LayerMask)Read(s, typeof(LayerMask))).value);
             var readMesh = (Mesh)Read(s, typeof(Mesh));
             Assert.Equal(mesh.vertices, readMesh.vertices);
             Assert.Equal(mesh.uv, readMesh.uv);
-            Assert.Equal(2, readMesh.subMeshCount);
+            Assert.Equal((2, UnityEngine.Rendering.IndexFormat.UInt16), (readMesh.subMeshCount, readMesh.indexFormat));
             Assert.Equal(new[] { 0, 1, 2 }, readMesh.GetIndices(1));
             Assert.Equal(1f, ((JointTranslationLimits2D)Read(s, typeof(JointTranslationLimits2D))).max);
             Assert.Equal(45f, ((JointAngleLimits2D)Read(s, typeof(JointAngleLimits2D))).max);
