@@ -88,7 +88,9 @@ public class FPSOptionsManager : SingletonInitializationBehaviour<FPSOptionsMana
             }
         }
 
-        if (string.IsNullOrEmpty(presetName))
+        // A name that no preset has (e.g. one stored before the presets were renamed) takes the
+        // fallback as well, so a preset is selected for the evaluator.
+        if (string.IsNullOrEmpty(presetName) || !fpsPresets.Any(x => x.presetName == presetName))
         {
             presetName = defaultFPSFallback;
         }

@@ -117,7 +117,8 @@ public class OptionsViewCreator : InitializationBehaviour
                     {
                         lastSelectedObj = selectObj;
                     }
-                    else
+                    // An entry without a Selectable is left out of the chain.
+                    else if (selectObj != null)
                     {
                         if (naviagtionList == NaviationList.Vertical)
                         {

@@ -35,9 +35,10 @@ public class SceneFader : SingletonInitializationBehaviour<SceneFader>
 	}
 	
 	/// <summary>
-	/// Elapsed fade over duration, clamped: 0.1 s of 0.2 s gives 0.5.
+	/// Elapsed fade over duration, clamped: 0.1 s of 0.2 s gives 0.5. Without a duration the fade
+	/// is 1 once faded out and 0 otherwise.
 	/// </summary>
-	public float FadeValueNormalized => Mathf.Clamp01(FadeTime / fadeOutDuration);
+	public float FadeValueNormalized => fadeOutDuration > 0 ? Mathf.Clamp01(FadeTime / fadeOutDuration) : (State == FadeState.FadedOut ? 1 : 0);
 
 	private FadeState _state = FadeState.FadedIn;
 	public FadeState State

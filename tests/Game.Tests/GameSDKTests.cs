@@ -190,6 +190,12 @@ namespace Game.Tests
                 Assert.Equal(0f, group.alpha);
                 Assert.False(group.blocksRaycasts);
                 Assert.Equal("", states.GetState("SceneFader"));
+                // Without a fade-out duration the overlay is shown at once and cleared when the scene arrives.
+                SceneBuilder.SetField(fader, "fadeOutDuration", 0f);
+                SceneManager.LoadedSceneNames.Clear();
+                fader.LoadScene("Level1", false);
+                Frames(2);
+                Assert.Equal((SceneFader.FadeState.FadedIn, "Level1", 0f), (fader.State, SceneManager.LoadedSceneNames.Single(), group.alpha));
             }
             finally
             {
@@ -397,10 +403,12 @@ namespace Game.Tests
         [Fact]
         public void TheOptionsScreenBuildsItsRowsAndAppliesOrCancelsTheirChanges()
         {
-            var creator = Screen(Row<AAOptionEntry>(typeof(TMPro.TMP_Dropdown)), Row<SliderOptionEntry>(typeof(Slider), "MusicVolume"),
+            // A heading row has no entry and no Selectable: the chain passes over it.
+            var heading = new OptionEntry { optionPrefab = SceneBuilder.Child(prefabs, "Heading"), available = { PlatformHelper.Platform.Linux } };
+            var creator = Screen(Row<AAOptionEntry>(typeof(TMPro.TMP_Dropdown)), heading, Row<SliderOptionEntry>(typeof(Slider), "MusicVolume"),
                 Row<ToggleOptionEntry>(typeof(Toggle), "ShowNotifications"), Row<SliderOptionEntry>(typeof(Slider), "SFXVolume", PlatformHelper.Platform.PS4));
             var rows = creator.transform.Find("List");
-            Assert.Equal(3, rows.childCount);
+            Assert.Equal(4, rows.childCount);
             var apply = creator.GetComponentInChildren<ApplyOptionsButtonVisibility>();
             var (dropdown, slider, toggle) = (Built<TMPro.TMP_Dropdown>(creator), Built<Slider>(creator), Built<Toggle>(creator));
             Assert.Same(slider, dropdown.navigation.selectOnDown);
@@ -455,6 +463,13 @@ namespace Game.Tests
             Assert.Equal((ShadowQuality.HardOnly, ShadowResolution.Low, ShadowProjection.StableFit), (QualitySettings.shadows, QualitySettings.shadowResolution, QualitySettings.shadowProjection));
             var profile = UnityEngine.Object.FindObjectOfType<OptionsProfile>();
             Assert.Equal(("Off", "Display", "Low"), (profile.AAPreset, profile.FpsPreset, profile.ShadowPreset));
+
+            // A stored preset name that no preset has any more takes the fallback.
+            profile.FpsPreset = "45FPS";
+            ProfilesHandler.instance.SaveProfile();
+            EngineHost.Reset(DataPath);
+            GameSDKTests.Start();
+            Assert.Equal(30, Config_Essentials.highFPSEval());
         }
 
         [Fact]
