@@ -21,8 +21,8 @@ namespace Game.Tests
             // Static listeners a former test's objects left waiting for a level (as the start's
             // rigidbody checker does) are not there on a fresh start.
             typeof(SceneDeserializer).GetField("SceneDeserialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            // A fresh start has no systems registered (one that never reached NotInitialized, e.g. an
-            // UnInitializable UserContext, stays in the static registry after its object is gone).
+            // A fresh start has no systems registered (one still initializing when its object is
+            // gone stays in the static registry).
             ZALVETIA.Essentials.SingletonSystemRegistry.SingletonSystems.Clear();
             // Nor is the consistent physics loop running.
             ZALVETIA.GameSDK.ConsistentPhysics.PhysicsStepper.StopSimulation();

@@ -211,6 +211,11 @@ namespace Game.Tests
 
             Assert.Equal(SystemState.UnInitializable, userContext.State);
             Assert.Null(userContext.CurrentUser);
+
+            // Destroyed, it has nothing to deinitialize and leaves the registry.
+            UnityEngine.Object.Destroy(userContext.gameObject);
+            Frames(2);
+            Assert.DoesNotContain(userContext, SingletonSystemRegistry.SingletonSystems);
         }
 
         [Fact]

@@ -83,8 +83,10 @@ namespace ZALVETIA.Essentials
                 DeInitialize();
             }
             // An override may finish deinitializing over later frames, so removal from the
-            // registry waits until the state settles at NotInitialized or Disabled.
-            while (State != SystemState.NotInitialized && State != SystemState.Disabled)
+            // registry waits until the state settles at NotInitialized or Disabled, or at a state
+            // that never initialized and has nothing to deinitialize.
+            while (State != SystemState.NotInitialized && State != SystemState.Disabled
+                   && State != SystemState.UnInitializable && State != SystemState.Unavailable && State != SystemState.FatalError)
             {
                 // Task.Yield resumes on the Unity synchronization context, so the state is polled
                 // about once per frame on the main thread.
