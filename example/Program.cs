@@ -250,7 +250,7 @@ namespace Example
 
         /// <summary>
         /// The languages the start offers: English and German, each with its table shipped in
-        /// 002_ZALVETIA/src/Assets/Localization (copied beside the program).
+        /// src/Assets/Localization (copied beside the program).
         /// </summary>
         public static ConfigurableLocalizer.LanguageConfig[] LanguageConfigs()
         {
