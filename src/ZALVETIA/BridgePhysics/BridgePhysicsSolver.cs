@@ -275,8 +275,7 @@ namespace ZALVETIA.BridgePhysics
 
         private void SwapClassReference<T>(ref T obj1, ref T obj2)
         {
-            T tmp = default;
-            tmp = obj1;
+            T tmp = obj1;
             obj1 = obj2;
             obj2 = tmp;
         }
