@@ -98,7 +98,7 @@ namespace ZALVETIA.GameSDK.PlayerInput.Rewired
 		Vector2 navigationInput;
 		bool navigated;
 		bool digitalNavigationInput;
-		bool unhandeledInput;
+		bool unhandledInput;
 		
 		[SerializeField] string selectedRewiredSelectableBindingName = "SelectedRewiredSelectable"; 
 		[Injected] protected RewiredSelectableRootBinding selectedRewiredSelectableBinding;
@@ -307,14 +307,14 @@ namespace ZALVETIA.GameSDK.PlayerInput.Rewired
 		{
 			if (Active)
 			{
-				unhandeledInput = true;
+				unhandledInput = true;
 				// Summed rather than replaced: a stick X and Y in the same frame add up to a
 				// diagonal, which LateUpdate then normalizes.
 				navigationInput += direction;
 			}
 			else
 			{
-				unhandeledInput = false;
+				unhandledInput = false;
 				navigationInput = Vector2.zero;
 			}
 			
@@ -420,7 +420,7 @@ namespace ZALVETIA.GameSDK.PlayerInput.Rewired
 					return;
 				}
 			
-				if (unhandeledInput)
+				if (unhandledInput)
 				{
 					navigationInput = navigationInput.normalized;
 
@@ -434,7 +434,7 @@ namespace ZALVETIA.GameSDK.PlayerInput.Rewired
 			{
 				navigationInput = Vector2.zero;
 				digitalNavigationInput = false;
-				unhandeledInput = false;
+				unhandledInput = false;
 			}
 		}
 
