@@ -125,17 +125,17 @@ public class RewiredControllerMapHandler : SingletonInitializationBehaviour<Rewi
 	/// </summary>
 	private static string activeMappingCategory = null;
 
-	public static void SetControllerMaps(string map)
+	public static void SetControllerMaps(string category)
 	{
 		// A null value is never taken as a match, so the first call with null still goes through.
-		if (activeMappingCategory != null && activeMappingCategory == map)
+		if (activeMappingCategory != null && activeMappingCategory == category)
 			return;
 
 		// Without an instance the category is only stored, and AwakeEx applies it later.
 		if (DoesSingletonInstanceExist(false))
-			instance.UpdateControllerMapCategories(map);
+			instance.UpdateControllerMapCategories(category);
 		else
-			activeMappingCategory = map;
+			activeMappingCategory = category;
 	}
 		
 	[SerializeField] private bool logUpdateControllerMap;

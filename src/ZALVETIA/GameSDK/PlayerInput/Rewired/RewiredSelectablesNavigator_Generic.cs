@@ -128,8 +128,8 @@ namespace ZALVETIA.GameSDK.PlayerInput.Rewired
 				return;
 			}
 			
-			var s = new ScreenPosSelectable(selectable, this);
-			registeredSelectables.Add(s);
+			var screenPosSelectable = new ScreenPosSelectable(selectable, this);
+			registeredSelectables.Add(screenPosSelectable);
 			
 			selectable.Perfomed += Selectable_Perfomed;
 		}
@@ -490,11 +490,11 @@ namespace ZALVETIA.GameSDK.PlayerInput.Rewired
 					direction = Mathf.Sign(navigationInput.y) < 0 ? Direction.Down : Direction.Up;
 				}
 				
-				var s = TryNavigateEventSystem(direction);
+				var navigatedSelectable = TryNavigateEventSystem(direction);
 
-				if (s != null)
+				if (navigatedSelectable != null)
 				{
-					selectedRewiredSelectableBinding.SetImmediate(s);
+					selectedRewiredSelectableBinding.SetImmediate(navigatedSelectable);
 					return true;
 				}
 			}
@@ -607,10 +607,10 @@ namespace ZALVETIA.GameSDK.PlayerInput.Rewired
 					break;
 				}
 				
-				var s = current.GetComponent<RewiredSelectable>();
-				if (s != null && registeredSelectables.Exists(x => x.selectable == s) && s.Performable)
+				var rewiredSelectable = current.GetComponent<RewiredSelectable>();
+				if (rewiredSelectable != null && registeredSelectables.Exists(x => x.selectable == rewiredSelectable) && rewiredSelectable.Performable)
 				{
-					return s;
+					return rewiredSelectable;
 				}
 			}
 
