@@ -146,11 +146,11 @@ public class CharacterDecisionsSlotsListCreator : InitializationBehaviour
 							{
 								var decSlotParent = this.GetDecisionParent(slotObject);
 
-								var descisionSlotInstance = this.decisionSlotPrefab.Instantiate(decSlotParent, name: $"DecisionSlot_{groupDecision.SlotIdx}{this.decisionSlotNamePostfix}");
-								descisionSlotInstance.GetComponent<RootBinding<WaypointDecisionSlot>>().SetImmediate(groupDecision);
+								var decisionSlotInstance = this.decisionSlotPrefab.Instantiate(decSlotParent, name: $"DecisionSlot_{groupDecision.SlotIdx}{this.decisionSlotNamePostfix}");
+								decisionSlotInstance.GetComponent<RootBinding<WaypointDecisionSlot>>().SetImmediate(groupDecision);
 
 								if (this.slotsRegistry != null)
-									this.slotsRegistry.RegisterDecisionSlot(groupDecision, descisionSlotInstance.GetComponent<RectTransform>());
+									this.slotsRegistry.RegisterDecisionSlot(groupDecision, decisionSlotInstance.GetComponent<RectTransform>());
 							}
 						}
 					}
@@ -168,11 +168,11 @@ public class CharacterDecisionsSlotsListCreator : InitializationBehaviour
 						{
 							var groupDecision = currentGroup[j];
 
-							var descisionSlotInstance = this.decisionSlotPrefab.Instantiate(decSlotParent, name: $"DecisionSlot_{groupDecision.SlotIdx}{this.decisionSlotNamePostfix}");
-							descisionSlotInstance.GetComponent<RootBinding<WaypointDecisionSlot>>().SetImmediate(groupDecision);
+							var decisionSlotInstance = this.decisionSlotPrefab.Instantiate(decSlotParent, name: $"DecisionSlot_{groupDecision.SlotIdx}{this.decisionSlotNamePostfix}");
+							decisionSlotInstance.GetComponent<RootBinding<WaypointDecisionSlot>>().SetImmediate(groupDecision);
 
 							if (this.slotsRegistry != null)
-								this.slotsRegistry.RegisterDecisionSlot(groupDecision, descisionSlotInstance.GetComponent<RectTransform>());
+								this.slotsRegistry.RegisterDecisionSlot(groupDecision, decisionSlotInstance.GetComponent<RectTransform>());
 
 						}
 
@@ -196,11 +196,11 @@ public class CharacterDecisionsSlotsListCreator : InitializationBehaviour
 				{
 						var decSlotParent = this.GetDecisionParent(currentSlotDefinition);
 
-						var descisionSlotInstance = this.decisionSlotPrefab.Instantiate(decSlotParent, name: $"DecisionSlot_Extra");
-						descisionSlotInstance.GetComponent<RootBinding<WaypointDecisionSlot>>().SetImmediate(decisionSlot);
+						var decisionSlotInstance = this.decisionSlotPrefab.Instantiate(decSlotParent, name: $"DecisionSlot_Extra");
+						decisionSlotInstance.GetComponent<RootBinding<WaypointDecisionSlot>>().SetImmediate(decisionSlot);
 
 					if (this.slotsRegistry != null)
-						this.slotsRegistry.RegisterDecisionSlot(decisionSlot, descisionSlotInstance.GetComponent<RectTransform>());
+						this.slotsRegistry.RegisterDecisionSlot(decisionSlot, decisionSlotInstance.GetComponent<RectTransform>());
 				}
 			}
 			

@@ -13,7 +13,7 @@ public class CharacterWaypointSlotAutoSelector : InitializationBehaviour
     private string characterBindingName;
 
 	[Injected]
-	private IBinding<Waypoint> waypointBiding;
+	private IBinding<Waypoint> waypointBinding;
     [UnityEngine.SerializeField]
     private string waypointBidingName;
 
@@ -26,7 +26,7 @@ public class CharacterWaypointSlotAutoSelector : InitializationBehaviour
 
     protected override IEnumerable AwakeEx()
     {
-		yield return WaitAll(base.AwakeEx(), this.GetService<IBinding<Character>>(out this.characterBinding, this.characterBindingName, false, true, true), this.GetService<IBinding<Waypoint>>(out this.waypointBiding, this.waypointBidingName, false, true, true),
+		yield return WaitAll(base.AwakeEx(), this.GetService<IBinding<Character>>(out this.characterBinding, this.characterBindingName, false, true, true), this.GetService<IBinding<Waypoint>>(out this.waypointBinding, this.waypointBidingName, false, true, true),
 							this.GetService<RootBinding<WaypointDecisionSlot>>(out this.selectedDecisionSlotBinding, this.selectedDecisionSlotBindingName, false, true, false));
 	}
 
@@ -36,15 +36,15 @@ public class CharacterWaypointSlotAutoSelector : InitializationBehaviour
 
 		// If either binding is unbound the selection is cleared, so no slot from an earlier
 		// character or waypoint stays selected.
-		if (!this.characterBinding.IsBound || !this.waypointBiding.IsBound)
+		if (!this.characterBinding.IsBound || !this.waypointBinding.IsBound)
 		{
 			this.selectedDecisionSlotBinding.SetImmediate(null);
 			return;
 		}
 
 		// This goes through the singleton DecisionHandler, not an injected one.
-		var currentCharWaypointSlots = SingletonInitializationBehaviour<DecisionHandler>.instance.GetBestMatchingDecisionSlot(this.characterBinding.Data, this.waypointBiding.Data);
+		var bestMatchingSlot = SingletonInitializationBehaviour<DecisionHandler>.instance.GetBestMatchingDecisionSlot(this.characterBinding.Data, this.waypointBinding.Data);
 
-		this.selectedDecisionSlotBinding.SetImmediate(currentCharWaypointSlots);
+		this.selectedDecisionSlotBinding.SetImmediate(bestMatchingSlot);
 	}
 }

@@ -396,12 +396,12 @@ public class DecisionHandler : SingletonInitializationBehaviour<DecisionHandler>
     /// </summary>
     private WaypointDecisionSlot GetNextUnhandeledDecisionSlot(OutstandingDecisionData outstandingDecision, out DecisionValidity validity)
     {
-        WaypointDecisionSlot unhadledDecisionSlot = null;
+        WaypointDecisionSlot unhandledDecisionSlot = null;
         var decisionArray = GetCharacterWaypointSlots(outstandingDecision.character, outstandingDecision.waypoint);
         for (int i = 0; i < decisionArray.Length; i++)
         {
-            unhadledDecisionSlot = decisionArray[i];
-            if (!unhadledDecisionSlot.Handeled)
+            unhandledDecisionSlot = decisionArray[i];
+            if (!unhandledDecisionSlot.Handeled)
             {
                 break;
             }
@@ -409,27 +409,27 @@ public class DecisionHandler : SingletonInitializationBehaviour<DecisionHandler>
 
         // Uses only performable actions, so an auto decision is never set to something that cannot
         // run now.
-        var availableActions = GetAvailableWaypointActions(unhadledDecisionSlot, true);
+        var availableActions = GetAvailableWaypointActions(unhandledDecisionSlot, true);
 
-        if (!unhadledDecisionSlot.DecisionSaved)
+        if (!unhandledDecisionSlot.DecisionSaved)
         {
-            TryFillAutoDecisionSlot(unhadledDecisionSlot, outstandingDecision.entryDirection, availableActions);
-            validity = unhadledDecisionSlot.DecisionSaved ? DecisionValidity.Valid : DecisionValidity.NotSet;
+            TryFillAutoDecisionSlot(unhandledDecisionSlot, outstandingDecision.entryDirection, availableActions);
+            validity = unhandledDecisionSlot.DecisionSaved ? DecisionValidity.Valid : DecisionValidity.NotSet;
         }
-        else if (!unhadledDecisionSlot.SelectedAction.CanPerform(outstandingDecision.character))
+        else if (!unhandledDecisionSlot.SelectedAction.CanPerform(outstandingDecision.character))
         {
-            var failedAction = unhadledDecisionSlot.SelectedAction;
-            TryFillAutoDecisionSlot(unhadledDecisionSlot, outstandingDecision.entryDirection, availableActions);
+            var failedAction = unhandledDecisionSlot.SelectedAction;
+            TryFillAutoDecisionSlot(unhandledDecisionSlot, outstandingDecision.entryDirection, availableActions);
             if (failedAction is GALDAVIA.TacticalMode.WaypointActionInteractable_Operate)
                 validity = DecisionValidity.NoUsesLeft;
             else
             validity = DecisionValidity.NoAmmunition;
         }
-        else if (unhadledDecisionSlot.AutoDecisionFlag)
+        else if (unhandledDecisionSlot.AutoDecisionFlag)
         {
             // Auto decisions are recomputed each time, since the performable set or entry
             // direction may have changed since they were chosen.
-            TryFillAutoDecisionSlot(unhadledDecisionSlot, outstandingDecision.entryDirection, availableActions);
+            TryFillAutoDecisionSlot(unhandledDecisionSlot, outstandingDecision.entryDirection, availableActions);
             validity = DecisionValidity.NotSet;
         }
         else
@@ -437,7 +437,7 @@ public class DecisionHandler : SingletonInitializationBehaviour<DecisionHandler>
             validity = DecisionValidity.NotSet;
         }
 
-        return unhadledDecisionSlot;
+        return unhandledDecisionSlot;
     }
 
     private enum AutoDecisionMode

@@ -4,7 +4,7 @@ using GALDAVIA.TacticalMode;
 
 public class DecisionSlotRootBinding_Extended : DecisionSlotRootBinding
 {
-    [Injected] private RootBinding<Character> selectedCharacterBidning;
+    [Injected] private RootBinding<Character> selectedCharacterBinding;
     [UnityEngine.SerializeField]
     private string selectedCharacterBidningName;
 
@@ -17,7 +17,7 @@ public class DecisionSlotRootBinding_Extended : DecisionSlotRootBinding
 		// The base must finish waking before the character and waypoint bindings are requested.
 		yield return base.AwakeEx();
 
-		yield return WaitAll(this.GetService<RootBinding<Character>>(out this.selectedCharacterBidning, this.selectedCharacterBidningName, false, true, false),
+		yield return WaitAll(this.GetService<RootBinding<Character>>(out this.selectedCharacterBinding, this.selectedCharacterBidningName, false, true, false),
 							this.GetService<RootBinding<Waypoint>>(out this.selectedWaypointBinding, this.selectedWaypointBindingName, false, true, false));
 	}
 
@@ -27,7 +27,7 @@ public class DecisionSlotRootBinding_Extended : DecisionSlotRootBinding
 		// binding.
 		if (data != null)
 		{
-			this.selectedCharacterBidning.SetImmediate(data.CorrespondingCharacter);
+			this.selectedCharacterBinding.SetImmediate(data.CorrespondingCharacter);
 			this.selectedWaypointBinding.SetImmediate(data.CorrespondingWaypoint);
 		}
 

@@ -13,12 +13,12 @@ public class SaveDecisionAndDeselectSlotButton : CSButton<RootBinding<WaypointDe
 
 		// The action is read before saving, so the type check below uses the action that was
 		// saved.
-		var dataBak = this.Source2.Data;
+		var chosenAction = this.Source2.Data;
 
-		SingletonInitializationBehaviour<DecisionHandler>.instance.SetWaypointDecision(this.Source.Data, dataBak);
+		SingletonInitializationBehaviour<DecisionHandler>.instance.SetWaypointDecision(this.Source.Data, chosenAction);
 
 		// Shoot and throw actions keep the slot selected after saving.
-		if (dataBak is WaypointActionInteractable_Shoot || dataBak is WaypointActionInteractable_Throw)
+		if (chosenAction is WaypointActionInteractable_Shoot || chosenAction is WaypointActionInteractable_Throw)
 			return;
 
 		this.Source.SetImmediate(null);

@@ -36,7 +36,7 @@ public class SlotDecisionsListCreator : InitializationBehaviour
     [Injected]
     DecisionHandler decisionHandler;
 
-    int slotIdx = -1;
+    int shownSlotId = -1;
 
     Dictionary<GALDAVIA.TacticalMode.AWaypointAction.WaypointActionType, GameObject> prefabLookup;
 
@@ -55,7 +55,7 @@ public class SlotDecisionsListCreator : InitializationBehaviour
         base.OnDisableEx();
         // Resetting to -1 forces a rebuild on the next service change after re-enabling, even if
         // the same slot is still selected.
-        slotIdx = -1;
+        shownSlotId = -1;
     }
 
     protected override void OnServiceChanged()
@@ -65,10 +65,10 @@ public class SlotDecisionsListCreator : InitializationBehaviour
         // The list is rebuilt only when the selected slot id changes; changes inside the same slot
         // do not refresh it. No bound slot counts as id -2 (ids start at 0, -1 forces a rebuild),
         // so unbinding rebuilds once into an empty list.
-        var selectedSlotIdx = selectedSlotBinding.IsBound ? selectedSlotBinding.Data.UniqueSlotId : -2;
-        if (selectedSlotIdx != slotIdx)
+        var selectedSlotId = selectedSlotBinding.IsBound ? selectedSlotBinding.Data.UniqueSlotId : -2;
+        if (selectedSlotId != shownSlotId)
         {
-            slotIdx = selectedSlotIdx;
+            shownSlotId = selectedSlotId;
             Recreate();
         }
     }

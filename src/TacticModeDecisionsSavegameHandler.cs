@@ -25,17 +25,17 @@ public class TacticModeDecisionsSavegameHandler : ASceneConstructionHandler
 
     protected override byte[] _Store()
     {
-        UnitySerializer usIntance = new UnitySerializer();
+        UnitySerializer serializer = new UnitySerializer();
         // Passed as ICustomUnitySerialization: as a component it would convert to bool and only that one byte be written.
-        UnitySerializer.Serialize(usIntance, (ICustomUnitySerialization)SingletonInitializationBehaviour<DecisionHandler>.instance);
-        return usIntance.ByteArray;
+        UnitySerializer.Serialize(serializer, (ICustomUnitySerialization)SingletonInitializationBehaviour<DecisionHandler>.instance);
+        return serializer.ByteArray;
     }
 
     protected override void _Restore(byte[] data)
     {
-        var us = new UnitySerializer(data);
+        var serializer = new UnitySerializer(data);
         // Restore writes into the existing singleton rather than building a new DecisionHandler.
-        UnitySerializer.Deserialize(us, typeof(DecisionHandler), SingletonInitializationBehaviour<DecisionHandler>.instance, false);
+        UnitySerializer.Deserialize(serializer, typeof(DecisionHandler), SingletonInitializationBehaviour<DecisionHandler>.instance, false);
     }
 
     protected override void _Clear(bool undoable)
