@@ -108,10 +108,10 @@ public class BestPracticesManager : SingletonInitializationBehaviour<BestPractic
     // Private Methods
     //
 
-    private void Show(BestPractice pb) {
-        if (pb == null) return;
+    private void Show(BestPractice bestPractice) {
+        if (bestPractice == null) return;
         // Persist the name first, then mark changed, so listeners read the new selection.
-        stateManager.Set(layerName, pb.Name);
+        stateManager.Set(layerName, bestPractice.Name);
         SetChanged();
     }
 }

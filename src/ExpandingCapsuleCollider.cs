@@ -69,15 +69,15 @@ public class ExpandingCapsuleCollider : ASnapshotComponent {
 
 
     public void ConsistentUpdate() {
-        var size = capsuleCollider.size.x;
-        var offsetAbs = size / 2f;
+        var width = capsuleCollider.size.x;
+        var offsetAbs = width / 2f;
 
         // Half the width is the end cap radius, added so the cap reaches past the body.
         var newLen = Vector2.Distance(rigidbody1.position, rigidbody2.position) + offsetAbs + additionalOffset;
         
         // Clamp between the width, a circle, and the current maximum. Example: width 0.4, max 2,
         // distance 2.5 gives 2.7, clamped to 2.
-        newLen = Mathf.Max(size, Mathf.Min(CurrentMaxHeight, newLen));
+        newLen = Mathf.Max(width, Mathf.Min(CurrentMaxHeight, newLen));
 
         if(shrinkLimits != null) {
             var limits = shrinkLimits.limits;
@@ -86,7 +86,7 @@ public class ExpandingCapsuleCollider : ASnapshotComponent {
             shrinkLimits.limits = limits;
         }
 
-        capsuleCollider.size = new Vector2(size, newLen);
+        capsuleCollider.size = new Vector2(width, newLen);
         // Keeps one end fixed: length 2, radius 0.2 gives offset 0.8, spanning -0.2 to 1.8.
         capsuleCollider.offset = new Vector2(0, startOffsetSign * (newLen / 2f - offsetAbs));
     }

@@ -7,14 +7,14 @@ public class LevelFinishCriteriaSpecificEntityFailedVisibility : Visibility<IBin
       base.OnServiceChanged();
       // Without both bindings and a criterion that tracks specific entities, visibility falls back
       // to the inverted default.
-      if (!Source.IsBound || !Source2.IsBound || Source2.Data is not ILevelFinishCritariaWithSpecificEntities level)
+      if (!Source.IsBound || !Source2.IsBound || Source2.Data is not ILevelFinishCritariaWithSpecificEntities criteria)
       {
          SetVisible(invert, false);
       }
       else
       {
          // Shown exactly when this entity has failed the bound criterion.
-         SetVisible(level.EntityFailed(Source.Data), false);
+         SetVisible(criteria.EntityFailed(Source.Data), false);
       }
    }
 }

@@ -28,12 +28,12 @@ public class LevelFinishCriteriaUIListCreator : InitializationBehaviour
       // lock is released.
       using (Initializer.Lock())
       {
-         foreach (ILevelFinishCriteria obj in finishHandler.FinishCriterias)
+         foreach (ILevelFinishCriteria criteria in finishHandler.FinishCriterias)
          {
             // One prefab instance per criterion, bound immediately so its indicators read the
             // criterion from the start; the prefab must carry a RootBinding of
             // ILevelFinishCriteria.
-            objectivePrefab.Instantiate(InstantiationParent).GetComponent<RootBinding<ILevelFinishCriteria>>().SetImmediate(obj);
+            objectivePrefab.Instantiate(InstantiationParent).GetComponent<RootBinding<ILevelFinishCriteria>>().SetImmediate(criteria);
          }
       }
    }

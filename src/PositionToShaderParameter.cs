@@ -12,8 +12,8 @@ public class PositionToShaderParameter : MonoBehaviour
 
     private Vector3 oldPos;
     private Vector3 newPos;
-    private float vel1;
-    private float vel2;
+    private float velocityX;
+    private float velocityY;
 
 
     void Awake()
@@ -32,8 +32,8 @@ public class PositionToShaderParameter : MonoBehaviour
         }
 
         // Only x and y are smoothed; newPos.z stays zero.
-        newPos.x = Mathf.SmoothDamp(oldPos.x, transform.position.x, ref vel1, smoothTime);
-        newPos.y = Mathf.SmoothDamp(oldPos.y, transform.position.y, ref vel2, smoothTime);
+        newPos.x = Mathf.SmoothDamp(oldPos.x, transform.position.x, ref velocityX, smoothTime);
+        newPos.y = Mathf.SmoothDamp(oldPos.y, transform.position.y, ref velocityY, smoothTime);
 
         affectedRenderer.material.SetVector(parameterName, newPos);
 

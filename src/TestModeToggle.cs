@@ -52,10 +52,10 @@ public class TestModeToggle : InitializationBehaviour
 
     #region private methods
 
-    private void ToggleValueChanged(bool val)
+    private void ToggleValueChanged(bool isOn)
     {
         // Turning a toggle off changes nothing; only the one turned on sets the mode.
-        if (!val)
+        if (!isOn)
         {
             return;
         }
