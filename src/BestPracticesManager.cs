@@ -78,7 +78,7 @@ public class BestPracticesManager : SingletonInitializationBehaviour<BestPractic
     public int CurrentBPIdx {
         get {
             // Reference comparison against the tip found by name.
-            return currentBestPractices.IndexOf(x => ((object)x) == ((object)GetCurrentSetBP()));
+            return currentBestPractices.IndexOf(x => x == GetCurrentSetBP());
         }
     }
 
@@ -91,7 +91,7 @@ public class BestPracticesManager : SingletonInitializationBehaviour<BestPractic
     public void ShowNext() {
         var current = GetCurrentSetBP();
         // Wraps forward: with 4 tips, index 3 gives (3 + 1) % 4 = 0.
-        var nextBP = current == null ? currentBestPractices.FirstOrDefault() : currentBestPractices.ElementAt((currentBestPractices.IndexOf(x => ((object)x) == ((object)current)) + 1) % BPCount);
+        var nextBP = current == null ? currentBestPractices.FirstOrDefault() : currentBestPractices.ElementAt((currentBestPractices.IndexOf(x => x == current) + 1) % BPCount);
         Show(nextBP);
     }
 
@@ -100,7 +100,7 @@ public class BestPracticesManager : SingletonInitializationBehaviour<BestPractic
         var current = GetCurrentSetBP();
         // Adding BPCount keeps the dividend non-negative: index 0 with 4 tips gives (0 - 1 + 4) %
         // 4 = 3.
-        var prevBP = current == null ? currentBestPractices.FirstOrDefault() : currentBestPractices.ElementAt((currentBestPractices.IndexOf(x => ((object)x) == ((object)current)) - 1 + BPCount) % BPCount);
+        var prevBP = current == null ? currentBestPractices.FirstOrDefault() : currentBestPractices.ElementAt((currentBestPractices.IndexOf(x => x == current) - 1 + BPCount) % BPCount);
         Show(prevBP);
     }
 

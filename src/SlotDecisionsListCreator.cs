@@ -106,7 +106,7 @@ public class SlotDecisionsListCreator : InitializationBehaviour
             // only for optional slots with a saved decision.
             if (!isRequiredSlot && selectedSlotBinding.Data.DecisionSaved)
             {
-                var obj = GameObjectHelper.Instantiate(deleteSlotDecisionPrefab, transform);
+                GameObjectHelper.Instantiate(deleteSlotDecisionPrefab, transform);
             }
         }
     }
