@@ -32,9 +32,9 @@ namespace ZALVETIA.GamersNetwork
         }
 
         /// <summary>
-        /// Succeeds whatever a holds.
+        /// Succeeds whatever userAction holds.
         /// </summary>
-        public override void Initialize(bool a, Response_Initialize response)
+        public override void Initialize(bool userAction, Response_Initialize response)
         {
             response.Result = CallResult.Success;
         }

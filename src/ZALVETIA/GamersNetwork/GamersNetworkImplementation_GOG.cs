@@ -44,7 +44,7 @@ namespace ZALVETIA.GamersNetwork
 		/// <summary>
 		/// The leaderboard id parameter is not used; the call fails regardless of its value.
 		/// </summary>
-		public override void ReportLeaderboardScore(string useless, long score, Response response)
+		public override void ReportLeaderboardScore(string remoteLeaderboardId, long score, Response response)
 		{
 			response.Result = CallResult.Failed;
 		}
