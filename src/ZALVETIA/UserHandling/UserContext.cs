@@ -39,7 +39,7 @@ namespace ZALVETIA.UserHandling
         /// Only Uninitialized runs the backend. Concurrent callers in the pending state wait until
         /// the first call finishes. Initialized and UnInitializable return at once.
         /// </summary>
-        protected override async void Initialize(bool restart)
+        protected override async void Initialize(bool userAction)
         {
             switch (State)
             {
