@@ -41,7 +41,7 @@ namespace ZALVETIA.FileSystem
             Locked = true;
         }
 
-        protected override async void Initialize(bool useUnityEvent)
+        protected override async void Initialize(bool userAction)
         {
             await InitializeAsync();
         }

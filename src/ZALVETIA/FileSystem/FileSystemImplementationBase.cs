@@ -14,7 +14,7 @@ namespace ZALVETIA.FileSystem
 
     public abstract void DeInitialize(Response response);
 
-    public abstract void DeleteFile(string filePath, Response reponse);
+    public abstract void DeleteFile(string filePath, Response response);
 
     public abstract void DirectoryCreate(string path, Response response);
 
@@ -26,8 +26,8 @@ namespace ZALVETIA.FileSystem
 
     public abstract void Initialize(Response response);
 
-    public abstract void ReadAllBytes(string filePath, Response_Data reponse);
+    public abstract void ReadAllBytes(string filePath, Response_Data response);
 
-    public abstract void WriteAllBytes(string filePath, byte[] bytes, Response reponse);
+    public abstract void WriteAllBytes(string filePath, byte[] bytes, Response response);
   }
 }

@@ -23,8 +23,8 @@ namespace ZALVETIA.FileSystem
     {
       // The timestamp is folded into the content checksum, so the same content saved at another
       // time yields a different entry.
-      var uint32sTimeStamp = BitConverter.GetBytes(tail.timestamp.ToBinary());
-      var timestampChecksum = Essentials.Math.Adler32.ComputeChecksum(uint32sTimeStamp, tail.contentChecksum);
+      var timestampBytes = BitConverter.GetBytes(tail.timestamp.ToBinary());
+      var timestampChecksum = Essentials.Math.Adler32.ComputeChecksum(timestampBytes, tail.contentChecksum);
       var key = GetPlayerPrefsKey(fileName);
       var contentTimeStampChecksumsString = PlayerPrefs.GetString(key, "");
       // Each entry is a decimal number followed by '|', for example "123|456|". The trailing
@@ -39,8 +39,8 @@ namespace ZALVETIA.FileSystem
     /// </summary>
     public static void UpdateChecksum(string fileName, Tail tail)
     {
-      var uint32sTimeStamp = BitConverter.GetBytes(tail.timestamp.ToBinary());
-      var timestampChecksum = Essentials.Math.Adler32.ComputeChecksum(uint32sTimeStamp, tail.contentChecksum);
+      var timestampBytes = BitConverter.GetBytes(tail.timestamp.ToBinary());
+      var timestampChecksum = Essentials.Math.Adler32.ComputeChecksum(timestampBytes, tail.contentChecksum);
       var key = GetPlayerPrefsKey(fileName);
       var contentTimeStampChecksumsString = PlayerPrefs.GetString(key, "");
       var entryWithTerminator = timestampChecksum.ToString("d", CultureInfo.InvariantCulture) + terminator;
