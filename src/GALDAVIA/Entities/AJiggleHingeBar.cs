@@ -93,9 +93,9 @@ namespace GALDAVIA.Entities
             // Moment of inertia of a thin rod about its end, the hinge it swings about: mass 1 and
             // length 1 give 1/3.
             float I = 1.0f / 3 * mass * length * length;
-            Vector3 barStrecthDir = -(LocalToWorld * new Vector3(1, 0, 0));
+            Vector3 barStretchDir = -(LocalToWorld * new Vector3(1, 0, 0));
             // Lever arm from the hinge to the bar's centre, half the length along the bar.
-            Vector3 r = barStrecthDir * length / 2;
+            Vector3 r = barStretchDir * length / 2;
 
             float pulseTorqueOnBar = Vector3.Dot(Vector3.Cross(r, inertialForce), new Vector3(0, 0, 1)) / I;
             // After deriving the equation of motion for a swinging bar, and setting g = thetaAcceleration, and sovling for g

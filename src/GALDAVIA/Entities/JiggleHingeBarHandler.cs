@@ -30,9 +30,9 @@ namespace GALDAVIA.Entities
         {
             // Iterates the live list, so registering or unregistering a bar from inside
             // UpdateAngle would break the enumeration.
-            foreach (AJiggleHingeBar body in jiggleHingeBars)
+            foreach (AJiggleHingeBar jiggleHingeBar in jiggleHingeBars)
             {
-                body.UpdateAngle();
+                jiggleHingeBar.UpdateAngle();
             }
         }
     }
