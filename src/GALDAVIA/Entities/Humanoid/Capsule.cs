@@ -433,9 +433,9 @@ namespace GALDAVIA.Entities.Humanoid
         {
             // Direction is mirrored when flipped, so a positive result means moving the way the
             // character faces. In the air, horizontal is used.
-            Vector2 normalDirection = (physicsEntity_Humanoid.Grounded ? physicsEntity_Humanoid.GroundTangent : new Vector2(1f, 0f)) * (physicsEntity_Humanoid.Flipped ? -1 : 1);
+            Vector2 forwardDirection = (physicsEntity_Humanoid.Grounded ? physicsEntity_Humanoid.GroundTangent : new Vector2(1f, 0f)) * (physicsEntity_Humanoid.Flipped ? -1 : 1);
             var relativeVelocity = PhysicsObjectMover_LinearHumanoid.GetRelativeVelocity(Velocity, physicsEntity_Humanoid.GroundHit);
-            return Vector2.Dot(relativeVelocity, normalDirection);
+            return Vector2.Dot(relativeVelocity, forwardDirection);
         }
         
         private void UpdateJump()

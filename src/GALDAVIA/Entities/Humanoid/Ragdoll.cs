@@ -812,12 +812,12 @@ namespace GALDAVIA.Entities.Humanoid {
 			motor.motorSpeed = initialHingeJointMotorSpeed * sign;
 			hingeJoint.motor = motor;
 
-			var angles = hingeJoint.limits;
+			var limits = hingeJoint.limits;
 			// The initial limits are negated for the mirrored side. For example, limits of -10..90
 			// become 10..-90 when looking left.
-			angles.min = initialHingeJointLowerAngleLimit * sign;
-			angles.max = initialHingeJointUpperAngleLimit * sign;
-			hingeJoint.limits = angles;
+			limits.min = initialHingeJointLowerAngleLimit * sign;
+			limits.max = initialHingeJointUpperAngleLimit * sign;
+			hingeJoint.limits = limits;
 
 			// The previous motor enable state is restored, so changing direction does not change
 			// whether huddling drives the hinge.
