@@ -57,7 +57,7 @@ namespace GALDAVIA.Entities
             SetChanged();
         }
 
-        private void Registrant_Changed(IDependencyObject a)
+        private void Registrant_Changed(IDependencyObject registrant)
         {
             SetChanged();
         }
