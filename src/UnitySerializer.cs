@@ -159,11 +159,11 @@ public class UnitySerializer
             // with the int reader.
             if (objType.IsEnum)
             {
-                if (serializerLookup.TryGetValue(typeof(int), out Action<UnitySerializer, object> serialize1))
+                if (serializerLookup.TryGetValue(typeof(int), out Action<UnitySerializer, object> serializeInt))
                 {
                     using (TordeRelProfiling.Profile("[UnitySerializer] serialize action"))
                     {
-                        serialize1.Invoke(_instance, obj);
+                        serializeInt.Invoke(_instance, obj);
                     }
                 }
                 else Debug.LogError("No serialization-function found for type: " + objType);
@@ -708,42 +708,42 @@ public class UnitySerializer
         mesh.normals = normals;
 
         // Each tangent is a Vector4 of four floats, so at least 16 bytes.
-        int tangensLength = CheckLength(_instance, DeserializeInt(_instance), 16);
-        Vector4[] tangents = new Vector4[tangensLength];
-        for (int i = 0; i < tangensLength; i++)
+        int tangentsLength = CheckLength(_instance, DeserializeInt(_instance), 16);
+        Vector4[] tangents = new Vector4[tangentsLength];
+        for (int i = 0; i < tangentsLength; i++)
         {
             tangents[i] = DeserializeVector4(_instance);
         }
         mesh.tangents = tangents;
 
         // Each uv is two floats, so at least 8 bytes.
-        int uvLenght = CheckLength(_instance, DeserializeInt(_instance), 8);
-        Vector2[] uv = new Vector2[uvLenght];
-        for (int i = 0; i < uvLenght; i++)
+        int uvLength = CheckLength(_instance, DeserializeInt(_instance), 8);
+        Vector2[] uv = new Vector2[uvLength];
+        for (int i = 0; i < uvLength; i++)
         {
             uv[i] = DeserializeVector2(_instance);
         }
         mesh.uv = uv;
 
-        int uv2Lenght = CheckLength(_instance, DeserializeInt(_instance), 8);
-        Vector2[] uv2 = new Vector2[uv2Lenght];
-        for (int i = 0; i < uv2Lenght; i++)
+        int uv2Length = CheckLength(_instance, DeserializeInt(_instance), 8);
+        Vector2[] uv2 = new Vector2[uv2Length];
+        for (int i = 0; i < uv2Length; i++)
         {
             uv2[i] = DeserializeVector2(_instance);
         }
         mesh.uv2 = uv2;
 
-        int uv3Lenght = CheckLength(_instance, DeserializeInt(_instance), 8);
-        Vector2[] uv3 = new Vector2[uv3Lenght];
-        for (int i = 0; i < uv3Lenght; i++)
+        int uv3Length = CheckLength(_instance, DeserializeInt(_instance), 8);
+        Vector2[] uv3 = new Vector2[uv3Length];
+        for (int i = 0; i < uv3Length; i++)
         {
             uv3[i] = DeserializeVector2(_instance);
         }
         mesh.uv3 = uv3;
 
-        int uv4Lenght = CheckLength(_instance, DeserializeInt(_instance), 8);
-        Vector2[] uv4 = new Vector2[uv4Lenght];
-        for (int i = 0; i < uv4Lenght; i++)
+        int uv4Length = CheckLength(_instance, DeserializeInt(_instance), 8);
+        Vector2[] uv4 = new Vector2[uv4Length];
+        for (int i = 0; i < uv4Length; i++)
         {
             uv4[i] = DeserializeVector2(_instance);
         }
@@ -757,9 +757,9 @@ public class UnitySerializer
         for (int i = 0; i < submeshCount; i++)
         {
             // Each index is a 4-byte int.
-            int indicesLenght = CheckLength(_instance, DeserializeInt(_instance), 4);
-            int[] indices = new int[indicesLenght];
-            for (int v = 0; v < indicesLenght; v++)
+            int indicesLength = CheckLength(_instance, DeserializeInt(_instance), 4);
+            int[] indices = new int[indicesLength];
+            for (int v = 0; v < indicesLength; v++)
             {
                 indices[v] = DeserializeInt(_instance);
             }
@@ -808,10 +808,10 @@ public class UnitySerializer
         return new JointTranslationLimits2D { min = DeserializeFloat(_instance), max = DeserializeFloat(_instance) };
     }
 
-    public static void Serialize(UnitySerializer _instance, JointAngleLimits2D jointTranslationLimits2D)
+    public static void Serialize(UnitySerializer _instance, JointAngleLimits2D jointAngleLimits2D)
     {
-        Serialize(_instance, jointTranslationLimits2D.min);
-        Serialize(_instance, jointTranslationLimits2D.max);
+        Serialize(_instance, jointAngleLimits2D.min);
+        Serialize(_instance, jointAngleLimits2D.max);
     }
 
     public static JointAngleLimits2D DeserializeJointAngleLimits2D(UnitySerializer _instance)
