@@ -67,7 +67,7 @@ public class AAOptionEntry : AOptionEntry
 
     protected override void SetValueFromProfile()
     {
-        dropdown.value = aAOptionManager.AAPresets.IndexOf(aAOptionManager.selectedAAPreset); ;
+        dropdown.value = aAOptionManager.AAPresets.IndexOf(aAOptionManager.selectedAAPreset);
         dropdown.RefreshShownValue();
     }
 

@@ -17,7 +17,7 @@ public class LoadSceneOnEnable : MonoBehaviour
 	async void OnEnable()
 	{
 		int enable = ++enables;
-		await Task.Delay(((int)(loadDelay * 1000f)));
+		await Task.Delay((int)(loadDelay * 1000f));
 		if (this == null || !isActiveAndEnabled || enable != enables)
 			return;
 		if (async)

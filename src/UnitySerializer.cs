@@ -657,7 +657,7 @@ public class UnitySerializer
         }
 
         // Each submesh is written as an index count, the indices, and then its topology as an int.
-        Serialize(_instance, (int)mesh.subMeshCount);
+        Serialize(_instance, mesh.subMeshCount);
         for (int i = 0; i < mesh.subMeshCount; i++)
         {
             Serialize(_instance, mesh.GetIndices(i).Length);
