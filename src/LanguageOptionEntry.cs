@@ -71,7 +71,7 @@ public class LanguageOptionEntry : AOptionEntry
         dropdown.onValueChanged.RemoveListener(SelectionChanged);
     }
 
-    private void SelectionChanged(int a)
+    private void SelectionChanged(int index)
     {
         // The language is applied at once rather than on apply, so this entry always reports
         // nothing to apply.

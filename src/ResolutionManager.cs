@@ -239,11 +239,11 @@ public class ResolutionManager : SingletonInitializationBehaviour<ResolutionMana
         {
             for (var i = 0; i < supportedResolutions.Count; i++)
             {
-                var val = supportedResolutions[i];
+                var resolution = supportedResolutions[i];
                 // Outside exclusive fullscreen the refresh rate is not chosen, so it is zeroed to
                 // let Distinct merge sizes that differed only by refresh rate.
-                val.refreshRate = 0;
-                supportedResolutions[i] = val;
+                resolution.refreshRate = 0;
+                supportedResolutions[i] = resolution;
             }
         }
 

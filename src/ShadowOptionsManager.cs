@@ -52,15 +52,15 @@ public class ShadowOptionsManager : SingletonInitializationBehaviour<ShadowOptio
 			base.GetService(out optionsProfile));
 
 		var platform = PlatformHelper.GetPlatform(Application.platform);
-		var defaultsSettings = defaults.FirstOrDefault(x => x.platform == platform);
+		var defaultSettings = defaults.FirstOrDefault(x => x.platform == platform);
 		// Order of choice: a forced platform default, then the profile value, then the platform
 		// default, then defaultShadowFallback.
 		var presetName = optionsProfile.ShadowPreset;
-		if (defaultsSettings != null)
+		if (defaultSettings != null)
 		{
-			if (defaultsSettings.alwaysOverwrite || string.IsNullOrEmpty(presetName))
+			if (defaultSettings.alwaysOverwrite || string.IsNullOrEmpty(presetName))
 			{
-				presetName = defaultsSettings.defaultPresetName;
+				presetName = defaultSettings.defaultPresetName;
 			}
 		}
 
@@ -69,7 +69,7 @@ public class ShadowOptionsManager : SingletonInitializationBehaviour<ShadowOptio
 			presetName = defaultShadowFallback;
 		}
 
-		SetQualityToPreset(presetName, defaultsSettings != null && defaultsSettings.alwaysOverwrite);
+		SetQualityToPreset(presetName, defaultSettings != null && defaultSettings.alwaysOverwrite);
 	}
 
 	public void SetQualityToPreset(string presetName)

@@ -32,7 +32,7 @@ namespace ZALVETIA.GameSDK.Profiles
 
         private List<AProfileDataHandler> profileDataHandlers = new List<AProfileDataHandler>();
 
-        private int lastResumeTime = -1;
+        private int lastResumeFrame = -1;
         private ProfileContainer serializedProfile;
         /// <summary>
         /// Set when the stored profile exists but could not be read; saves are skipped until a new
@@ -156,12 +156,12 @@ namespace ZALVETIA.GameSDK.Profiles
         {
             // Ignores every state change for 5 frames after a resume, e.g. resumed at frame 100
             // skips events until frame 105.
-            if (lastResumeTime + 5 > Time.frameCount) return true;
+            if (lastResumeFrame + 5 > Time.frameCount) return true;
 
             switch (stateChange)
             {
                 case AppStateHandler.ApplicationState.Resumed:
-                    lastResumeTime = Time.frameCount;
+                    lastResumeFrame = Time.frameCount;
                     break;
                 case AppStateHandler.ApplicationState.Quit:
                     return SaveProfile();
