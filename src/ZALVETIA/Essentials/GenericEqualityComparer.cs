@@ -28,7 +28,7 @@ namespace ZALVETIA.Essentials
             }
 
             Type notNullableType = Nullable.GetUnderlyingType(type);
-            MethodInfo nullableEquals;
+            MethodInfo equalsMethod;
 
             // check nullable
             if (notNullableType != null)
@@ -77,15 +77,15 @@ namespace ZALVETIA.Essentials
                 }
 
                 //is underlying type implementing on own Equals?
-                nullableEquals = notNullableType.GetMethod("Equals",
+                equalsMethod = notNullableType.GetMethod("Equals",
                     BindingFlags.Public | BindingFlags.Static | BindingFlags.InvokeMethod,
                     null, new Type[] {type, type}, null);
 
                 // Only a public static Equals(T?, T?) on the underlying type that returns bool
                 // qualifies.
-                if (nullableEquals != null && nullableEquals.ReturnType == typeof(bool))
+                if (equalsMethod != null && equalsMethod.ReturnType == typeof(bool))
                 {
-                    Compare<T> del = (Compare<T>) Delegate.CreateDelegate(typeof(Compare<T>), nullableEquals);
+                    Compare<T> del = (Compare<T>) Delegate.CreateDelegate(typeof(Compare<T>), equalsMethod);
                     comparers[type] = del;
                     return del.Invoke(a, b);
                 }
@@ -131,32 +131,32 @@ namespace ZALVETIA.Essentials
             }
 
             //normal equality for struct
-            nullableEquals = type.GetMethod("Equals",
+            equalsMethod = type.GetMethod("Equals",
                 BindingFlags.Public | BindingFlags.Static | BindingFlags.InvokeMethod,
                 null,
                 new Type[] {type, type},
                 null);
 
             // A struct's own public static Equals(T, T) is preferred over op_Equality.
-            if (nullableEquals != null && nullableEquals.ReturnType == typeof(bool))
+            if (equalsMethod != null && equalsMethod.ReturnType == typeof(bool))
             {
-                Compare<T> del = (Compare<T>) Delegate.CreateDelegate(typeof(Compare<T>), nullableEquals);
+                Compare<T> del = (Compare<T>) Delegate.CreateDelegate(typeof(Compare<T>), equalsMethod);
                 comparers[type] = del;
                 return del.Invoke(a, b);
             }
 
 
             //implements op_equality directly?
-            nullableEquals = type.GetMethod("op_Equality",
+            equalsMethod = type.GetMethod("op_Equality",
                 BindingFlags.Public | BindingFlags.Static | BindingFlags.InvokeMethod,
                 null,
                 new Type[] {type, type},
                 null);
 
             // op_Equality is the method that a user-defined == operator produces.
-            if (nullableEquals != null && nullableEquals.ReturnType == typeof(bool))
+            if (equalsMethod != null && equalsMethod.ReturnType == typeof(bool))
             {
-                Compare<T> del = (Compare<T>) Delegate.CreateDelegate(typeof(Compare<T>), nullableEquals);
+                Compare<T> del = (Compare<T>) Delegate.CreateDelegate(typeof(Compare<T>), equalsMethod);
                 comparers[type] = del;
                 return del.Invoke(a, b);
             }

@@ -60,9 +60,9 @@ namespace ZALVETIA.Essentials.ComponentDestroyer
                     }
                 }
 
-                foreach (var dependent in nodeWithNoDependents.dependencies)
+                foreach (var dependency in nodeWithNoDependents.dependencies)
                 {
-                    dependent.dependents.Remove(nodeWithNoDependents);
+                    dependency.dependents.Remove(nodeWithNoDependents);
                 }
 
                 nodes.Remove(nodeWithNoDependents.type);

@@ -49,13 +49,13 @@ namespace ZALVETIA.Essentials.Dependency
             MergeAdded();
             if (_list.Count == 0)
                 throw new InvalidOperationException();
-            var result = _list.First;
-            var value = result.Value;
+            var first = _list.First;
+            var value = first.Value;
             _list.RemoveFirst();
             // The value is cleared so the pooled node keeps no reference to the dequeued item,
             // such as a delegate target.
-            result.Value = default(T);
-            _nodeCache.Add(result);
+            first.Value = default(T);
+            _nodeCache.Add(first);
             return value;
         }
 
