@@ -11,13 +11,13 @@ namespace ZALVETIA.Essentials
     /// </summary>
     public struct UnlockOnDispose : IDisposable
     {
-        private bool _isDiposed;
+        private bool _isDisposed;
 
         public void Dispose()
         {
-            if (_isDiposed == false)
+            if (_isDisposed == false)
             {
-                _isDiposed = true;
+                _isDisposed = true;
                 Initializer.Unlock();
             }
         }

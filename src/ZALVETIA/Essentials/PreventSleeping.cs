@@ -142,10 +142,10 @@ namespace ZALVETIA.Essentials
             return result;
         }
 
-        void OnApplicationFocus(bool b)
+        void OnApplicationFocus(bool hasFocus)
         {
             // Regaining focus restarts the no-input countdown, as a touch would.
-            if (b)
+            if (hasFocus)
                 _Reset();
         }
 

@@ -105,26 +105,26 @@ namespace ZALVETIA.Essentials
             return true;
         }
 
-        public static string Stringify<T>(this IEnumerable<T> source, string seperator = " ")
+        public static string Stringify<T>(this IEnumerable<T> source, string separator = " ")
         {
-            return source.Stringify(seperator, delegate(StringBuilder a, T b) { a.Append(b); });
+            return source.Stringify(separator, delegate(StringBuilder a, T b) { a.Append(b); });
         }
 
-        public static string Stringify<T>(this IEnumerable<T> source, string seperator, System.Action<StringBuilder, T> aggregate)
+        public static string Stringify<T>(this IEnumerable<T> source, string separator, System.Action<StringBuilder, T> aggregate)
         {
-            return Append(new StringBuilder(), source, seperator, aggregate).ToString();
+            return Append(new StringBuilder(), source, separator, aggregate).ToString();
         }
 
         /// <summary>
         /// The separator goes only between items. An empty source leaves the builder unchanged.
         /// </summary>
-        public static StringBuilder Append<T>(this StringBuilder builder, IEnumerable<T> source, string seperator, System.Action<StringBuilder, T> aggregate)
+        public static StringBuilder Append<T>(this StringBuilder builder, IEnumerable<T> source, string separator, System.Action<StringBuilder, T> aggregate)
         {
             bool firstIteration = true;
             foreach (var e in source)
             {
                 if (!firstIteration)
-                    builder.Append(seperator);
+                    builder.Append(separator);
                 firstIteration = false;
                 aggregate(builder, e);
             }
