@@ -138,8 +138,7 @@ namespace ZALVETIA.Essentials
 
         bool _IsAnyInput()
         {
-            var result = Input.touchCount > 0;
-            return result;
+            return Input.touchCount > 0;
         }
 
         void OnApplicationFocus(bool hasFocus)

@@ -54,7 +54,7 @@ namespace ZALVETIA.Essentials
 
         public bool ContainsKey(string key)
         {
-            return TryGetString(key, out var temp);
+            return TryGetString(key, out _);
         }
 
         public bool TryGetString(string key, out string value)

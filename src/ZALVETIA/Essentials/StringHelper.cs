@@ -66,7 +66,7 @@ namespace ZALVETIA.Essentials
             if (o is Component cmp)
                 return cmp.Path();
             if (o is GameObject go)
-                return (go as GameObject).transform.Path();
+                return go.transform.Path();
             return o.Quoted();
         }
 

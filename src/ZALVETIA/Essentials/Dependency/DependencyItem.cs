@@ -22,7 +22,7 @@ namespace ZALVETIA.Essentials.Dependency
             if (compare != 0)
                 return compare;
             compare = DependencyDepth - other.DependencyDepth;
-            return compare != 0 ? compare : 0;
+            return compare;
         }
     }
 }
