@@ -44,7 +44,7 @@ public static class CSSceneScreenshotGrabber
 		if (textureEncoder == null)
 		{
 			// PNG encoding is used unless the caller supplies its own encoder.
-			textureEncoder = (textureAsInTheMiddle) => DefaultTextureEncoding(textureAsInTheMiddle);
+			textureEncoder = (textureToEncode) => DefaultTextureEncoding(textureToEncode);
 		}
 
 		File.WriteAllBytes (absolutePath, textureEncoder?.Invoke(texture));

@@ -141,13 +141,13 @@ using Rect = UnityEngine.Rect;
 
 					if (!ignoreObject)
 					{
-						var o = renderer.bounds.min;
-						var r = renderer.bounds.max;
+						var min = renderer.bounds.min;
+						var max = renderer.bounds.max;
 
-						xMin = Mathf.Min (xMin, o.x);
-						yMin = Mathf.Min (yMin, o.y);
-						xMax = Mathf.Max (xMax, r.x);
-						yMax = Mathf.Max (yMax, r.y);
+						xMin = Mathf.Min (xMin, min.x);
+						yMin = Mathf.Min (yMin, min.y);
+						xMax = Mathf.Max (xMax, max.x);
+						yMax = Mathf.Max (yMax, max.y);
 					}
 				}
 			}

@@ -10,8 +10,8 @@ public class SerializeSceneMetaData : PropertyAttribute
 	/// A null appendString turns appending off; any non-null string, even an empty one, turns it
 	/// on.
 	/// </summary>
-	public SerializeSceneMetaData(string appendChar = null) {
-		this.appendString = appendChar;
+	public SerializeSceneMetaData(string appendString = null) {
+		this.appendString = appendString;
 	}
 
 	public bool AllowAppend => appendString != null;

@@ -294,13 +294,13 @@ namespace ZALVETIA.Serializer
                 {
                     var co = component.gameObject;
 
-                    var t = new DeserializingPrefab.DeserializingPrefabComponent
+                    var prefabComponent = new DeserializingPrefab.DeserializingPrefabComponent
                     {
                         component = component,
                         correspondingObject = co
                     };
 
-                    componentsWithDeserializeAttribute.Add(t);
+                    componentsWithDeserializeAttribute.Add(prefabComponent);
                 }
 
                 DeserializingPrefab res = new DeserializingPrefab()
@@ -412,7 +412,7 @@ namespace ZALVETIA.Serializer
             var componentType = component.GetType();
             // The primary key is relative path plus full type name plus the component's postfix;
             // it must match what the serializer wrote exactly.
-            var slpC =
+            var serializedComponent =
                 serializedComponents.Find(
                     x =>
                         x.internalComponentPath.Equals(CSSceneSerialization.GetRelativePathFromOutermostPrefabRoot(componentGameObject,prefabRootObject) + componentType.ToString() + CSSceneSerialization.GetPostFixValue(component)));
@@ -420,12 +420,12 @@ namespace ZALVETIA.Serializer
             bool hasExpectedNamespaceError = false;
 
             //Not found? Maybe the data does not match the component namespace...try to find it another way!
-            if (slpC == null)
+            if (serializedComponent == null)
             {
                 // Fallback match on path, short type name and postfix, which tolerates a type
                 // moved to another namespace.
-                slpC = serializedComponents.Find(x => ComponentMatch(x, componentGameObject, prefabRootObject, component));
-                if (slpC == null)
+                serializedComponent = serializedComponents.Find(x => ComponentMatch(x, componentGameObject, prefabRootObject, component));
+                if (serializedComponent == null)
                 {
                     // No saved entry means the component keeps its prefab values and is not
                     // registered for references.
@@ -439,7 +439,7 @@ namespace ZALVETIA.Serializer
 
             if (hasExpectedNamespaceError)
             {
-                Debug.LogWarning($"[CSSceneDeserializer] Data for component {componentType.ToString()} was not found in serializedComponents but there was data for componenent {componentType.Name.ToString()} which is in another namespace ({slpC.internalComponentPath.ToString()}). Let's try to use this type instead. Get sure this is right!");
+                Debug.LogWarning($"[CSSceneDeserializer] Data for component {componentType.ToString()} was not found in serializedComponents but there was data for componenent {componentType.Name.ToString()} which is in another namespace ({serializedComponent.internalComponentPath.ToString()}). Let's try to use this type instead. Get sure this is right!");
             }
             // Attribute lookups are cached per concrete type; racing threads may compute the same
             // list twice, and the last write wins.
@@ -479,16 +479,16 @@ namespace ZALVETIA.Serializer
 
             //Deserialize all values for fields and properties
             var fieldDeserializationTasks =
-                fields.Select(x => Task.Run(() => DeserializeField(component, x.field, slpC)));
+                fields.Select(x => Task.Run(() => DeserializeField(component, x.field, serializedComponent)));
             var propertyDeserializationTasks =
-                props.Select(x => Task.Run(() => DeserializeProperty(component, x.property, slpC)));
+                props.Select(x => Task.Run(() => DeserializeProperty(component, x.property, serializedComponent)));
 
             var referenceFieldDeserializationTasks =
-                referenceComponentFields.Select(x => Task.Run(() => DeserializeReferenceField(component, x.field, slpC)));
+                referenceComponentFields.Select(x => Task.Run(() => DeserializeReferenceField(component, x.field, serializedComponent)));
 
             var referencePropertyDeserializationTasks =
                 referenceComponentProperties.Select(
-                    x => Task.Run(() => DeserializeReferenceProperty(component, x.property, slpC)));
+                    x => Task.Run(() => DeserializeReferenceProperty(component, x.property, serializedComponent)));
 
             //Wait for deserialization of all values
             await Task.WhenAll(fieldDeserializationTasks).ConfigureAwait(false);
@@ -524,7 +524,7 @@ namespace ZALVETIA.Serializer
         private static void DeserializeComponentValuesSync(Component component, GameObject componentGameObject, GameObject prefabRootObject, List<SceneDataPrefabComponent> serializedComponents)
         {
             var componentType = component.GetType();
-            var slpC =
+            var serializedComponent =
                 serializedComponents.Find(
                     x =>
                         x.internalComponentPath.Equals(CSSceneSerialization.GetRelativePathFromOutermostPrefabRoot(componentGameObject, prefabRootObject) + componentType.ToString() + CSSceneSerialization.GetPostFixValue(component)));
@@ -532,10 +532,10 @@ namespace ZALVETIA.Serializer
             bool hasExpectedNamespaceError = false;
 
             //Not found? Maybe the data does not match the component namespace...try to find it another way!
-            if (slpC == null)
+            if (serializedComponent == null)
             {
-                slpC = serializedComponents.Find(x => ComponentMatch(x, componentGameObject, prefabRootObject, component));
-                if (slpC == null)
+                serializedComponent = serializedComponents.Find(x => ComponentMatch(x, componentGameObject, prefabRootObject, component));
+                if (serializedComponent == null)
                 {
                     return;
                 }
@@ -547,7 +547,7 @@ namespace ZALVETIA.Serializer
 
             if (hasExpectedNamespaceError)
             {
-                Debug.LogWarning($"[CSSceneDeserializer] Data for component {componentType.ToString()} was not found in serializedComponents but there was data for componenent {componentType.Name.ToString()} which is in another namespace ({slpC.internalComponentPath.ToString()}). Let's try to use this type instead. Get sure this is right!");
+                Debug.LogWarning($"[CSSceneDeserializer] Data for component {componentType.ToString()} was not found in serializedComponents but there was data for componenent {componentType.Name.ToString()} which is in another namespace ({serializedComponent.internalComponentPath.ToString()}). Let's try to use this type instead. Get sure this is right!");
             }
             if (!componentFieldsCache.TryGetValue(componentType, out var fields))
             {
@@ -585,10 +585,10 @@ namespace ZALVETIA.Serializer
 
 
             //Deserialize all values for fields and properties
-            fields.ForEach(x => DeserializeField(component, x.field, slpC));
-            props.ForEach(x => DeserializeProperty(component, x.property, slpC));
-            referenceComponentFields.ForEach(x => DeserializeReferenceField(component, x.field, slpC));
-            referenceComponentProperties.ForEach(x => DeserializeReferenceProperty(component, x.property, slpC));
+            fields.ForEach(x => DeserializeField(component, x.field, serializedComponent));
+            props.ForEach(x => DeserializeProperty(component, x.property, serializedComponent));
+            referenceComponentFields.ForEach(x => DeserializeReferenceField(component, x.field, serializedComponent));
+            referenceComponentProperties.ForEach(x => DeserializeReferenceProperty(component, x.property, serializedComponent));
 
             //cache reference
             if (component is ISerializableReference sRef)
@@ -648,13 +648,13 @@ namespace ZALVETIA.Serializer
             return true;
         }
 
-        private static void DeserializeField(Component component, FieldInfo field, SceneDataPrefabComponent slpC)
+        private static void DeserializeField(Component component, FieldInfo field, SceneDataPrefabComponent serializedComponent)
         {
             // The saved entry is matched by the attribute's internalID, not by member name, so
             // renaming a member keeps its data while the ID is unchanged.
             var finfoAttr = Attribute.GetCustomAttribute(field, typeof(SerializeDataWithSceneAttribute)) as SerializeDataWithSceneAttribute;
             //search for internal ID = field Index saved with unity build-in serializer
-            var fieldData = slpC.serializedComponentFields.Find(x => x.internalFieldID == finfoAttr.internalID);
+            var fieldData = serializedComponent.serializedComponentFields.Find(x => x.internalFieldID == finfoAttr.internalID);
             // A missing ID leaves the member at its prefab value.
             if (fieldData == null)
             {
@@ -665,11 +665,11 @@ namespace ZALVETIA.Serializer
             field.SetValue(component, UnitySerializer.Deserialize(propS, field.FieldType, null, false));
         }
 
-        private static void DeserializeProperty(Component component, PropertyInfo property, SceneDataPrefabComponent slpC)
+        private static void DeserializeProperty(Component component, PropertyInfo property, SceneDataPrefabComponent serializedComponent)
         {
             var pinfoAttr = Attribute.GetCustomAttribute(property, typeof(SerializeDataWithSceneAttribute)) as SerializeDataWithSceneAttribute;
             //search for internal ID = property field Index saved with unity build-in serializer
-            var fieldData = slpC.serializedComponentFields.Find(x => x.internalFieldID == pinfoAttr.internalID);
+            var fieldData = serializedComponent.serializedComponentFields.Find(x => x.internalFieldID == pinfoAttr.internalID);
             if (fieldData == null)
             {
                 //was property added or removed?
@@ -679,11 +679,11 @@ namespace ZALVETIA.Serializer
             var valueOfProperty = UnitySerializer.Deserialize(propS, property.PropertyType, null, false);
             property.SetValue(component, valueOfProperty, null);
         }
-        private static void DeserializeReferenceField(Component component, FieldInfo field, SceneDataPrefabComponent slpC)
+        private static void DeserializeReferenceField(Component component, FieldInfo field, SceneDataPrefabComponent serializedComponent)
         {
             var finfoAttr = Attribute.GetCustomAttribute(field, typeof(SerializeReferenceWithSceneAttribute)) as SerializeReferenceWithSceneAttribute;
             //search for internal ID = field Index saved with unity build-in serializer
-            var fieldData = slpC.serializedComponentFields.Find(x => x.internalFieldID == finfoAttr.internalID);
+            var fieldData = serializedComponent.serializedComponentFields.Find(x => x.internalFieldID == finfoAttr.internalID);
             // Stays -1 when no data was saved, which ResolveReferences turns into an explicit
             // null.
             int referenceID = -1;
@@ -704,11 +704,11 @@ namespace ZALVETIA.Serializer
             });
         }
 
-        private static void DeserializeReferenceProperty(Component component, PropertyInfo property, SceneDataPrefabComponent slpC)
+        private static void DeserializeReferenceProperty(Component component, PropertyInfo property, SceneDataPrefabComponent serializedComponent)
         {
             var pinfoAttr = Attribute.GetCustomAttribute(property, typeof(SerializeReferenceWithSceneAttribute)) as SerializeReferenceWithSceneAttribute;
             //search for internal ID = property field Index saved with unity build-in serializer
-            var fieldData = slpC.serializedComponentFields.Find(x => x.internalFieldID == pinfoAttr.internalID);
+            var fieldData = serializedComponent.serializedComponentFields.Find(x => x.internalFieldID == pinfoAttr.internalID);
             int referenceID = -1;
             if (fieldData != null)
             {

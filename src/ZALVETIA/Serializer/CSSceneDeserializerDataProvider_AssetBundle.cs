@@ -12,9 +12,9 @@ namespace ZALVETIA.Serializer {
         protected override async Task<byte[]> LoadRawSceneData (string sceneName) {
             // Only the part after the last '/' names the bundled asset, so "Levels/Intro" loads
             // "Intro"; a name without '/' is used unchanged.
-            var x = sceneName.LastIndexOf('/');
-            if(x != -1) {
-                sceneName = sceneName.Substring(x + 1);
+            var lastSlashIndex = sceneName.LastIndexOf('/');
+            if(lastSlashIndex != -1) {
+                sceneName = sceneName.Substring(lastSlashIndex + 1);
             }
             Debug.Log("[CSSceneDeserializerDataProvider_AssetBundle]: Reading sceneData-file " + sceneName.Quoted() + " from AssetBundle " + sceneDataAssetBundleName.Quoted());
             // The bundle and asset names are passed as they stand, with no ".bytes" suffix added.

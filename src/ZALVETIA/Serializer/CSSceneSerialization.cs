@@ -43,13 +43,13 @@ namespace ZALVETIA.Serializer {
         /// </summary>
         public static string GetPostFixValue(Component component) {
             var type = component.GetType();
-            var optProp = "";
+            var postFix = "";
             var optField = type.GetField("optPostFix", 
             BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
             if(optField!=null) {
-                optProp = (string)optField.GetValue(component);
+                postFix = (string)optField.GetValue(component);
             }
-            return optProp;
+            return postFix;
         }
     }
 
