@@ -223,8 +223,7 @@ namespace ZALVETIA.Serializer
                 // state is then put back.
                 var active = prefab.activeSelf;
                 prefab.SetActive(false);
-                GameObject go = null;
-                go = UnityEngine.Object.Instantiate(prefab);
+                GameObject go = UnityEngine.Object.Instantiate(prefab);
                 prefab.SetActive(active);
                 string[] prefabParentObject = null;
 
@@ -439,7 +438,7 @@ namespace ZALVETIA.Serializer
 
             if (hasExpectedNamespaceError)
             {
-                Debug.LogWarning($"[CSSceneDeserializer] Data for component {componentType.ToString()} was not found in serializedComponents but there was data for componenent {componentType.Name.ToString()} which is in another namespace ({serializedComponent.internalComponentPath.ToString()}). Let's try to use this type instead. Get sure this is right!");
+                Debug.LogWarning($"[CSSceneDeserializer] Data for component {componentType} was not found in serializedComponents but there was data for componenent {componentType.Name} which is in another namespace ({serializedComponent.internalComponentPath}). Let's try to use this type instead. Get sure this is right!");
             }
             // Attribute lookups are cached per concrete type; racing threads may compute the same
             // list twice, and the last write wins.
@@ -547,7 +546,7 @@ namespace ZALVETIA.Serializer
 
             if (hasExpectedNamespaceError)
             {
-                Debug.LogWarning($"[CSSceneDeserializer] Data for component {componentType.ToString()} was not found in serializedComponents but there was data for componenent {componentType.Name.ToString()} which is in another namespace ({serializedComponent.internalComponentPath.ToString()}). Let's try to use this type instead. Get sure this is right!");
+                Debug.LogWarning($"[CSSceneDeserializer] Data for component {componentType} was not found in serializedComponents but there was data for componenent {componentType.Name} which is in another namespace ({serializedComponent.internalComponentPath}). Let's try to use this type instead. Get sure this is right!");
             }
             if (!componentFieldsCache.TryGetValue(componentType, out var fields))
             {
