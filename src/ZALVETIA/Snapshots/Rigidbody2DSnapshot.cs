@@ -53,11 +53,11 @@ namespace ZALVETIA.Snapshots
             {
                 // Only Z is taken from the stored value; X and Y keep the transform's current
                 // tilt.
-                var euler = rigidbody2D.transform.rotation;
-                euler.eulerAngles = new Vector3(euler.eulerAngles.x, euler.eulerAngles.y, value);
+                var rotation = rigidbody2D.transform.rotation;
+                rotation.eulerAngles = new Vector3(rotation.eulerAngles.x, rotation.eulerAngles.y, value);
 
                 rigidbody2D.rotation = value;
-                rigidbody2D.transform.rotation = euler;
+                rigidbody2D.transform.rotation = rotation;
             }
         }
 
