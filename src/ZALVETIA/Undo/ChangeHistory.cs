@@ -163,11 +163,11 @@ namespace ZALVETIA.Undo {
 
         public struct UnlockOnDispose : IDisposable {
 
-            private bool _isDiposed;
+            private bool _isDisposed;
 
             public void Dispose() {
-                if (!_isDiposed) {
-                    _isDiposed = true;
+                if (!_isDisposed) {
+                    _isDisposed = true;
                     ChangeHistory.Unlock();
                 }
             }
@@ -175,20 +175,20 @@ namespace ZALVETIA.Undo {
 
         public struct UndoGroupHandle : IDisposable {
 
-            private bool _isDiposed;
+            private bool _isDisposed;
 
             public int GroupId { get; private set; }
             public bool IsValid { get; private set; }
 
             public UndoGroupHandle(int groupId) {
-                _isDiposed = false;
+                _isDisposed = false;
                 IsValid = true;
                 GroupId = groupId;
             }
 
             public void Dispose() {
-                if (!_isDiposed) {
-                    _isDiposed = true;
+                if (!_isDisposed) {
+                    _isDisposed = true;
                     if (IsValid)
                         ChangeHistory.EndUndoGroup(this);
                 }
