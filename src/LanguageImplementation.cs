@@ -42,8 +42,8 @@ public class LanguageImplementation {
 		}
 		// textID must be at least as long as identifierPrefix or Substring throws. The
 		// prefix_noStore variant wins, then the plain ID, then "ERR:" plus the ID.
-		var newDB = localizer.prefix_noStore + textID.Substring(localizer.identifierPrefix.Length);
-		if(TextDictionary.TryGetValue(newDB.ToLowerInvariant(), out string text)) {
+		var noStoreTextId = localizer.prefix_noStore + textID.Substring(localizer.identifierPrefix.Length);
+		if(TextDictionary.TryGetValue(noStoreTextId.ToLowerInvariant(), out string text)) {
 			return text;
 		} else {
 			if(!TextDictionary.TryGetValue(textID.ToLowerInvariant(), out text)) {

@@ -23,12 +23,12 @@ public class TabDelimitedTableReader : TableReader
   private void _ParseTabDelimited(string txt)
   {
     // Only "\r\n" separates rows, so a file with bare "\n" line endings parses as one row.
-    string[] temp = txt.Split(new string[] { "\r\n" }, System.StringSplitOptions.None);
-    int rows = temp.Length;
+    string[] lines = txt.Split(new string[] { "\r\n" }, System.StringSplitOptions.None);
+    int rows = lines.Length;
     _table = new string[rows][];
     for(int i = 0; i < rows; i++)
     {
-      string rowToParse = temp[i];
+      string rowToParse = lines[i];
       _table[i] = rowToParse.Split('\t');
 
       for (int j = 0; j < _table[i].Length; j++)

@@ -16,27 +16,27 @@ public class VisibilityDelayer : SyncInitializationBehaviour
     /// </summary>
     protected override IEnumerable Sync(CustomCoroutines.SyncMode mode)
     {
-        float time = 0;
+        float startTime = 0;
         if (useRealtime)
         {
-            time = Time.realtimeSinceStartup;
+            startTime = Time.realtimeSinceStartup;
         }
         else
         {
-            time = Time.time;
+            startTime = Time.time;
         }
         while (true)
         {
-            float t;
+            float currentTime;
             if (useRealtime)
             {
-                t = Time.realtimeSinceStartup;
+                currentTime = Time.realtimeSinceStartup;
             }
             else
             {
-                t = Time.time;
+                currentTime = Time.time;
             }
-            if (t > time + delay)
+            if (currentTime > startTime + delay)
             {
                 break;
             }

@@ -26,9 +26,9 @@ public static class Adler32
 		int length = bytes.Length;
 		while (length > 0)
 		{
-			int num1 = (DEFAULT_BLOCK_SIZE > (int)length ? (int)length : DEFAULT_BLOCK_SIZE);
-			length = length - num1;
-			while ((num1 = num1 - 1) >= 0)
+			int blockLength = (DEFAULT_BLOCK_SIZE > (int)length ? (int)length : DEFAULT_BLOCK_SIZE);
+			length = length - blockLength;
+			while ((blockLength = blockLength - 1) >= 0)
 			{
 				s1 = s1 + (uint)(bytes[i++] & 255);
 				s2 = s2 + s1;
@@ -47,9 +47,9 @@ public static class Adler32
 		int length = array.Length;
 		while (length > 0)
 		{
-			int num1 = (DEFAULT_BLOCK_SIZE > (int)length ? (int)length : DEFAULT_BLOCK_SIZE);
-			length = length - num1;
-			while ((num1 = num1 - 1) >= 0)
+			int blockLength = (DEFAULT_BLOCK_SIZE > (int)length ? (int)length : DEFAULT_BLOCK_SIZE);
+			length = length - blockLength;
+			while ((blockLength = blockLength - 1) >= 0)
 			{
 				// Only the low byte of each char counts, so characters above 255 collide with
 				// their low byte.

@@ -220,15 +220,15 @@ namespace ZALVETIA.Essentials.Math
 		{
 			//see http://stackoverflow.com/questions/849211/shortest-distance-between-a-point-and-a-line-segment
 
-			Vector2 segmentSubstract = endPoint - startPoint;
-			float lengthSquared = segmentSubstract.sqrMagnitude;
+			Vector2 segmentSubtract = endPoint - startPoint;
+			float lengthSquared = segmentSubtract.sqrMagnitude;
 			
 			//point to startpoint
 			Vector2 d = position - startPoint;
 			
 			// t is the projection as a fraction of the segment: 0 at startPoint, 1 at endPoint.
 			// Example: segment (0,0)-(4,0) and point (1,3) give t = 0.25 and distance 3.
-			float t = Vector2.Dot(d, segmentSubstract) / lengthSquared;
+			float t = Vector2.Dot(d, segmentSubtract) / lengthSquared;
 			
 			// A segment of zero length is its start point.
 			if(t <= 0 || lengthSquared == 0)
@@ -243,7 +243,7 @@ namespace ZALVETIA.Essentials.Math
 				return Vector2.Distance(position, endPoint);
 			}
 			
-			return Vector2.Distance(position, startPoint + segmentSubstract * t);
+			return Vector2.Distance(position, startPoint + segmentSubtract * t);
 		}
 		
 		
@@ -255,13 +255,13 @@ namespace ZALVETIA.Essentials.Math
 		{
 			//see http://stackoverflow.com/questions/849211/shortest-distance-between-a-point-and-a-line-segment
 			
-			Vector2 segmentSubstract = endPoint - startPoint;
-			float lengthSquared = segmentSubstract.sqrMagnitude;
+			Vector2 segmentSubtract = endPoint - startPoint;
+			float lengthSquared = segmentSubtract.sqrMagnitude;
 			
 			//point to startpoint
 			Vector2 d = position - startPoint;
 			
-			float t = Vector2.Dot(d, segmentSubstract) / lengthSquared;
+			float t = Vector2.Dot(d, segmentSubtract) / lengthSquared;
 			
 			// A segment of zero length is its start point.
 			if(t <= 0 || lengthSquared == 0)
@@ -276,7 +276,7 @@ namespace ZALVETIA.Essentials.Math
 				return endPoint;
 			}
 			
-			return startPoint + segmentSubstract * t;
+			return startPoint + segmentSubtract * t;
 		}
 
 
