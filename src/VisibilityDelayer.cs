@@ -16,7 +16,7 @@ public class VisibilityDelayer : SyncInitializationBehaviour
     /// </summary>
     protected override IEnumerable Sync(CustomCoroutines.SyncMode mode)
     {
-        float startTime = 0;
+        float startTime;
         if (useRealtime)
         {
             startTime = Time.realtimeSinceStartup;

@@ -26,7 +26,7 @@ public static class Adler32
 		int length = bytes.Length;
 		while (length > 0)
 		{
-			int blockLength = (DEFAULT_BLOCK_SIZE > (int)length ? (int)length : DEFAULT_BLOCK_SIZE);
+			int blockLength = (DEFAULT_BLOCK_SIZE > length ? length : DEFAULT_BLOCK_SIZE);
 			length = length - blockLength;
 			while ((blockLength = blockLength - 1) >= 0)
 			{
@@ -47,7 +47,7 @@ public static class Adler32
 		int length = array.Length;
 		while (length > 0)
 		{
-			int blockLength = (DEFAULT_BLOCK_SIZE > (int)length ? (int)length : DEFAULT_BLOCK_SIZE);
+			int blockLength = (DEFAULT_BLOCK_SIZE > length ? length : DEFAULT_BLOCK_SIZE);
 			length = length - blockLength;
 			while ((blockLength = blockLength - 1) >= 0)
 			{
