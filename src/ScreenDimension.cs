@@ -45,10 +45,10 @@ public static class ScreenDimension {
 			case PlatformHelper.Platform.WSA:
 				// 175 dpi at 1920 px, scaled with width, so the width always comes out near 27.9
 				// cm.
-				return ((175.0f / 1920.0f) * Screen.width);
+				return ((defaultDPiAssumption_Standalone / 1920.0f) * Screen.width);
 			case PlatformHelper.Platform.XBoxOne:
 			case PlatformHelper.Platform.PS4:
-				return ((175.0f / 1920.0f) * Screen.width);
+				return ((defaultDPiAssumption_TV / 1920.0f) * Screen.width);
 			default:
 				return defaultDPiAssumption_TOUCH;
 		}
