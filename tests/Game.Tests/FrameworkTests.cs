@@ -282,6 +282,13 @@ namespace Game.Tests
             var parent = Make<ValueService>("parent");
             var child = Make<ServiceUser>("child", parent.transform);
             Assert.Same(parent, child.Service);
+
+            // A name that matches nothing fails the set-up: the user stays disabled, in Error, without service changes.
+            var orphan = Make<ServiceUser>("orphan", null, ("serviceName", "nothing"));
+            Frames(3);
+            Assert.False(orphan.enabled);
+            Assert.Equal(YieldState.Error, orphan.State);
+            Assert.Empty(orphan.ServiceChanges);
         }
 
         [Fact]

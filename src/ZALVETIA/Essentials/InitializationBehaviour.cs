@@ -304,7 +304,7 @@ namespace ZALVETIA.Essentials
         #region Coroutines
 
         /// <summary>
-        /// Runs the parts side by side, each as a CustomCoroutine, and waits for all of them.
+        /// Runs the parts side by side, each as a CustomCoroutine, and waits for all of them; it fails when one of them failed.
         /// </summary>
         public static IEnumerable WaitAll(params IEnumerable[] parts)
         {
@@ -312,6 +312,8 @@ namespace ZALVETIA.Essentials
             foreach (var part in parts)
                 waitAll.Add(CoroutineEx.Start(Initializer.Instance, part));
             yield return waitAll;
+            if (waitAll.State == YieldState.Error)
+                throw new InvalidOperationException("A part of WaitAll failed.");
         }
 
         public CoroutineEx StartCoroutine(IEnumerable routine)
